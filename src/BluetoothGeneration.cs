@@ -1,0 +1,6 @@
+public enum BluetoothGeneration
+{
+    None,
+    Classic,
+    BLE,
+}

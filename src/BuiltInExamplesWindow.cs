@@ -1,0 +1,199 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+public class BuiltInExamplesWindow : SubWindowBase
+{
+	public UIList3 exampleCategoryList;
+	public UIList3 exampleLevelList;
+	public UIList3 exampleTaskList;
+	public UICommonButton confirmBtn;
+
+	public Action<TextAsset> OnOpenExample;
+
+	private ExampleLanguagePack _tskExamples;
+
+	private bool _refreshList;
+
+	public override void OnRegisterEvent()
+	{
+		confirmBtn.onClick += OnClickOpenExample;
+		exampleCategoryList.onPick = OnPickCategoryList;
+		exampleCategoryList.onDoublePick = (UIItemBase item) => OpenExample();
+		exampleLevelList.onPick = OnPickLevelList;
+		exampleTaskList.onPick = OnPickExampleList;
+		exampleTaskList.onDoublePick = OnDoublePickExampleItemList;
+		SingletonBase<Localization>.Instance.onChangeLanguage += (string lang) =>
+		{ 
+		};
+	}
+
+	public override void OnLoadData()
+	{
+		if (Application.isPlaying)
+		{
+			if (_tskExamples == null)
+				_tskExamples = SingletonBase<TaskExampleDatabase>.Instance.GetLanguagePack(
+					SingletonBase<Localization>.Instance.currentLanguageCode);
+
+			if (IsOpened)
+			{
+				LoadCategoryList();
+			}
+			else
+			{
+				_refreshList = true;
+			}
+			
+		}
+	}
+	
+	public override void Open()
+	{
+		base.Open();
+		if (_refreshList)
+		{
+			_refreshList = false;
+			LoadCategoryList();
+		}
+	}
+	
+	private void LoadCategoryList()
+	{
+		exampleCategoryList.Clear();
+
+		for (int i = 0; i < _tskExamples.categories.Count; i++)
+		{
+			DataListItem data = new DataListItem(3);
+			data.attributes[0] = _tskExamples.categories[i].image;
+			data.attributes[1] = _tskExamples.categories[i].image2;
+			data.attributes[2] = _tskExamples.categories[i].levels;
+
+			exampleCategoryList.AddItem();
+			exampleCategoryList.Bind(i, data);
+		}
+
+		exampleCategoryList.UpdateItems(0, UIItemsRootControl.AutoFocus.PickAndFocused);
+	}
+
+	private void OnPickCategoryList(UIItemBase itembase)
+	{
+		if (!exampleCategoryList.IsPicked)
+			return;
+
+		LoadLevelList();
+	}
+
+	private void LoadLevelList()
+	{
+		exampleLevelList.Clear();
+
+		for (int i = 0, iMax = exampleCategoryList.PickedItems.Count; i < iMax; i++)
+		{
+			UIItemBase itembase = exampleCategoryList.PickedItems[i];
+			var levels = itembase.GetData<List<ExampleProductLevel>>(2);
+
+			for (int j = 0; j < levels.Count; j++)
+			{
+				DataListItem data = new DataListItem(2);
+				data.attributes[0] = SingletonBase<Localization>.Instance.Get(levels[j].levelName);
+				data.attributes[1] = levels[j].examples;
+
+				exampleLevelList.AddItem();
+				exampleLevelList.Bind(j, data);
+			}
+		}
+
+		exampleLevelList.UpdateItems(0, UIItemsRootControl.AutoFocus.PickAndNotFocused);
+	}
+
+	private void OnPickLevelList(UIItemBase itembase)
+	{
+		if (!exampleLevelList.IsPicked)
+			return;
+
+		LoadExampleList();
+	}
+
+	private void LoadExampleList()
+	{
+		exampleTaskList.Clear();
+
+		for (int i = 0, iMax = exampleLevelList.PickedItems.Count; i < iMax; i++)
+		{
+			UIItemBase itembase = exampleLevelList.PickedItems[i];
+			var sourceAssets = itembase.GetData<List<ExampleSourceAsset>>(1);
+
+			for (int j = 0; j < sourceAssets.Count; j++)
+			{
+				DataListItem data = new DataListItem(2);
+				string[] split = sourceAssets[j].name.Split('_');
+
+				string name;
+				if (split.Length == 2)
+				{
+					name = string.Format("{0}. {1}", int.Parse(split[0]), SingletonBase<Localization>.Instance.Get(split[1]));
+				}
+				else if (split.Length == 3)
+				{
+					name = string.Format("{0}. {1} ({2})", int.Parse(split[0]), 
+						SingletonBase<Localization>.Instance.Get(split[1]),
+						SingletonBase<Localization>.Instance.Get(split[2]));
+				}
+				else if (split.Length == 4)
+				{
+					name = string.Format("{0}. {1} ({2}{3})", int.Parse(split[0]), 
+						SingletonBase<Localization>.Instance.Get(split[1]),
+						SingletonBase<Localization>.Instance.Get(split[2]),
+						int.Parse(split[3]));
+				}
+				else
+				{
+					name = sourceAssets[j].name;
+				}
+
+				data.attributes[0] = name;
+				data.attributes[1] = sourceAssets[j].asset;
+
+				UIExampleListItem item = exampleTaskList.AddItem() as UIExampleListItem;
+				exampleTaskList.Bind(j, data);
+			    item.tooltipText = sourceAssets[j].comment;
+			    item.SetPreview("", "", sourceAssets[j].comment);
+			}
+		}
+
+		exampleTaskList.UpdateItems(0, UIItemsRootControl.AutoFocus.PickAndNotFocused);
+	}
+
+	private void OnPickExampleList(UIItemBase itembase)
+	{
+		if (!exampleTaskList.IsPicked)
+			return;
+	}
+
+	private void OnDoublePickExampleItemList(UIItemBase itembase)
+	{
+		if (!exampleTaskList.IsPicked)
+			return;
+
+		OpenExample();
+	}
+
+	private void OnClickOpenExample()
+	{
+		if (!IsOpened)
+			return;
+
+		if (!exampleTaskList.IsPicked)
+			return;
+
+		OpenExample();
+	}
+
+	private void OpenExample()
+	{
+		TextAsset asset = exampleTaskList.PickedLast.GetData<TextAsset>(1);
+
+		if (OnOpenExample != null) OnOpenExample(asset);
+	}
+}

@@ -1,0 +1,23 @@
+public enum ButtonState
+{
+    Idle,
+    MouseOvered,
+    Pressed,
+}
+
+public enum SelectedState
+{
+    Deselected,
+    Selected1,
+    Selected2,
+}
+
+public enum ColorState
+{
+    Disabled,
+    Idle,
+    Hovered,
+    Pressed,
+    Selected1,
+    Selected2,
+}

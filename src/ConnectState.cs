@@ -1,0 +1,9 @@
+public enum ConnectState
+{
+    None = 0,
+    Connecting,
+    Waiting,
+    Connected,
+    Disconnected,
+    LostConnection,
+}

@@ -1,0 +1,5 @@
+#pragma warning disable
+
+using UnityEngine;
+
+public delegate void ControlValueEvent(float value);

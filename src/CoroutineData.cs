@@ -1,0 +1,11 @@
+public abstract class CoroutineData<T>
+{
+    public T data;
+
+    protected CoroutineData() { }
+
+    public sealed override string ToString()
+    {
+        return data.ToString();
+    }
+}

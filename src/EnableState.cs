@@ -1,0 +1,5 @@
+public enum EnableState
+{
+    Enabled,
+    Disabled,
+}

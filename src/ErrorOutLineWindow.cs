@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ErrorOutLineWindow : ResultWindow
+{
+    public UICommonButton checkRuleButton;
+    public UILabel resultTitleLabel;
+    public UILabel variableTitleLabel;
+    public UILabel variableCountLabel;
+    public UILabel variablePercentLabel;
+    public UILabel callbackTitleLabel;
+    public UILabel callbackCountLabel;
+    public UILabel callbackPercentLabel;
+    public UILabel programTitleLabel;
+    public UILabel programCountLabel;
+    public UILabel programPercentLabel;
+
+    private bool _ignoreEvent;
+
+    public override void OnRegisterEvent()
+    {
+        base.OnRegisterEvent();
+
+        checkRuleButton.onClick = () =>
+        {
+            TutorialHide = true;
+            CheckRule();
+        };
+    }
+
+    protected override void OnSelectResultItem()
+    {
+        if (!resultList.IsPicked) return;
+
+        var url = resultList.PickedLast.GetData<int>(0) - 1;
+
+        if (url > -1)
+        {
+            TaskEditor.Source.Pick(url, SelectedState.Selected1, false);
+            TaskEditor.Source.AutoScroll();
+        }
+    }
+
+    public override void OnLoadData()
+    {
+        variableTitleLabel.text = "Compile_variable";
+        callbackTitleLabel.text = "Compile_callback";
+        programTitleLabel.text = "Compile_memory";
+
+        _UpdateVariableResult(0, 0);
+        _UpdateCallbackResult(0, 0);
+        _UpdateProgrameResult(0, 0);
+        _CheckNavigationButton();
+    }
+
+    public override void Open()
+    {
+        base.Open();
+
+        if (Application.isPlaying && !_ignoreEvent)
+        {
+            CheckRule();
+        }
+        _ignoreEvent = false;
+
+        resultList.KeyFocus();
+    }
+
+    public void CheckRule()
+    {
+        if (TSKCommon.srcList == null || TSKCommon.srcList.Count == 0) return;
+
+        TSKCompiler.compile();
+
+        var hwMaps = HwProperty.GetTaskLimit();
+
+        var maxVariableSize	= int.Parse(hwMaps.max_num_of_var);
+        var variableSize	= TSKCompiler.variableSize;
+
+        var maxCallbackSize	= int.Parse(hwMaps.max_callback_size);
+        var callbackSize	= TSKCompiler.callbackSize < 0 ? 0 : TSKCompiler.callbackSize;
+
+        var maxProgramSize	= int.Parse(hwMaps.max_task_size) - callbackSize;
+        var programSize		= TSKCompiler.binList.Count;
+
+        _UpdateVariableResult(maxVariableSize, variableSize);
+        _UpdateCallbackResult(maxCallbackSize, callbackSize);
+        _UpdateProgrameResult(maxProgramSize, programSize);
+
+        _UpdateErrorMessage(TSKCompiler.errorList);
+    }
+
+    private void _UpdateVariableResult(int maxVariableSize, int variableSize)
+    {
+        variableCountLabel.text = maxVariableSize > 0 ? string.Format("{0}/{1}", variableSize, maxVariableSize) : "-";
+        variablePercentLabel.text = maxVariableSize > 0 ? ((float)variableSize / (float)maxVariableSize * 100).ToString("f2") : "-";
+
+        if (variableSize > maxVariableSize)
+        {
+            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, string.Format(SingletonBase<Localization>.Instance.Get("msg_MaximumVariable"), maxVariableSize)));
+        }
+    }
+    private void _UpdateCallbackResult(int maxCallbackSize, int callbackSize)
+    {
+        callbackCountLabel.text = maxCallbackSize > 0 ? string.Format("{0}/{1}", callbackSize, maxCallbackSize) : "-";
+        callbackPercentLabel.text = maxCallbackSize > 0 ? ((float)callbackSize / (float)maxCallbackSize * 100).ToString("f2") : "-";
+
+        if (callbackSize > maxCallbackSize)
+        {
+            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, SingletonBase<Localization>.Instance.Get("msg_MaximumCallback")));
+        }
+    }
+    private void _UpdateProgrameResult(int maxProgramSize, int programSize)
+    {
+        programCountLabel.text = programSize > 0 ? string.Format("{0}/{1}", programSize, maxProgramSize) : "-";
+        programPercentLabel.text = programSize > 0 ? ((float)programSize / (float)maxProgramSize * 100).ToString("f2") : "-";
+
+        if (programSize > maxProgramSize)
+        {
+            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, SingletonBase<Localization>.Instance.Get("msg_MaximumMemory")));
+        }
+    }
+
+    private void _UpdateErrorMessage(List<string> errors)
+    {
+        if (GUIMain.programWindow.IsOpened)
+        {
+            if (errors.Count > 0 && GUIMain.programWindow.outlineTabGroup.GetCurrentTabIndex() != 4)
+            {
+                _ignoreEvent = true;
+                GUIMain.programWindow.outlineTabGroup.Tab(4);
+            }
+        }
+
+        if (errors.Count == 0)
+        {
+            var message = SingletonBase<Localization>.Instance.Get("msg_SucceedCompile");
+            GUIMain.Log(GUIMain.LogType.Notice, message, true);
+            resultTitleLabel.text = "Good!";
+        }
+        else
+        {
+            var message = SingletonBase<Localization>.Instance.Get("msg_FailedCompile");
+            GUIMain.Log(GUIMain.LogType.Error, message, true);
+            resultTitleLabel.text = "Bad!";
+        }
+
+        var c = new string[] { "::" };
+
+        resultList.Clear();
+
+        for (var i = 0; i < errors.Count; i++)
+        {
+            var error = errors[i];
+
+            var s = error.Split(c, StringSplitOptions.None);
+
+            var item = new DataListItem(2);
+            item.attributes[0] = int.Parse(s[0]);
+            item.attributes[1] = s[1];
+
+            resultList.AddItem();
+            resultList.Bind(i, item);
+        }
+
+        resultList.Sort(SortOrder.AscendingInt, 0);
+        resultList.UpdateItems(0, UIItemsRootControl.AutoFocus.PickAndFocused);
+        _CheckNavigationButton();
+
+    }
+}

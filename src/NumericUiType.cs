@@ -1,0 +1,9 @@
+public enum NumericUiType
+{
+    Decimal,
+    Hex,
+    Degree,
+    Percent,
+    Time,
+    Nothing,
+}

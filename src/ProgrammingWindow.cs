@@ -1,0 +1,174 @@
+using System;
+using UnityEngine;
+
+public class ProgrammingWindow : MainWindowBase
+{
+    #region Define Field
+    public WorkspaceWindow          workspaceWindow;
+    public DeviceVariableWindow     deviceVariableWindow;
+    public UITabButtonGroup         outlineTabGroup;
+
+    public InstructionOutLineWindow instuctionWindow;
+    public VariableOutLineWindow    variableWindow;
+    public FunctionOutLineWindow    functionWindow;
+    public FindOutLineWindow        searchWindow;
+    public ErrorOutLineWindow       errorWindow;
+
+    public ReplaceItemWindow        replaceWindow;
+    public DeviceDownloadMenuWindow            downloadWindow;
+    public PrintDocumentWindow      printWindow;
+    
+    public UILabel                  controllerLabel;
+    
+    public UICommonButton   undoButton;
+    public UICommonButton   redoButton;
+    public UICommonButton   cutButton;
+    public UICommonButton   copyButton;
+    public UICommonButton   pasteButton;
+    #endregion
+    #region Control Method
+    public override void OnRegisterEvent()
+    {
+        workspaceWindow.OnRegisterEvent();
+        deviceVariableWindow.OnRegisterEvent();
+        instuctionWindow.OnRegisterEvent();
+        variableWindow.OnRegisterEvent();
+        functionWindow.OnRegisterEvent();
+        searchWindow.OnRegisterEvent();
+        errorWindow.OnRegisterEvent();
+        replaceWindow.OnRegisterEvent();
+        downloadWindow.OnRegisterEvent();
+        printWindow.OnRegisterEvent();
+
+        bool cutButtonEnable                = cutButton != null;
+        bool copyButtonEnable               = copyButton != null;
+        bool pasteButtonEnable              = pasteButton != null;
+        if (cutButtonEnable)
+            cutButton.onClick               = TaskEditor.Source.OnCut;
+        if (copyButtonEnable)
+            copyButton.onClick              = TaskEditor.Source.OnCopy;
+        if (pasteButtonEnable)
+            pasteButton.onClick             = TaskEditor.Source.OnPaste;
+        
+        Action checkButtonEnable = () => {
+            bool isPicked                   = TaskEditor.Source.IsPicked;
+            string foramt                   = ClipboardHelper.GetFormat();
+            
+            if (cutButtonEnable)
+                cutButton.IsEnabled         = isPicked;
+            if (copyButtonEnable)
+                copyButton.IsEnabled        = isPicked;
+            if (pasteButtonEnable)
+                pasteButton.IsEnabled       = (isPicked && foramt == TaskEditor.Source.copiedFormat);
+        };
+        
+        if (cutButtonEnable || copyButtonEnable || pasteButtonEnable)
+        {
+            TaskEditor.Source.onPick        += (item) => {  checkButtonEnable();    };
+            
+            TaskEditor.Source.onCopy        += checkButtonEnable;
+            TaskEditor.Source.onCut         += checkButtonEnable;
+            TaskEditor.Source.onPaste       += checkButtonEnable;
+        }
+
+        
+        instuctionWindow.onClose            = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(true);
+            outlineTabGroup.tabList[0].SelectedState = SelectedState.Deselected;
+        };
+        
+        variableWindow.onClose              = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(true);
+            outlineTabGroup.tabList[1].SelectedState = SelectedState.Deselected;
+        };
+        
+        functionWindow.onClose              = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(true);
+            outlineTabGroup.tabList[2].SelectedState = SelectedState.Deselected;
+        };
+        
+        searchWindow.onClose                = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(true);
+            outlineTabGroup.tabList[3].SelectedState = SelectedState.Deselected;
+        };
+        
+        errorWindow.onClose                 = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(true);
+            outlineTabGroup.tabList[4].SelectedState = SelectedState.Deselected;
+        };
+        
+        instuctionWindow.onOpen             = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(false);
+        };
+        
+        variableWindow.onOpen               = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(false);
+        };
+        
+        functionWindow.onOpen               = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(false);
+        };
+        
+        searchWindow.onOpen                 = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(false);
+        };
+        
+        errorWindow.onOpen                  = () =>
+        {
+            TaskEditor.Source.ChangeViewRange(false);
+        };
+        
+    }
+    public override void OnLoadData()
+    {
+        workspaceWindow.OnLoadData();
+        deviceVariableWindow.OnLoadData();
+        instuctionWindow.OnLoadData();
+        variableWindow.OnLoadData();
+        functionWindow.OnLoadData();
+        searchWindow.OnLoadData();
+        errorWindow.OnLoadData();
+        replaceWindow.OnLoadData();
+        downloadWindow.OnLoadData();
+        printWindow.OnLoadData();
+    }
+    
+    public override void Open()
+    {
+        base.Open();
+
+        if (Application.isPlaying && (TSKCommon.IsOpen == false))
+        {
+            TSKCommon.DefaultSrc();
+            GUIMain.programWindow.workspaceWindow.LoadTaskSource();
+            
+            if (PlatformPluginsManager.IsMobile)
+                GUIMain.topWindow.Close();
+                
+            GUIMain.controllerWindow.Open();
+            GUIMain.controllerWindow.onOK = () => {
+                outlineTabGroup.Tab(0);
+                GUIMain.controllerWindow.onOK = null;
+            };
+            GUIMain.controllerWindow.onCancel = () => {
+                GUIMain.controllerWindow.onOK = null;
+            };
+        }
+    }
+    
+    public void UpdateController()
+    {
+        string controllerText               = string.Format("{0} ({1})", TSKCommon.Platform, TSKCommon.PlatformVersion);
+        controllerLabel.text                = controllerText;
+    }
+    #endregion
+}

@@ -1,0 +1,10 @@
+public enum SortOrder
+{
+    None,
+    AscendingString,
+    DesendingString,
+    AscendingInt,
+    DesendingInt,
+    AscendingFloat,
+    DesendingFloat,
+}

@@ -1,0 +1,164 @@
+using UnityEngine;
+
+public class UIDragListItem : UIListItem3
+{
+    public static UIDragListItem draggingTargetItem;
+    public static GameObject draggingObject;
+    protected bool _isDragging;
+
+    private GameObject _backgroundObject;
+    private Vector3 _mousePosition;
+    private bool _inBoundary;
+
+    protected override void OnAwake()
+    {
+        base.OnAwake();
+    }
+
+    protected override void OnUpdate()
+    {
+        base.OnUpdate();
+
+        if (_isDragging && Input.GetMouseButtonUp(0))
+        {
+            OnEndDrag();
+        }
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+
+        if (draggingTargetItem == this)
+        {
+            if (draggingTargetItem.EventState != ButtonState.Idle)
+            {
+                draggingTargetItem.EventState = ButtonState.Idle;
+            }
+            OnEndDrag(false);
+        }
+    }
+
+    protected override void OnScroll(float delta)
+    {
+        if (GUIMain.IsPressMouseLeft || GUIMain.IsPressMouseRight) return;
+
+        base.OnScroll(delta);
+    }
+
+    protected override void OnDrag(Vector2 delta)
+    {
+        UITooltip.Hide();
+        _isDragged = true;
+
+        if (!Input.GetMouseButton(0))
+        {
+            return;
+        }
+
+        if (!IsEnabled) return;
+
+        if (!_isDragging)
+        {
+            OnBeginDrag();
+        }
+        
+        SetDraggedPosition();
+    }
+
+    protected void OnBeginDrag()
+    {
+        if (draggingTargetItem != null)
+        {
+            draggingTargetItem.OnEndDrag(false);
+        }
+
+        _backgroundObject = OutLineWindowBase.current.areaToDrag;
+        itemsRootControl.PickProcess(this);
+
+        _isDragging = true;
+
+        draggingObject = new GameObject("Block Clone");
+        draggingObject.AddComponent<UIPanel>();
+        draggingObject.transform.localScale = this.CachedTransform.lossyScale;
+        draggingObject.transform.parent = OutLineWindowBase.current.CachedTransform;
+        draggingObject.layer = LayerMask.NameToLayer("2D GUI");
+        draggingTargetItem = this;
+
+        if (OutLineWindowBase.current.onDragItem != null)
+            OutLineWindowBase.current.onDragItem(this);
+    }
+
+    protected void SetDraggedPosition()
+    {
+        _mousePosition = UICamera.currentCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, CachedTransform.position.z));
+
+        if (OutLineWindowBase.current.onDragging != null)
+            OutLineWindowBase.current.onDragging(_mousePosition);
+
+        if (draggingObject != null)
+        {
+            bool inBoundary = CheckBoundary();
+
+            if (inBoundary)
+            {
+                draggingObject.transform.position = _mousePosition;
+            }
+
+            if (inBoundary != _inBoundary)
+            {
+                _inBoundary = inBoundary;
+                TaskCursor.SetMouseCursor(!_inBoundary ? TaskCursor.CursorType.NoDrop : TaskCursor.CursorType.Default);
+            }
+        }
+    }
+
+    protected bool CheckBoundary()
+    {
+        if (_backgroundObject == null) return false;
+
+        var pos1 = _backgroundObject.transform.position;
+        var scale1 = _backgroundObject.transform.lossyScale;
+
+        float f = 0;
+
+        f = Mathf.Abs(pos1.x - _mousePosition.x);
+        if (f > scale1.x * 0.5f)
+        {
+            return false;
+        }
+        f = Mathf.Abs(pos1.y - _mousePosition.y);
+        if (f > scale1.y * 0.5f)
+        {
+            return false;
+        }
+
+        return true;
+    }
+
+    protected bool CheckValid()
+    {
+        return _inBoundary;
+    }
+
+    protected void OnEndDrag(bool valid = true)
+    {
+        _isDragged = false;
+        _isDragging = false;
+
+        TaskCursor.SetMouseCursor(TaskCursor.CursorType.Default);
+
+        if (valid && CheckValid())
+        {
+            var w = OutLineWindowBase.current;
+            if(w.onDropItem != null)
+            {
+                w.onDropItem(this);
+                w.TutorialHide = true;
+            }
+        }
+        draggingTargetItem = null;
+        if (draggingObject != null)
+            Destroy(draggingObject);
+    }
+}

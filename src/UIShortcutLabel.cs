@@ -1,0 +1,43 @@
+using UnityEngine;
+using System.Collections.Generic;
+using RPlus;
+
+public class UIShortcutLabel : MonoBehaviour
+{
+    private Vector3 _cachedSize;
+
+    private UILabel _cachedLabel;
+    public UILabel CachedLabel
+    {
+        get 
+        {
+            if (_cachedLabel == null)
+            {
+                _cachedLabel = GetComponent<UILabel>();
+                _cachedSize = CachedLabel.CachedTransform.localScale;
+            }
+            return _cachedLabel;
+        }
+    }
+
+    public static void SetActive(bool active)
+    {
+        List<UIShortcutLabel> xs = Helper.FindObjectsInScene<UIShortcutLabel>();
+
+        if (active)
+        {
+            for (int i = 0, size = xs.Count; i < size; ++i)
+            {
+                xs[i].CachedLabel.CachedTransform.localScale = xs[i]._cachedSize;
+            }
+        }
+        else
+        {
+            for (int i = 0, size = xs.Count; i < size; ++i)
+            {
+                xs[i].CachedLabel.CachedTransform.localScale = 
+                    UIControlBase.hideSizeVector;
+            }
+        }
+    }
+}
