@@ -59,7 +59,7 @@ public class TSKCompiler{
 		errorList.Clear();
 		
 		for(int i = 0 ; i < TSKCommon.srcList.Count ; i++){
-			if(TSKCommon.srcList[i].lineState == Element.LINE_STATE.NORMAL
+			if(TSKCommon.srcList[i].lineState == TSKCommand.LINESTATE.ENABLE
 			&& TSKCommon.srcList[i].command != TSKCommand.COMMAND.COMMENT){
 				_srcList.Add((Element)Util.DeepCopy(TSKCommon.srcList[i]));
 			}
@@ -953,7 +953,7 @@ public class TSKCompiler{
 				//call
 				else if(e.command == TSKCommand.COMMAND.CALL){
 					try{
-						if(e.paramList[0] == node.getTop().getElement().paramList[0]){
+						if(e.paramList[0].Split(':')[1] == node.getTop().getElement().paramList[0].Split(':')[1]){
 							addError(e.virtualLineNumber ,ErrorMessage.Err_recursion);
 						}
 					}catch(System.Exception){}
@@ -1129,7 +1129,7 @@ public class TSKCompiler{
 				asmList.Add("label " + e.realLineNumber + "end_block");
 			}
 			
-			if(e.lineState != Element.LINE_STATE.NORMAL 
+			if(e.lineState != TSKCommand.LINESTATE.ENABLE 
 			|| e.command == TSKCommand.COMMAND.COMMENT){return 0;}
 			
 			if(e.command == TSKCommand.COMMAND.MAIN){

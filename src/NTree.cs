@@ -1,0 +1,4 @@
+//The node a TreeVisitor visits
+public class NTree<T>
+{
+}

@@ -1,0 +1,16 @@
+// Part of the Unity engine stand-in (Unity cannot run here): Rect, a 2D rectangle.
+namespace UnityEngine
+{
+	public struct Rect
+	{
+		public float x, y, width, height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
+		}
+	}
+}
