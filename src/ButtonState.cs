@@ -8,6 +8,7 @@ public enum ButtonState
 public enum SelectedState
 {
     Deselected,
+    None = Deselected,
     Selected1,
     Selected2,
 }

@@ -6,4 +6,5 @@ public enum ConnectState
     Connected,
     Disconnected,
     LostConnection,
+    Error,
 }

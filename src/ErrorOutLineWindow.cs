@@ -136,13 +136,13 @@ public class ErrorOutLineWindow : ResultWindow
         if (errors.Count == 0)
         {
             var message = SingletonBase<Localization>.Instance.Get("msg_SucceedCompile");
-            GUIMain.Log(GUIMain.LogType.Notice, message, true);
+            GUIMainBase.Log(GUIMainBase.LogType.Notice, message, true);
             resultTitleLabel.text = "Good!";
         }
         else
         {
             var message = SingletonBase<Localization>.Instance.Get("msg_FailedCompile");
-            GUIMain.Log(GUIMain.LogType.Error, message, true);
+            GUIMainBase.Log(GUIMainBase.LogType.Error, message, true);
             resultTitleLabel.text = "Bad!";
         }
 

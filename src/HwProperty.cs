@@ -130,6 +130,11 @@ public static class HwProperty
 		return groups;
 	}
 
+	public static List<HwMap.Product> GetProducts()
+	{
+		return _controllers.products;
+	}
+
 	public static List<HwMap.AuxPort> GetAuxPorts()
 	{
 		return _Controller.auxPorts;

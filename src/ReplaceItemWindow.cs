@@ -26,7 +26,7 @@ public class ReplaceItemWindow : ResultWindow
 
         replaceInput.onSubmit += (text) =>
         {
-            if(GUIMain.IsDownReturnKey)
+            if(GUIMainBase.IsDownReturnKey)
             {
                 this.OK();
             }
@@ -58,7 +58,7 @@ public class ReplaceItemWindow : ResultWindow
         }
         else
         {
-            GUIMain.Log(GUIMain.LogType.Error, SingletonBase<Localization>.Instance.Get("msg_IncorrectName"), false);
+            GUIMainBase.Log(GUIMainBase.LogType.Error, SingletonBase<Localization>.Instance.Get("msg_IncorrectName"), false);
         }
     }
 }

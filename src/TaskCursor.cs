@@ -5,7 +5,10 @@ public static class TaskCursor {
 
     public enum CursorType {
         Default,
-        Invalid
+        Invalid,
+        Selectable = Default,
+        Disable = Invalid,
+        NoDrop = Invalid
     }
 
     private static Vector2 _cursorOffset = Vector2.zero;

@@ -3,6 +3,7 @@ using UnityEngine;
 public enum TextIconType
 {
     NOT_USE,
+    None = NOT_USE,
     parenthesis1,
     parenthesis2,
     bracket1,

@@ -41,7 +41,7 @@ public class UIDragListItem : UIListItem3
 
     protected override void OnScroll(float delta)
     {
-        if (GUIMain.IsPressMouseLeft || GUIMain.IsPressMouseRight) return;
+        if (GUIMainBase.IsPressMouseLeft || GUIMainBase.IsPressMouseRight) return;
 
         base.OnScroll(delta);
     }

@@ -51,7 +51,7 @@ public static class UIString
 
 		public static string SmartID()
 		{
-			return DxlID("100");
+			return DxlID(ParamWindowBase.smartIdStr);
 		}
 	}
 
@@ -147,7 +147,7 @@ public static class UIString
 
 		public static string BuzzerTime(int value)
 		{
-			return value == 255 ? L("BuzzerMelody") : _Seconds(value, 0.1m, "F1");
+			return value == ParamTimerWindow.specialMelodyTime ? L("BuzzerMelody") : _Seconds(value, 0.1m, "F1");
 		}
 
 		public static string SmartTimer(int value)

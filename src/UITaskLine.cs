@@ -4,6 +4,8 @@ using System.Text;
 
 public class UITaskLine : UIListItem3
 {
+    public enum ItemColumn { ELEMENTS }
+
     public List<UITaskElement> items;
     public Transform root;
 

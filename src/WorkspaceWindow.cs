@@ -1370,7 +1370,7 @@ public class WorkspaceWindow : SubWindowBase
 			}
 			else
 			{
-				GUIMain.Log(GUIMainBase.LogType.Error, Localization.Instance.Get("msg_IncorrectName"), false);
+				GUIMainBase.Log(GUIMainBase.LogType.Error, Localization.Instance.Get("msg_IncorrectName"), false);
 				selection.Close();
 			}
 		};

@@ -51,6 +51,9 @@ namespace UnityEngine
 		// Takes effect at the end of the frame, after OnApplicationQuit.
 		public static void Quit() { quitRequested = true; }
 
+		//no scene files here: the scene the start builds stays
+		public static void LoadLevel(int index) { Debug.Log("LoadLevel " + index); }
+
 		public static void CancelQuit() { quitCancelled = true; }
 	}
 }

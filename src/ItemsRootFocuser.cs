@@ -1,0 +1,8 @@
+//The keyboard focus: the controls that had it, the one that has it on top.
+public static class ItemsRootFocuser
+{
+	public static readonly DontOverlapStack<UIControlBase> keyFocused = new DontOverlapStack<UIControlBase>();
+
+	//while set, no control has the keyboard focus, whatever the stack holds
+	public static bool focuserStop;
+}

@@ -1,0 +1,4 @@
+//The pool of one kind of block (icon, text, icon and text...) of the task source lines
+public class TaskElementPooler : ItemPooler<UITaskElement>
+{
+}
