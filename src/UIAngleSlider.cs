@@ -36,7 +36,7 @@ public class UIAngleSlider : CachedComponentBase
 		set { _expressionType = value; }
 	}
 
-	public float Angle
+	private float _Angle
 	{
 		get { return (float)(_bits - _Center) * _DegreePerBit; }
 	}
@@ -105,7 +105,7 @@ public class UIAngleSlider : CachedComponentBase
 	{
 		bool bits = _expressionType == RPlus.Const.ExpressionType.Bits;
 		numericInput.SetMinMax(bits ? 0 : (decimal)-_halfMaxDegree, bits ? _Max : (decimal)_halfMaxDegree);
-		numericInput.SetValue(bits ? _bits : Math.Round((decimal)Angle));
+		numericInput.SetValue(bits ? _bits : Math.Round((decimal)_Angle));
 
 		if (slider != null)
 		{
@@ -125,6 +125,6 @@ public class UIAngleSlider : CachedComponentBase
 		Bits = bits;
 		UpdateLabel();
 		if (onChangeAngle != null)
-			onChangeAngle(Angle);
+			onChangeAngle(_Angle);
 	}
 }

@@ -20,7 +20,7 @@ public class UIItemBase : UIButtonBase
 	protected internal DataListItem _data;
 	private SelectedState _selectedState;
 
-	public int ItemIndex { get; set; }
+	public int ItemIndex { get; internal set; }
 
 	public int ItemID
 	{

@@ -36,10 +36,10 @@ public abstract class UIItemsRootControl : UIItemsRootBase
 	//where Shift starts a range
 	private UIItemBase _anchor;
 
-	public List<UIItemBase> items { get; private set; } = new List<UIItemBase>();
+	public List<UIItemBase> items { get; } = new List<UIItemBase>();
 
 	//in the order they were picked
-	public List<UIItemBase> PickedItems { get; private set; } = new List<UIItemBase>();
+	public List<UIItemBase> PickedItems { get; } = new List<UIItemBase>();
 
 	public bool IsUpdateFrame { get; set; }
 

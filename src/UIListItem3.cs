@@ -18,13 +18,27 @@ public class UIListItem3 : UIItemBase
 
 	protected override void OnPress(bool pressed)
 	{
-		base.OnPress(pressed);
+		//a press passed on by a button of the row (a block of a task line) leaves that button the last pressed
+		if (!_IsPressedInside(lastPressed as UICommonButton))
+			base.OnPress(pressed);
 		EventState = pressed ? ButtonState.Pressed : ButtonState.Idle;
 		if (pressed)
 			_isDragged = false;
 		if (itemsRootControl != null)
 			itemsRootControl.OnPress(pressed);
 		UpdateShape();
+	}
+
+	private bool _IsPressedInside(UICommonButton button)
+	{
+		if (button == null || button.EventState != ButtonState.Pressed)
+			return false;
+		for (Transform t = button.CachedTransform.parent; t != null; t = t.parent)
+		{
+			if (t == CachedTransform)
+				return true;
+		}
+		return false;
 	}
 
 	protected virtual void OnClick()
