@@ -57,7 +57,12 @@ namespace UnityEngine
 		// Runs Awake and OnEnable at once when the object is active.
 		public T AddComponent<T>() where T : Component
 		{
-			var c = (T)Activator.CreateInstance(typeof(T), true);
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(Type type)
+		{
+			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
 			if (c is MonoBehaviour m)

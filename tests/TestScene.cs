@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+//The program's scene as its start builds it, stepped frame by frame; what it logs is kept
+public class TestScene : IDisposable
+{
+	private readonly TextWriter _console = Console.Out;
+	private readonly StringWriter _log = new StringWriter();
+
+	public readonly TaskEditor editor;
+
+	//args as the command line gives them to GUIMainBase (the program's path first)
+	public TestScene(params string[] args)
+	{
+		Environment.SetEnvironmentVariable("UNITY_DATA", Path.Combine(Path.GetTempPath(), "rplustask-tests"));
+		typeof(Environment).GetField("s_commandLineArgs", BindingFlags.NonPublic | BindingFlags.Static)
+			.SetValue(null, args.Length > 0 ? args : new[] { "RPlusTask" });
+		Console.SetOut(_log);
+		editor = Program.BuildScene();
+		Seconds(3.0f);
+	}
+
+	public string Log
+	{
+		get { return _log.ToString(); }
+	}
+
+	public void Seconds(float seconds)
+	{
+		for (int frames = (int)(seconds * 60); frames > 0; frames--)
+		{
+			PlayerLoop.Step();
+		}
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(_console);
+		Transform root = editor.transform;
+		while (root.parent != null) root = root.parent;
+		UnityEngine.Object.DestroyImmediate(root.gameObject);
+		PlayerLoop.Step();
+	}
+}
