@@ -185,6 +185,13 @@ public class Program
 			_Tabs(instructions.categoryGroup, null, null, null, null);
 		}
 		UIList3 list = component as UIList3;
+		if (list != null)
+		{
+			//a list takes the keys; the view it shows its rows in, and the size of a row
+			list.useKeyFocus = true;
+			list.background = (UISprite)_Make(typeof(UISprite), list.transform, "background");
+			list.background.transform.localScale = new Vector3(800.0f, 600.0f, 1.0f);
+		}
 		if (list != null && list.listItemPrefab == null)
 		{
 			list.listItemPrefab = _Template(list.transform.parent.GetComponent<BuiltInExamplesWindow>() != null || list.transform.parent.GetComponent<RecentProjectWindow>() != null
@@ -221,7 +228,10 @@ public class Program
 
 	private static GameObject _Template(Type type)
 	{
-		return ((Component)_Make(type, _templates, type.Name + "Prefab")).gameObject;
+		Component template = (Component)_Make(type, _templates, type.Name + "Prefab");
+		UIControlBase control = template as UIControlBase;
+		if (control != null) control.background.transform.localScale = new Vector3(800.0f, 24.0f, 1.0f);
+		return template.gameObject;
 	}
 
 	//a tab a window: tab i opens windows[i]

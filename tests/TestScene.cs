@@ -17,6 +17,9 @@ public class TestScene : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_DATA", Path.Combine(Path.GetTempPath(), "rplustask-tests"));
 		typeof(Environment).GetField("s_commandLineArgs", BindingFlags.NonPublic | BindingFlags.Static)
 			.SetValue(null, args.Length > 0 ? args : new[] { "RPlusTask" });
+		//what a new process starts with
+		TSKCommon.onChangePlatform = null;
+		TSKCommon.ClearSrc();
 		Console.SetOut(_log);
 		editor = Program.BuildScene();
 		Seconds(3.0f);

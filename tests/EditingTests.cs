@@ -1,0 +1,122 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+//Editing the open task's lines as the programming tab does: clicks on rows, keys through GUIMainBase
+public class EditingTests
+{
+	private static readonly string[] lines = {
+		"o main", "o begin", "o load param_dest:var:a param_src:dec_num:1", "o load param_dest:var:b param_src:dec_num:2", "o end",
+	};
+
+	private static TestScene Open()
+	{
+		string path = Path.Combine(Path.GetTempPath(), "editing.tskx");
+		File.WriteAllText(path, "version 4.00\ncm_version 2.0\nplatform OpenCM7.0\n" + string.Join("\n", lines) + "\n");
+		TestScene scene = new TestScene("RPlusTask", path);
+		return scene;
+	}
+
+	private static string[] Source()
+	{
+		return TSKCommon.srcList.Select(e => e.toString()).ToArray();
+	}
+
+	private static void Click(int line, params KeyCode[] held)
+	{
+		foreach (KeyCode key in held) PlayerLoop.PressKey(key);
+		PlayerLoop.Step();
+		TaskEditor.Source.items[line].SendMessage("OnClick");
+		foreach (KeyCode key in held) PlayerLoop.ReleaseKey(key);
+		PlayerLoop.Step();
+	}
+
+	private static void Keys(params KeyCode[] keys)
+	{
+		foreach (KeyCode key in keys) PlayerLoop.PressKey(key);
+		PlayerLoop.Step();
+		foreach (KeyCode key in keys) PlayerLoop.ReleaseKey(key);
+		PlayerLoop.Step();
+	}
+
+	[Fact]
+	public void ClicksPickALineARangeOrOneMore()
+	{
+		using (TestScene scene = Open())
+		{
+			Click(1);
+			Click(3, KeyCode.LeftShift);
+			Assert.Equal(new[] { 1, 2, 3 }, TaskEditor.Source.PickedItems.Select(i => i.ItemIndex).OrderBy(i => i));
+			Assert.Equal(3, TaskEditor.Source.PickedLast.ItemIndex);
+
+			Click(2, KeyCode.LeftControl);
+			Assert.Equal(new[] { 1, 3 }, TaskEditor.Source.PickedItems.Select(i => i.ItemIndex).OrderBy(i => i));
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void UndoRestoresTheLinesAndRedoRepeatsTheChange()
+	{
+		using (TestScene scene = Open())
+		{
+			Click(2);
+			TaskEditor.Source.DeleteLine();
+			Assert.Equal(lines.Length - 1, TSKCommon.srcList.Count);
+
+			Keys(KeyCode.LeftControl, KeyCode.Z);
+			Assert.Equal(lines, Source());
+			Assert.Equal(lines.Length, TaskEditor.Source.ItemCount);
+
+			Keys(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+			Assert.Equal(lines.Where((l, i) => i != 2), Source());
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void CopiedLinesArePastedOverThePickedLine()
+	{
+		using (TestScene scene = Open())
+		{
+			Click(2);
+			Click(3, KeyCode.LeftShift);
+			Keys(KeyCode.LeftControl, KeyCode.C);
+			Assert.Equal(TaskEditor.Source.copiedFormat, ClipboardHelper.GetFormat());
+
+			Click(4);
+			Keys(KeyCode.LeftControl, KeyCode.V);
+			Assert.Equal(lines.Take(4).Concat(lines.Skip(2).Take(2)).Concat(lines.Skip(5)), Source().Take(6));
+
+			Click(2);
+			Keys(KeyCode.LeftControl, KeyCode.X);
+			Assert.Equal(lines[3], Source()[2]);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void TheFileWindowListsFoldersAndTaskFilesAndOpensThePickedOne()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "rplustask-files");
+		if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		Directory.CreateDirectory(Path.Combine(folder, "sub"));
+		File.WriteAllText(Path.Combine(folder, "a.tskx"), "version 4.00\ncm_version 2.0\nplatform OpenCM7.0\n" + string.Join("\n", lines) + "\n");
+		File.WriteAllText(Path.Combine(folder, "b.txt"), "");
+		Configuration.SetValue("dialogPathKey", folder);
+		using (TestScene scene = new TestScene())
+		{
+			scene.editor.OnClickOpen();
+			UIList3 files = scene.editor.fileWindow.fileList;
+			Assert.Equal(new[] { "..", "sub", "a.tskx" }, files.GetColumns<string>(1));
+
+			files.Pick(2, SelectedState.Selected1);
+			scene.editor.fileWindow.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal(lines, Source());
+			Assert.True(scene.editor.programWindow.IsOpened);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+}
