@@ -67,15 +67,7 @@ public class DeviceVariableWindow : SubWindowBase
 		_LoadCategoryList(finder);
 		base.Open();
 
-		HwMap.SubGroup current = null;
-		try
-		{
-			current = finder.GetSubGroup(_paramToken, referToken);
-		}
-		catch (NullReferenceException)
-		{
-			//HwParameterFinder looks for the "common" constants, which a destination does not have
-		}
+		HwMap.SubGroup current = finder.GetSubGroup(_paramToken, referToken);
 		int index = current == null ? 0 : Mathf.Max(0, _subGroups.FindIndex(s => s.key == current.key));
 		_currentSubGroup = null;
 		categoryList.Pick(index, SelectedState.Selected1, true);
