@@ -1,0 +1,124 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+//The jobs of the editor, started where the program starts them
+public class JobTests
+{
+	private static string[] Source()
+	{
+		return TSKCommon.srcList.Select(e => e.toString()).ToArray();
+	}
+
+	[Fact]
+	public void ANewTaskAsksForItsControllerAndWritesAnInstructionWithAVariable()
+	{
+		using (TestScene scene = new TestScene())
+		{
+			TaskEditor editor = scene.editor;
+			editor.OnClickNewFile();
+			scene.Seconds(0.1f);
+			Assert.True(editor.programWindow.IsOpened);
+			Assert.Equal(new[] { "o main", "o begin", " ", "o end" }, Source());
+
+			ControllerWindow controller = editor.controllerWindow;
+			Assert.True(controller.IsOpened);
+			controller.controllerList.Pick(controller.controllerList.GetColumns<string>((int)Index.Controller.Name).ToList().IndexOf("CM-530"), SelectedState.Selected1);
+			controller.versionTab.Tab(0);
+			controller.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("CM-530", TSKCommon.Platform);
+			Assert.Equal("1.0", TSKCommon.PlatformVersion);
+
+			WorkspaceWindow workspace = editor.programWindow.workspaceWindow;
+			TaskEditor.Source.Pick(2, SelectedState.Selected1);
+			workspace.InsertInstructionOnDoubleClick("load");
+			scene.Seconds(0.1f);
+			Assert.Equal("o load param_dest:? param_src:?", Source()[2]);
+
+			workspace.EditBlock();
+			scene.Seconds(0.1f);
+			DeviceVariableWindow operand = editor.programWindow.deviceVariableWindow;
+			Assert.True(operand.IsOpened);
+			operand.categoryList.Pick(operand.categoryList.GetColumns<string>((int)Index.ParameterCate.Key).ToList().IndexOf("var"), SelectedState.Selected1);
+			scene.Seconds(0.1f);
+			ParamVariableWindow variable = (ParamVariableWindow)operand.currentWindow;
+			variable.inputVariable.text = "speed";
+			operand.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o load param_dest:var:speed param_src:?", Source()[2]);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void ATaskSavedUnderANameIsOpenedAgainFromTheRecentList()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "rplustask-save");
+		if (Directory.Exists(folder)) Directory.Delete(folder, true);
+		Directory.CreateDirectory(folder);
+		Configuration.SetValue("dialogPathKey", folder);
+		using (TestScene scene = new TestScene())
+		{
+			TaskEditor editor = scene.editor;
+			editor.OnClickExampleTab();
+			BuiltInExamplesWindow examples = editor.homeWindow.builtInExampleWindow;
+			examples.exampleCategoryList.Pick(1, SelectedState.Selected1);
+			examples.exampleLevelList.Pick(0, SelectedState.Selected1);
+			examples.exampleTaskList.Pick(0, SelectedState.Selected1);
+			examples.confirmBtn.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.True(editor.programWindow.IsOpened);
+			Assert.Equal("CM-530", TSKCommon.Platform);
+			string[] example = Source();
+
+			editor.OnClickSave();
+			editor.fileWindow.nameInput.text = "mine";
+			editor.fileWindow.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			string saved = Path.Combine(folder, "mine.tskx");
+			Assert.Equal(new[] { "version 4.00", "cm_version 1.0", "platform CM-530" }.Concat(example), File.ReadAllLines(saved));
+
+			editor.OnClickClose();
+			editor.confirmWindow.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.False(TSKCommon.IsOpen);
+			Assert.True(editor.homeWindow.IsOpened);
+
+			editor.OnClickRecentlyTab();
+			RecentProjectWindow recent = editor.homeWindow.recentProjectWindow;
+			recent.recentFileList.Pick(0, SelectedState.Selected1);
+			recent.confirmButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal(example, Source());
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void CheckingTheTaskCompilesItAndListsItsErrors()
+	{
+		using (TestScene scene = new TestScene())
+		{
+			TaskEditor editor = scene.editor;
+			editor.OnClickNewFile();
+			editor.controllerWindow.okButton.SendMessage("OnClick");
+			TaskEditor.Source.Pick(2, SelectedState.Selected1);
+			editor.programWindow.workspaceWindow.InsertInstructionOnDoubleClick("load");
+			ErrorOutLineWindow check = editor.programWindow.errorWindow;
+			editor.programWindow.outlineTabGroup.Tab(4);
+			scene.Seconds(0.1f);
+			Assert.Equal("Bad!", check.resultTitleLabel.text);
+			Assert.Equal(new[] { 3 }, check.resultList.GetColumns<int>(0));
+			Assert.True(check.IsOpened);
+
+			TSKCommon.srcList[2] = new Element("o load param_dest:var:a param_src:dec_num:1");
+			check.checkRuleButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("Good!", check.resultTitleLabel.text);
+			Assert.Equal("1/" + HwProperty.GetTaskLimit().max_num_of_var, check.variableCountLabel.text);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+}
