@@ -3,6 +3,6 @@ public static class ItemsRootFocuser
 {
 	public static readonly DontOverlapStack<UIControlBase> keyFocused = new DontOverlapStack<UIControlBase>();
 
-	//while set, no control has the keyboard focus, whatever the stack holds
+	//while set (a dim is shown), no control has the keyboard focus, whatever the stack holds
 	public static bool focuserStop;
 }

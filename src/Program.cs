@@ -17,7 +17,7 @@ public class Program
 	private static readonly Type[] shown = { typeof(HomeWindow), typeof(BuiltInExamplesWindow), typeof(TopFrameWindow), typeof(WorkspaceWindow), typeof(ParamWindowBase) };
 
 	//fields that name an object of another part of the scene, or that the code sets itself
-	private static readonly string[] references = { "window", "parentWindow", "groupWindow", "prev", "next", "itemsRootControl", "master", "tabGroup", "targetWindow",
+	private static readonly string[] references = { "window", "parentWindow", "groupWindow", "prev", "next", "itemsRootControl", "master", "tabGroup", "targetWindow", "dim",
 		"rootButton", "target", "taskObject", "mTargetObject", "focusTarget", "eventReceiver", "initWindow", "logger" };
 
 	private static readonly Dictionary<Type, Component> _single = new Dictionary<Type, Component>();
@@ -49,6 +49,12 @@ public class Program
 
 		TaskEditor editor = (TaskEditor)_Make(typeof(TaskEditor), root.transform, "TaskEditor");
 		editor.uiFonts = new UIFont[] { _font };
+		//the dialogs dim what is behind them and take Return and Escape
+		foreach (Window dialog in new Window[] { editor.progressWindow, editor.confirmWindow, editor.messageWindow, editor.promptWindow, editor.fileWindow,
+			editor.contextMenuWindow, editor.controllerWindow, editor.portWindow, editor.programWindow.deviceVariableWindow })
+		{
+			dialog.dim = (UIWidget)_Make(typeof(UIWidget), dialog.transform, "dim");
+		}
 		_Tabs(editor.mainTab, null, editor.homeWindow, editor.programWindow, editor.monitorWindow);
 
 		HomeWindow home = editor.homeWindow;
@@ -222,7 +228,18 @@ public class Program
 					: fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(fieldType)
 					: _Make(fieldType, component.transform, field.Name);
 				if (part != null) field.SetValue(component, part);
+				if (part is Component) _Owner((Component)part, component);
 			}
+		}
+	}
+
+	//a window's parentWindow or groupWindow is the window that holds it
+	private static void _Owner(Component part, Component owner)
+	{
+		foreach (string name in new string[] { "parentWindow", "groupWindow" })
+		{
+			FieldInfo field = part.GetType().GetField(name);
+			if (field != null && field.FieldType.IsInstanceOfType(owner) && (UnityEngine.Object)field.GetValue(part) == null) field.SetValue(part, owner);
 		}
 	}
 

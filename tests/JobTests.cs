@@ -121,4 +121,119 @@ public class JobTests
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
+
+	private static TestScene OpenTask(params string[] lines)
+	{
+		string path = Path.Combine(Path.GetTempPath(), "job.tskx");
+		File.WriteAllText(path, "version 4.00\ncm_version 2.0\nplatform OpenCM7.0\n" + string.Join("\n", lines) + "\n");
+		return new TestScene("RPlusTask", path);
+	}
+
+	[Fact]
+	public void AVariableIsListedAndRenamedWhereverItIsUsed()
+	{
+		using (TestScene scene = OpenTask("o main", "o begin", "o load param_dest:var:count param_src:dec_num:1",
+			"o compute param_dest:var:total param_src:var:total aop:+ param_src:var:count", "o end"))
+		{
+			ProgrammingWindow program = scene.editor.programWindow;
+			program.outlineTabGroup.Tab(1);
+			VariableOutLineWindow variables = program.variableWindow;
+			Assert.Equal(new[] { "count", "total" }, variables.outlineList.GetColumns<string>(0));
+
+			variables.outlineList.Pick(0, SelectedState.Selected1);
+			variables.replaceButton.SendMessage("OnClick");
+			variables.replaceWindow.replaceInput.text = "step";
+			variables.replaceWindow.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o load param_dest:var:step param_src:dec_num:1", Source()[2]);
+			Assert.Equal("o compute param_dest:var:total param_src:var:total aop:+ param_src:var:step", Source()[3]);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void AFunctionIsCalledFromTheOutlineAndTextIsFound()
+	{
+		using (TestScene scene = OpenTask("o main", "o begin", " ", "o end", "o function faddr_src:blink", "o begin", "o end"))
+		{
+			ProgrammingWindow program = scene.editor.programWindow;
+			TaskEditor.Source.Pick(2, SelectedState.Selected1);
+			program.outlineTabGroup.Tab(2);
+			Assert.Equal(new[] { "blink" }, program.functionWindow.outlineList.GetColumns<string>(0));
+			program.functionWindow.outlineList.Pick(0, SelectedState.Selected1);
+			program.functionWindow.insertButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o call faddr_dest:blink", Source()[2]);
+
+			program.outlineTabGroup.Tab(3);
+			program.searchWindow.searchInput.text = "blink";
+			program.searchWindow.findButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal(new[] { 3, 5 }, program.searchWindow.resultList.GetColumns<int>(0));
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	private static void Key(KeyCode key, params KeyCode[] held)
+	{
+		foreach (KeyCode down in held) PlayerLoop.PressKey(down);
+		PlayerLoop.PressKey(key);
+		PlayerLoop.Step();
+		PlayerLoop.ReleaseKey(key);
+		foreach (KeyCode down in held) PlayerLoop.ReleaseKey(down);
+		PlayerLoop.Step();
+	}
+
+	[Fact]
+	public void EscapeAndReturnAnswerTheQuestionAndCtrlSSaves()
+	{
+		using (TestScene scene = OpenTask("o main", "o begin", "o end"))
+		{
+			TaskEditor editor = scene.editor;
+			editor.OnClickNewFile();
+			Assert.True(editor.confirmWindow.IsOpened);
+			Key(KeyCode.Escape);
+			Assert.False(editor.confirmWindow.IsOpened);
+			Assert.Equal(3, TSKCommon.srcList.Count);
+
+			TSKCommon.srcList.Insert(2, new Element("o exit"));
+			Key(KeyCode.S, KeyCode.LeftControl);
+			Assert.Contains("o exit", File.ReadAllLines(Path.Combine(Path.GetTempPath(), "job.tskx")));
+
+			editor.OnClickNewFile();
+			Key(KeyCode.Return);
+			Assert.False(editor.confirmWindow.IsOpened);
+			Assert.Equal(new[] { "o main", "o begin", " ", "o end" }, Source());
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void TheListingIsExportedAsTextOnTheDesktop()
+	{
+		string home = Path.Combine(Path.GetTempPath(), "rplustask-home");
+		Directory.CreateDirectory(Path.Combine(home, "Desktop"));
+		string before = System.Environment.GetEnvironmentVariable("HOME");
+		System.Environment.SetEnvironmentVariable("HOME", home);
+		try
+		{
+			using (TestScene scene = OpenTask("o main", "o begin", "o load param_dest:var:a param_src:dec_num:7", "o end"))
+			{
+				PrintDocumentWindow print = scene.editor.programWindow.printWindow;
+				print.Open();
+				print.typeToggleButtons[1].SendMessage("OnClick");
+				print.okButton.SendMessage("OnClick");
+				scene.Seconds(1.0f);
+				string[] text = File.ReadAllLines(Path.Combine(home, "Desktop", "NORSALIO", "job", "job.txt"));
+				Assert.Equal("  [OpenCM7.0] - job.tskx", text[0]);
+				Assert.Equal(5, text.Length);
+				Assert.Contains("a", text[3]);
+				Assert.Contains("7", text[3]);
+			}
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("HOME", before);
+		}
+	}
 }

@@ -20,6 +20,8 @@ public class TestScene : IDisposable
 		//what a new process starts with
 		TSKCommon.onChangePlatform = null;
 		TSKCommon.ClearSrc();
+		Window.dimStack.GetData().Clear();
+		ItemsRootFocuser.focuserStop = false;
 		Console.SetOut(_log);
 		editor = Program.BuildScene();
 		Seconds(3.0f);
