@@ -236,4 +236,28 @@ public class JobTests
 			System.Environment.SetEnvironmentVariable("HOME", before);
 		}
 	}
+
+	[Fact]
+	public void TheContextMenuOfARightClickedLineDisablesAndClearsIt()
+	{
+		using (TestScene scene = OpenTask("o main", "o begin", "o load param_dest:var:a param_src:dec_num:1", "o end"))
+		{
+			UIContextMenuWindow menu = scene.editor.contextMenuWindow;
+			System.Action<string> run = name => menu.GetComponentsInChildren<UICommonButton>().First(b => b.label.text == name).SendMessage("OnClick");
+			PlayerLoop.PressMouse(1);
+			PlayerLoop.Step();
+			TaskEditor.Source.items[2].SendMessage("OnClick");
+			PlayerLoop.ReleaseMouse(1);
+			scene.Seconds(0.1f);
+			Assert.True(menu.IsOpened);
+			run("Enable/Disable");
+			Assert.False(menu.IsOpened);
+			Assert.Equal("x load param_dest:var:a param_src:dec_num:1", Source()[2]);
+
+			scene.editor.programWindow.workspaceWindow.OpenContextMenu();
+			run("Clear Line");
+			Assert.Equal(TSKCommand.LINESTATE.BLANK, TSKCommon.srcList[2].lineState);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
 }
