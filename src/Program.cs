@@ -174,6 +174,10 @@ public class Program
 			source.listItemPrefab = _Template(typeof(UITaskLine));
 			source.useMultiPicker = source.useCopyPaste = source.useDualPicker = true;
 		}
+		else if (component is SourceImageCaptureWindow)
+		{
+			((SourceImageCaptureWindow)component).listItemPrefab = _Template(typeof(UIPrintLine));
+		}
 		else if (component is UISlaveList)
 		{
 			((UIList3)component).listItemPrefab = _Template(typeof(UIIndexItem));
@@ -246,8 +250,8 @@ public class Program
 	private static GameObject _Template(Type type)
 	{
 		Component template = (Component)_Make(type, _templates, type.Name + "Prefab");
-		UIControlBase control = template as UIControlBase;
-		if (control != null) control.background.transform.localScale = new Vector3(800.0f, 24.0f, 1.0f);
+		UISprite background = template is UIPrintLine ? ((UIPrintLine)template).background : ((UIControlBase)template).background;
+		background.transform.localScale = new Vector3(800.0f, 24.0f, 1.0f);
 		return template.gameObject;
 	}
 

@@ -209,7 +209,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void TheListingIsExportedAsTextOnTheDesktop()
+	public void TheListingIsExportedAsTextAndAsPictureOnTheDesktop()
 	{
 		string home = Path.Combine(Path.GetTempPath(), "rplustask-home");
 		Directory.CreateDirectory(Path.Combine(home, "Desktop"));
@@ -229,6 +229,15 @@ public class JobTests
 				Assert.Equal(5, text.Length);
 				Assert.Contains("a", text[3]);
 				Assert.Contains("7", text[3]);
+
+				print.Open();
+				print.typeToggleButtons[0].SendMessage("OnClick");
+				print.okButton.SendMessage("OnClick");
+				scene.Seconds(1.0f);
+				byte[] png = File.ReadAllBytes(Path.Combine(home, "Desktop", "NORSALIO", "job", "job.png"));
+				Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4));
+				//the listing is shown in a folder window where the platform has explorer.exe
+				Assert.All(scene.Log.Split('\n').Where(l => l.StartsWith("Exception:")), l => Assert.Contains("Win32Exception", l));
 			}
 		}
 		finally
