@@ -269,4 +269,42 @@ public class JobTests
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
+
+	//the block of a line as a click on it focuses it
+	private static void Focus(int line, int block)
+	{
+		UITaskSource.MoveFocus((TaskEditor.Source.items[line] as UITaskLine).items.First(e => e != null && e.BlockIndex == block), false);
+		PlayerLoop.Step();
+	}
+
+	[Fact]
+	public void AStatementIsTurnedIntoAnotherACallLeadsToItsFunctionAndItIsRenamed()
+	{
+		using (TestScene scene = OpenTask("o main", "o begin", "o if param_src:var:a lop:== param_src:dec_num:1 rop:then", "o call faddr_dest:f", "o end",
+			"o function faddr_src:f", "o begin", "o end"))
+		{
+			WorkspaceWindow workspace = scene.editor.programWindow.workspaceWindow;
+			Focus(2, 0);
+			workspace.EditBlock();
+			Assert.True(workspace.selectionWindow1.IsOpened);
+			workspace.selectionWindow1.list.Pick(workspace.selectionWindow1.list.GetColumns<string>(0).ToList().IndexOf(TSKCommand.getUiText(TSKCommand.COMMAND.WHILE)), SelectedState.Selected1);
+			workspace.selectionWindow1.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o while param_src:var:a lop:== param_src:dec_num:1 rop:then", Source()[2]);
+
+			Focus(3, 1);
+			workspace.GoToDefinition();
+			PlayerLoop.Step();
+			Assert.Equal(5, UITaskSource.FocusedLine);
+
+			Focus(5, 1);
+			workspace.EditBlock();
+			Assert.True(workspace.textEditWindow.IsOpened);
+			workspace.textEditWindow.textInput.text = "blink";
+			workspace.textEditWindow.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o function faddr_src:blink", Source()[5]);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
 }
