@@ -307,4 +307,26 @@ public class JobTests
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
+
+	[Fact]
+	public void PreferencesAreKeptAndTheAboutPageOpensTheHomepage()
+	{
+		using (TestScene scene = new TestScene())
+		{
+			HomeWindow home = scene.editor.homeWindow;
+			home.preferencesButton.SendMessage("OnClick");
+			Assert.True(home.settingWindow.IsOpened);
+			bool tutorials = Configuration.GetBool("tutorials");
+			home.settingWindow.tutorials.SendMessage("OnClick");
+			Assert.Equal(!tutorials, TaskEditor.IsTutorialMode);
+			Assert.Equal(!tutorials, Configuration.GetBool("tutorials"));
+
+			home.aboutButton.SendMessage("OnClick");
+			Assert.True(home.aboutWindow.IsOpened);
+			Assert.False(home.settingWindow.IsOpened);
+			home.aboutWindow.homepageButton.SendMessage("OnClick");
+			Assert.Contains("OpenURL: http://www.norsalio.com", scene.Log);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
 }
