@@ -278,7 +278,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void AStatementIsTurnedIntoAnotherACallLeadsToItsFunctionAndItIsRenamed()
+	public void AStatementAndItsOperatorsAreChangedACallLeadsToItsFunctionAndItIsRenamed()
 	{
 		using (TestScene scene = OpenTask("o main", "o begin", "o if param_src:var:a lop:== param_src:dec_num:1 rop:then", "o call faddr_dest:f", "o end",
 			"o function faddr_src:f", "o begin", "o end"))
@@ -291,6 +291,18 @@ public class JobTests
 			workspace.selectionWindow1.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
 			Assert.Equal("o while param_src:var:a lop:== param_src:dec_num:1 rop:then", Source()[2]);
+
+			System.Action<int, string> choose = (block, word) =>
+			{
+				Focus(2, block);
+				workspace.EditBlock();
+				workspace.selectionWindow2.list.Pick(workspace.selectionWindow2.list.GetColumns<string>(0).ToList().IndexOf(word), SelectedState.Selected1);
+				workspace.selectionWindow2.okButton.SendMessage("OnClick");
+				scene.Seconds(0.1f);
+			};
+			choose(3, "!=");
+			choose(5, "&&");
+			Assert.Equal("o while param_src:var:a lop:!= param_src:dec_num:1 rop:&& param_src:? lop:== param_src:? rop:then", Source()[2]);
 
 			Focus(3, 1);
 			workspace.GoToDefinition();
