@@ -1,0 +1,167 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Microsoft.Win32.SafeHandles;
+using UnityEngine;
+using Xunit;
+
+//The download (J28) and the serial monitor (J29) through the program's scene, with the controller stand-in
+//(stubs/Controller) answering on the master side of a pseudo-terminal whose slave the program opens as its serial port.
+public class DownloadTests
+{
+	[DllImport("libc")] private static extern int posix_openpt(int flags);
+	[DllImport("libc")] private static extern int grantpt(int fd);
+	[DllImport("libc")] private static extern int unlockpt(int fd);
+	[DllImport("libc")] private static extern IntPtr ptsname(int fd);
+	[DllImport("libc")] private static extern int open(string path, int flags);
+	[DllImport("libc")] private static extern int close(int fd);
+
+	private const int ReadWriteNoTty = 0x102; //O_RDWR | O_NOCTTY
+
+	//the controller stand-in on a pseudo-terminal; Port is the end the program opens
+	private sealed class Line : IDisposable
+	{
+		public readonly string Port;
+		public readonly string Folder = Path.Combine(Path.GetTempPath(), "rplustask-controller");
+		public readonly ControllerDevice Device;
+		private readonly StringWriter _log = new StringWriter();
+		private readonly TextWriter _syncLog;
+		private readonly FileStream _master;
+		private readonly Thread _thread;
+
+		public Line(string platform, string firmware)
+		{
+			int master = posix_openpt(ReadWriteNoTty);
+			Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);
+			Port = Marshal.PtrToStringAnsi(ptsname(master));
+			_master = new FileStream(new SafeFileHandle((IntPtr)master, true), FileAccess.ReadWrite, 1);
+			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+			_syncLog = TextWriter.Synchronized(_log);
+			Device = new ControllerDevice(_master, platform, firmware, Folder, _syncLog);
+			_thread = new Thread(Device.Run) { IsBackground = true };
+			_thread.Start();
+			PlatformPluginsManager.Selected = null;
+		}
+
+		//what the stand-in printed
+		public string Log
+		{
+			get { lock (_syncLog) return _log.ToString(); }
+		}
+
+		public void Dispose()
+		{
+			//the program's end closes; opening and closing it once more wakes a stand-in that never saw it open
+			IEnumerator disconnect = PlatformPluginsManager.bluetooth.DoDisconnect();
+			while (disconnect.MoveNext()) { }
+			Device.Stop();
+			int slave = open(Port, ReadWriteNoTty);
+			if (slave >= 0) close(slave);
+			_thread.Join(2000);
+			_master.Dispose();
+			PlatformPluginsManager.Selected = null;
+			Configuration.SetValue("recentDevice", string.Empty);
+		}
+	}
+
+	//the program started on a task
+	private static TestScene OpenTask(string version, string platform, params string[] lines)
+	{
+		string path = Path.Combine(Path.GetTempPath(), "download.tskx");
+		File.WriteAllText(path, "version 4.00\ncm_version " + version + "\nplatform " + platform + "\n" + string.Join("\n", lines) + "\n");
+		return new TestScene("RPlusTask", path);
+	}
+
+	//frames, a little real time between them for the stand-in to answer, until done; at most seconds of game time
+	private static void Until(TestScene scene, Func<bool> done, float seconds)
+	{
+		for (float time = 0; time < seconds && !done(); time += 0.05f)
+		{
+			scene.Seconds(0.05f);
+			Thread.Sleep(5);
+		}
+		Assert.True(done());
+	}
+
+	//as a user does: the panel's port button opens the port list, the line's port is picked and OK pressed
+	private static void PickPort(TestScene scene, DeviceMenuWindow panel, string port)
+	{
+		panel.portListButton.SendMessage("OnClick");
+		scene.Seconds(0.1f);
+		PortListWindow ports = scene.editor.portWindow;
+		Assert.True(ports.IsOpened);
+		ports.portList.Pick(Array.IndexOf(ports.portList.GetColumns<string>(1), SerialPortConnection.PortListEntry(port)), SelectedState.Selected1);
+		ports.okButton.SendMessage("OnClick");
+		Assert.Equal(port, PlatformPluginsManager.Selected);
+	}
+
+	//the download panel's button; the image the controller saved is the compiled task padded to 63 bytes with FF, and its byte sum
+	private static void Download(string version, string platform, string firmware)
+	{
+		using (Line line = new Line(platform, firmware))
+		using (TestScene scene = OpenTask(version, platform, "o main", "o begin", "o load param_dest:var:a param_src:dec_num:5", "o end"))
+		{
+			DeviceDownloadMenuWindow panel = scene.editor.programWindow.downloadWindow;
+			PickPort(scene, panel, line.Port);
+			bool done = false;
+			TaskCommanderBase.SelectCommander();
+			TaskCommanderBase.Current.onDownload = () => done = true;
+			panel.downloadButton.SendMessage("OnClick");
+			Until(scene, () => done, 20);
+
+			List<byte> image = TSKCompiler.binList.ToList();
+			Assert.NotEmpty(image);
+			while (image.Count < 0x3F) image.Add(0xFF);
+			image.Add((byte)image.Sum(b => b));
+			Assert.Equal(image, File.ReadAllBytes(Path.Combine(line.Folder, "task.bin")));
+			Assert.Contains("the task runs", line.Log);
+			Assert.Equal(line.Port, Configuration.GetValue("recentDevice"));
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void ATaskIsDownloadedToAnOpenCM70WithPackets()
+	{
+		Download("2.0", "OpenCM7.0", "3");
+	}
+
+	[Fact]
+	public void ATaskIsDownloadedToACM530WithStrings()
+	{
+		Download("1.0", "CM-530", "1.1968");
+	}
+
+	//the port chosen before (the recentDevice setting); the monitor shows what the controller prints and sends RC-100 keys
+	[Fact]
+	public void TheSerialMonitorShowsTheControllersTextAndSendsItsKeys()
+	{
+		using (Line line = new Line("OpenCM7.0", "3"))
+		{
+			Configuration.SetValue("recentDevice", line.Port);
+			using (TestScene scene = OpenTask("2.0", "OpenCM7.0", "o main", "o begin", "o end"))
+			{
+				Assert.Equal(line.Port, PlatformPluginsManager.Selected);
+				scene.editor.mainTab.Tab(2);
+				MonitoringWindow monitor = scene.editor.monitorWindow;
+				DeviceTerminalMenuWindow terminal = monitor.communicationWindow;
+				terminal.monitorButton.SendMessage("OnClick");
+				Until(scene, () => BluetoothBase.IsConnected && !terminal.blockingWindow.IsOpened, 5);
+				scene.Seconds(0.1f);		//the monitor clears its screen and what came before, once connected
+
+				line.Device.Send("hello robot\r\n");
+				Until(scene, () => monitor.printList.GetColumns<string>(0).Any(text => text.Contains("hello robot")), 5);
+
+				monitor.directionUpBtn.SendMessage("OnPress", true);
+				Until(scene, () => line.Log.Contains("RC-100: U"), 5);
+				monitor.directionUpBtn.SendMessage("OnPress", false);
+				Until(scene, () => line.Log.Contains("RC-100: none"), 5);
+				Assert.DoesNotContain("Exception", scene.Log);
+			}
+		}
+	}
+}
