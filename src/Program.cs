@@ -14,7 +14,7 @@ public class Program
 	private static readonly Type[] several = { typeof(Window), typeof(UIConfirmWindow), typeof(SelectionWindow), typeof(PopupListWindow), typeof(ResultWindow), typeof(TutorialWindow), typeof(TrackableTutorialWindow) };
 
 	//windows shown when the program starts; the others are opened by the code
-	private static readonly Type[] shown = { typeof(HomeWindow), typeof(BuiltInExamplesWindow), typeof(TopFrameWindow), typeof(WorkspaceWindow), typeof(DeviceMenuWindow), typeof(ParamWindowBase) };
+	private static readonly Type[] shown = { typeof(HomeWindow), typeof(BuiltInExamplesWindow), typeof(TopFrameWindow), typeof(WorkspaceWindow), typeof(DeviceMenuWindow), typeof(RemoconButtonsWindow), typeof(ParamWindowBase) };
 
 	//fields that name an object of another part of the scene, or that the code sets itself
 	private static readonly string[] references = { "window", "parentWindow", "groupWindow", "prev", "next", "itemsRootControl", "master", "tabGroup", "targetWindow", "dim",

@@ -164,4 +164,35 @@ public class DownloadTests
 			}
 		}
 	}
+
+	//on a phone the home window's remote connects to the chosen port and its buttons are RC-100 keys
+	[Fact]
+	public void ThePhoneRemoteSendsItsButtonsToTheController()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
+		try
+		{
+			using (Line line = new Line("OpenCM7.0", "3"))
+			{
+				Configuration.SetValue("recentDevice", line.Port);
+				using (TestScene scene = new TestScene())
+				{
+					DeviceRemoconMenuWindow remote = scene.editor.homeWindow.remoconWindow;
+					remote.remocon.SendMessage("OnClick");
+					Until(scene, () => remote.remoconWindow.IsOpened, 5);
+					Assert.True(BluetoothBase.IsConnected);
+					RemoconButtonsWindow buttons = remote.remoconWindow.buttonsWindow;
+					buttons.upButton.SendMessage("OnPress", true);
+					Until(scene, () => line.Log.Contains("RC-100: U"), 5);
+					buttons.upButton.SendMessage("OnPress", false);
+					Until(scene, () => line.Log.Contains("RC-100: none"), 5);
+					Assert.DoesNotContain("Exception", scene.Log);
+				}
+			}
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+		}
+	}
 }
