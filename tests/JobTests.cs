@@ -341,4 +341,32 @@ public class JobTests
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
+
+	[Fact]
+	public void ATutorialHintPlaysItsRepeatsOnlyWhenTutorialsAreOn()
+	{
+		bool before = TaskEditor.IsTutorialMode;
+		try
+		{
+			using (TestScene scene = new TestScene())
+			{
+				HomeWindow home = scene.editor.homeWindow;
+				TaskEditor.IsTutorialMode = true;
+				home.aboutButton.SendMessage("OnClick");
+				Assert.True(home.aboutWindow.tutorialWindow.IsOpened);
+				scene.Seconds(2.5f);
+				Assert.False(home.aboutWindow.tutorialWindow.IsOpened);
+
+				TaskEditor.IsTutorialMode = false;
+				home.preferencesButton.SendMessage("OnClick");
+				home.aboutButton.SendMessage("OnClick");
+				Assert.False(home.aboutWindow.tutorialWindow.IsOpened);
+				Assert.DoesNotContain("Exception", scene.Log);
+			}
+		}
+		finally
+		{
+			TaskEditor.IsTutorialMode = before;
+		}
+	}
 }
