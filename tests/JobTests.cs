@@ -369,4 +369,33 @@ public class JobTests
 			TaskEditor.IsTutorialMode = before;
 		}
 	}
+
+	//on Windows the file dialogs run on their own thread; the stand-in of the dialog accepts the file it proposes
+	[Fact]
+	public void OnWindowsSavingAsOverTheOpenFileAsksFirst()
+	{
+		System.Environment.SetEnvironmentVariable("UNITY_PLATFORM", "WindowsPlayer");
+		try
+		{
+			using (TestScene scene = OpenTask("o main", "o begin", "o end"))
+			{
+				TaskEditor editor = scene.editor;
+				TSKCommon.srcList.Insert(2, new Element("o exit"));
+				editor.OnClickSaveAs();
+				for (int frames = 0; frames < 300 && !editor.confirmWindow.IsOpened; frames++)
+				{
+					PlayerLoop.Step();
+					System.Threading.Thread.Sleep(1);
+				}
+				Assert.True(editor.confirmWindow.IsOpened);
+				editor.confirmWindow.okButton.SendMessage("OnClick");
+				Assert.Contains("o exit", File.ReadAllLines(Path.Combine(Path.GetTempPath(), "job.tskx")));
+				Assert.DoesNotContain("Exception", scene.Log);
+			}
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+		}
+	}
 }
