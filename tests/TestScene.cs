@@ -14,7 +14,6 @@ public class TestScene : IDisposable
 	//args as the command line gives them to GUIMainBase (the program's path first)
 	public TestScene(params string[] args)
 	{
-		Environment.SetEnvironmentVariable("UNITY_DATA", Path.Combine(Path.GetTempPath(), "rplustask-tests"));
 		typeof(Environment).GetField("s_commandLineArgs", BindingFlags.NonPublic | BindingFlags.Static)
 			.SetValue(null, args.Length > 0 ? args : new[] { "RPlusTask" });
 		//what a new process starts with
