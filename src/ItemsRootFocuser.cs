@@ -3,6 +3,9 @@ public static class ItemsRootFocuser
 {
 	public static readonly DontOverlapStack<UIControlBase> keyFocused = new DontOverlapStack<UIControlBase>();
 
-	//while set (a dim is shown), no control has the keyboard focus, whatever the stack holds
-	public static bool focuserStop;
+	//while a dim is shown, no control has the keyboard focus, whatever the stack holds
+	public static bool focuserStop
+	{
+		get { return Window.IsActiveDim(); }
+	}
 }

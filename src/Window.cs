@@ -88,7 +88,6 @@ public class Window : CachedComponentBase
 		CachedGameObject.SetActive(true);
 		if (dim != null)
 			dimStack.Current = dim;
-		ItemsRootFocuser.focuserStop = IsActiveDim();
 		if (onOpen != null)
 			onOpen();
 	}
@@ -98,7 +97,6 @@ public class Window : CachedComponentBase
 		_isOpened = false;
 		if (dim != null)
 			dimStack.GetData().Remove(dim);
-		ItemsRootFocuser.focuserStop = IsActiveDim();
 		CachedGameObject.SetActive(false);
 		if (onClose != null)
 			onClose();

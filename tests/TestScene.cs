@@ -20,7 +20,6 @@ public class TestScene : IDisposable
 		TSKCommon.onChangePlatform = null;
 		TSKCommon.ClearSrc();
 		Window.dimStack.GetData().Clear();
-		ItemsRootFocuser.focuserStop = false;
 		Console.SetOut(_log);
 		editor = Program.BuildScene();
 		Seconds(3.0f);
