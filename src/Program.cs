@@ -147,10 +147,10 @@ public class Program
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
 
 		Component single;
-		bool one = typeof(Window).IsAssignableFrom(type) && Array.IndexOf(several, type) < 0;
+		bool window = typeof(Window).IsAssignableFrom(type);
+		bool one = window && Array.IndexOf(several, type) < 0;
 		if (one && _single.TryGetValue(type, out single)) return single;
 
-		bool window = typeof(Window).IsAssignableFrom(type);
 		bool active = template || !window || Array.Exists(shown, t => t.IsAssignableFrom(type));
 		Component component = _Child(parent, name, active).AddComponent(type);
 		if (one) _single[type] = component;
@@ -185,11 +185,7 @@ public class Program
 		InstructionOutLineWindow instructions = component as InstructionOutLineWindow;
 		if (instructions != null)
 		{
-			instructions.subInstructionList = new UIList3[3];
-			for (int i = 0; i < instructions.subInstructionList.Length; i++)
-			{
-				instructions.subInstructionList[i] = (UIList3)_Make(typeof(UIList3), instructions.transform, "subInstructionList" + i);
-			}
+			instructions.subInstructionList = _Parts<UIList3>(instructions.transform, "subInstructionList", 3);
 			instructions.outlineList = instructions.subInstructionList[0];
 			instructions.categoryGroup = _Child(instructions.transform, "categoryGroup", true).AddComponent<UITabButtonGroup>();
 			_Tabs(instructions.categoryGroup, null, null, null, null);

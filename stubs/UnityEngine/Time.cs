@@ -6,7 +6,5 @@ namespace UnityEngine
 		public static float deltaTime { get { return PlayerLoop.deltaTime; } }
 
 		public static float time { get { return (float)PlayerLoop.time; } }
-
-		public static int frameCount { get { return PlayerLoop.frame; } }
 	}
 }
