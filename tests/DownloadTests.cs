@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading;
-using Microsoft.Win32.SafeHandles;
 using UnityEngine;
 using Xunit;
 
@@ -13,15 +11,6 @@ using Xunit;
 //(stubs/Controller) answering on the master side of a pseudo-terminal whose slave the program opens as its serial port.
 public class DownloadTests
 {
-	[DllImport("libc")] private static extern int posix_openpt(int flags);
-	[DllImport("libc")] private static extern int grantpt(int fd);
-	[DllImport("libc")] private static extern int unlockpt(int fd);
-	[DllImport("libc")] private static extern IntPtr ptsname(int fd);
-	[DllImport("libc")] private static extern int open(string path, int flags);
-	[DllImport("libc")] private static extern int close(int fd);
-
-	private const int ReadWriteNoTty = 0x102; //O_RDWR | O_NOCTTY
-
 	//the controller stand-in on a pseudo-terminal; Port is the end the program opens
 	private sealed class Line : IDisposable
 	{
@@ -35,10 +24,7 @@ public class DownloadTests
 
 		public Line(string platform, string firmware)
 		{
-			int master = posix_openpt(ReadWriteNoTty);
-			Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);
-			Port = Marshal.PtrToStringAnsi(ptsname(master));
-			_master = new FileStream(new SafeFileHandle((IntPtr)master, true), FileAccess.ReadWrite, 1);
+			_master = PseudoTerminal.Open(out Port);
 			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
 			_syncLog = TextWriter.Synchronized(_log);
 			Device = new ControllerDevice(_master, platform, firmware, Folder, _syncLog);
@@ -59,8 +45,7 @@ public class DownloadTests
 			IEnumerator disconnect = PlatformPluginsManager.bluetooth.DoDisconnect();
 			while (disconnect.MoveNext()) { }
 			Device.Stop();
-			int slave = open(Port, ReadWriteNoTty);
-			if (slave >= 0) close(slave);
+			PseudoTerminal.Touch(Port);
 			_thread.Join(2000);
 			_master.Dispose();
 			PlatformPluginsManager.Selected = null;

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Threading;
-using Microsoft.Win32.SafeHandles;
 using UnityEngine;
 using Xunit;
 
@@ -45,11 +43,6 @@ public class PacketAndTextTests
 		Assert.Equal(TaskPacketCommander.ping, ping);
 	}
 
-	[DllImport("libc")] private static extern int posix_openpt(int flags);
-	[DllImport("libc")] private static extern int grantpt(int fd);
-	[DllImport("libc")] private static extern int unlockpt(int fd);
-	[DllImport("libc")] private static extern IntPtr ptsname(int fd);
-
 	private static byte[] ReadFrom(Stream stream, int count)
 	{
 		System.Threading.Tasks.Task<byte[]> read = System.Threading.Tasks.Task.Run(() => { byte[] bytes = new byte[count]; stream.ReadExactly(bytes); return bytes; });
@@ -61,10 +54,8 @@ public class PacketAndTextTests
 	[Fact]
 	public void PingingTheControllerSendsThePingPacketAndReadsItsModelFromTheStatus()
 	{
-		int master = posix_openpt(0x102); //O_RDWR | O_NOCTTY
-		Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);
-		string port = Marshal.PtrToStringAnsi(ptsname(master));
-		using FileStream line = new FileStream(new SafeFileHandle((IntPtr)master, true), FileAccess.ReadWrite, 1);
+		string port;
+		using FileStream line = PseudoTerminal.Open(out port);
 		PlatformPluginsManager platform = new GameObject("Platform").AddComponent<PlatformPluginsManager>();
 		CoroutineBool connected = new CoroutineBool();
 		CoroutineCommResult result = new CoroutineCommResult();
