@@ -53,14 +53,6 @@ public class DownloadTests
 		}
 	}
 
-	//the program started on a task
-	private static TestScene OpenTask(string version, string platform, params string[] lines)
-	{
-		string path = Path.Combine(Path.GetTempPath(), "download.tskx");
-		File.WriteAllText(path, "version 4.00\ncm_version " + version + "\nplatform " + platform + "\n" + string.Join("\n", lines) + "\n");
-		return new TestScene("RPlusTask", path);
-	}
-
 	//frames, a little real time between them for the stand-in to answer, until done; at most seconds of game time
 	private static void Until(TestScene scene, Func<bool> done, float seconds)
 	{
@@ -88,7 +80,7 @@ public class DownloadTests
 	private static void Download(string version, string platform, string firmware)
 	{
 		using (Line line = new Line(platform, firmware))
-		using (TestScene scene = OpenTask(version, platform, "o main", "o begin", "o load param_dest:var:a param_src:dec_num:5", "o end"))
+		using (TestScene scene = TestScene.OnTask("download", version, platform, "o main", "o begin", "o load param_dest:var:a param_src:dec_num:5", "o end"))
 		{
 			DeviceDownloadMenuWindow panel = scene.editor.programWindow.downloadWindow;
 			PickPort(scene, panel, line.Port);
@@ -128,7 +120,7 @@ public class DownloadTests
 		using (Line line = new Line("OpenCM7.0", "3"))
 		{
 			Configuration.SetValue("recentDevice", line.Port);
-			using (TestScene scene = OpenTask("2.0", "OpenCM7.0", "o main", "o begin", "o end"))
+			using (TestScene scene = TestScene.OnTask("download", "2.0", "OpenCM7.0", "o main", "o begin", "o end"))
 			{
 				Assert.Equal(line.Port, PlatformPluginsManager.Selected);
 				scene.editor.mainTab.Tab(2);

@@ -12,15 +12,7 @@ public class EditingTests
 
 	private static TestScene Open()
 	{
-		string path = Path.Combine(Path.GetTempPath(), "editing.tskx");
-		File.WriteAllText(path, "version 4.00\ncm_version 2.0\nplatform OpenCM7.0\n" + string.Join("\n", lines) + "\n");
-		TestScene scene = new TestScene("RPlusTask", path);
-		return scene;
-	}
-
-	private static string[] Source()
-	{
-		return TSKCommon.srcList.Select(e => e.toString()).ToArray();
+		return TestScene.OnTask("editing", "2.0", "OpenCM7.0", lines);
 	}
 
 	private static void Click(int line, params KeyCode[] held)
@@ -29,14 +21,6 @@ public class EditingTests
 		PlayerLoop.Step();
 		TaskEditor.Source.items[line].SendMessage("OnClick");
 		foreach (KeyCode key in held) PlayerLoop.ReleaseKey(key);
-		PlayerLoop.Step();
-	}
-
-	private static void Keys(params KeyCode[] keys)
-	{
-		foreach (KeyCode key in keys) PlayerLoop.PressKey(key);
-		PlayerLoop.Step();
-		foreach (KeyCode key in keys) PlayerLoop.ReleaseKey(key);
 		PlayerLoop.Step();
 	}
 
@@ -65,12 +49,12 @@ public class EditingTests
 			TaskEditor.Source.DeleteLine();
 			Assert.Equal(lines.Length - 1, TSKCommon.srcList.Count);
 
-			Keys(KeyCode.LeftControl, KeyCode.Z);
-			Assert.Equal(lines, Source());
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.Z);
+			Assert.Equal(lines, TestScene.Source());
 			Assert.Equal(lines.Length, TaskEditor.Source.ItemCount);
 
-			Keys(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
-			Assert.Equal(lines.Where((l, i) => i != 2), Source());
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+			Assert.Equal(lines.Where((l, i) => i != 2), TestScene.Source());
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -82,16 +66,16 @@ public class EditingTests
 		{
 			Click(2);
 			Click(3, KeyCode.LeftShift);
-			Keys(KeyCode.LeftControl, KeyCode.C);
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.C);
 			Assert.Equal(TaskEditor.Source.copiedFormat, ClipboardHelper.GetFormat());
 
 			Click(4);
-			Keys(KeyCode.LeftControl, KeyCode.V);
-			Assert.Equal(lines.Take(4).Concat(lines.Skip(2).Take(2)).Concat(lines.Skip(5)), Source().Take(6));
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.V);
+			Assert.Equal(lines.Take(4).Concat(lines.Skip(2).Take(2)).Concat(lines.Skip(5)), TestScene.Source().Take(6));
 
 			Click(2);
-			Keys(KeyCode.LeftControl, KeyCode.X);
-			Assert.Equal(lines[3], Source()[2]);
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.X);
+			Assert.Equal(lines[3], TestScene.Source()[2]);
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -102,7 +86,7 @@ public class EditingTests
 		string folder = Path.Combine(Path.GetTempPath(), "rplustask-files");
 		if (Directory.Exists(folder)) Directory.Delete(folder, true);
 		Directory.CreateDirectory(Path.Combine(folder, "sub"));
-		File.WriteAllText(Path.Combine(folder, "a.tskx"), "version 4.00\ncm_version 2.0\nplatform OpenCM7.0\n" + string.Join("\n", lines) + "\n");
+		TestScene.WriteTask(Path.Combine(folder, "a.tskx"), "2.0", "OpenCM7.0", lines);
 		File.WriteAllText(Path.Combine(folder, "b.txt"), "");
 		Configuration.SetValue("dialogPathKey", folder);
 		using (TestScene scene = new TestScene())
@@ -114,7 +98,7 @@ public class EditingTests
 			files.Pick(2, SelectedState.Selected1);
 			scene.editor.fileWindow.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal(lines, Source());
+			Assert.Equal(lines, TestScene.Source());
 			Assert.True(scene.editor.programWindow.IsOpened);
 			Assert.DoesNotContain("Exception", scene.Log);
 		}

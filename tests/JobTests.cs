@@ -6,11 +6,6 @@ using Xunit;
 //The jobs of the editor, started where the program starts them
 public class JobTests
 {
-	private static string[] Source()
-	{
-		return TSKCommon.srcList.Select(e => e.toString()).ToArray();
-	}
-
 	[Fact]
 	public void ANewTaskAsksForItsControllerAndWritesAnInstructionWithAVariable()
 	{
@@ -20,7 +15,7 @@ public class JobTests
 			editor.OnClickNewFile();
 			scene.Seconds(0.1f);
 			Assert.True(editor.programWindow.IsOpened);
-			Assert.Equal(new[] { "o main", "o begin", " ", "o end" }, Source());
+			Assert.Equal(new[] { "o main", "o begin", " ", "o end" }, TestScene.Source());
 
 			ControllerWindow controller = editor.controllerWindow;
 			Assert.True(controller.IsOpened);
@@ -35,7 +30,7 @@ public class JobTests
 			TaskEditor.Source.Pick(2, SelectedState.Selected1);
 			workspace.InsertInstructionOnDoubleClick("load");
 			scene.Seconds(0.1f);
-			Assert.Equal("o load param_dest:? param_src:?", Source()[2]);
+			Assert.Equal("o load param_dest:? param_src:?", TestScene.Source()[2]);
 
 			workspace.EditBlock();
 			scene.Seconds(0.1f);
@@ -47,7 +42,7 @@ public class JobTests
 			variable.inputVariable.text = "speed";
 			operand.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal("o load param_dest:var:speed param_src:?", Source()[2]);
+			Assert.Equal("o load param_dest:var:speed param_src:?", TestScene.Source()[2]);
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -71,7 +66,7 @@ public class JobTests
 			scene.Seconds(0.1f);
 			Assert.True(editor.programWindow.IsOpened);
 			Assert.Equal("CM-530", TSKCommon.Platform);
-			string[] example = Source();
+			string[] example = TestScene.Source();
 
 			editor.OnClickSave();
 			editor.fileWindow.nameInput.text = "mine";
@@ -91,7 +86,7 @@ public class JobTests
 			recent.recentFileList.Pick(0, SelectedState.Selected1);
 			recent.confirmButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal(example, Source());
+			Assert.Equal(example, TestScene.Source());
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -124,9 +119,7 @@ public class JobTests
 
 	private static TestScene OpenTask(params string[] lines)
 	{
-		string path = Path.Combine(Path.GetTempPath(), "job.tskx");
-		File.WriteAllText(path, "version 4.00\ncm_version 2.0\nplatform OpenCM7.0\n" + string.Join("\n", lines) + "\n");
-		return new TestScene("RPlusTask", path);
+		return TestScene.OnTask("job", "2.0", "OpenCM7.0", lines);
 	}
 
 	[Fact]
@@ -145,8 +138,8 @@ public class JobTests
 			variables.replaceWindow.replaceInput.text = "step";
 			variables.replaceWindow.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal("o load param_dest:var:step param_src:dec_num:1", Source()[2]);
-			Assert.Equal("o compute param_dest:var:total param_src:var:total aop:+ param_src:var:step", Source()[3]);
+			Assert.Equal("o load param_dest:var:step param_src:dec_num:1", TestScene.Source()[2]);
+			Assert.Equal("o compute param_dest:var:total param_src:var:total aop:+ param_src:var:step", TestScene.Source()[3]);
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -163,7 +156,7 @@ public class JobTests
 			program.functionWindow.outlineList.Pick(0, SelectedState.Selected1);
 			program.functionWindow.insertButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal("o call faddr_dest:blink", Source()[2]);
+			Assert.Equal("o call faddr_dest:blink", TestScene.Source()[2]);
 
 			program.outlineTabGroup.Tab(3);
 			program.searchWindow.searchInput.text = "blink";
@@ -174,16 +167,6 @@ public class JobTests
 		}
 	}
 
-	private static void Key(KeyCode key, params KeyCode[] held)
-	{
-		foreach (KeyCode down in held) PlayerLoop.PressKey(down);
-		PlayerLoop.PressKey(key);
-		PlayerLoop.Step();
-		PlayerLoop.ReleaseKey(key);
-		foreach (KeyCode down in held) PlayerLoop.ReleaseKey(down);
-		PlayerLoop.Step();
-	}
-
 	[Fact]
 	public void EscapeAndReturnAnswerTheQuestionAndCtrlSSaves()
 	{
@@ -192,18 +175,18 @@ public class JobTests
 			TaskEditor editor = scene.editor;
 			editor.OnClickNewFile();
 			Assert.True(editor.confirmWindow.IsOpened);
-			Key(KeyCode.Escape);
+			TestScene.Keys(KeyCode.Escape);
 			Assert.False(editor.confirmWindow.IsOpened);
 			Assert.Equal(3, TSKCommon.srcList.Count);
 
 			TSKCommon.srcList.Insert(2, new Element("o exit"));
-			Key(KeyCode.S, KeyCode.LeftControl);
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.S);
 			Assert.Contains("o exit", File.ReadAllLines(Path.Combine(Path.GetTempPath(), "job.tskx")));
 
 			editor.OnClickNewFile();
-			Key(KeyCode.Return);
+			TestScene.Keys(KeyCode.Return);
 			Assert.False(editor.confirmWindow.IsOpened);
-			Assert.Equal(new[] { "o main", "o begin", " ", "o end" }, Source());
+			Assert.Equal(new[] { "o main", "o begin", " ", "o end" }, TestScene.Source());
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -261,7 +244,7 @@ public class JobTests
 			Assert.True(menu.IsOpened);
 			run("Enable/Disable");
 			Assert.False(menu.IsOpened);
-			Assert.Equal("x load param_dest:var:a param_src:dec_num:1", Source()[2]);
+			Assert.Equal("x load param_dest:var:a param_src:dec_num:1", TestScene.Source()[2]);
 
 			scene.editor.programWindow.workspaceWindow.OpenContextMenu();
 			run("Clear Line");
@@ -290,7 +273,7 @@ public class JobTests
 			workspace.selectionWindow1.list.Pick(workspace.selectionWindow1.list.GetColumns<string>(0).ToList().IndexOf(TSKCommand.getUiText(TSKCommand.COMMAND.WHILE)), SelectedState.Selected1);
 			workspace.selectionWindow1.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal("o while param_src:var:a lop:== param_src:dec_num:1 rop:then", Source()[2]);
+			Assert.Equal("o while param_src:var:a lop:== param_src:dec_num:1 rop:then", TestScene.Source()[2]);
 
 			System.Action<int, string> choose = (block, word) =>
 			{
@@ -302,7 +285,7 @@ public class JobTests
 			};
 			choose(3, "!=");
 			choose(5, "&&");
-			Assert.Equal("o while param_src:var:a lop:!= param_src:dec_num:1 rop:&& param_src:? lop:== param_src:? rop:then", Source()[2]);
+			Assert.Equal("o while param_src:var:a lop:!= param_src:dec_num:1 rop:&& param_src:? lop:== param_src:? rop:then", TestScene.Source()[2]);
 
 			Focus(3, 1);
 			workspace.GoToDefinition();
@@ -315,7 +298,7 @@ public class JobTests
 			workspace.textEditWindow.textInput.text = "blink";
 			workspace.textEditWindow.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal("o function faddr_src:blink", Source()[5]);
+			Assert.Equal("o function faddr_src:blink", TestScene.Source()[5]);
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -23,6 +24,34 @@ public class TestScene : IDisposable
 		Console.SetOut(_log);
 		editor = Program.BuildScene();
 		Seconds(3.0f);
+	}
+
+	//the program started on a task file of that name in the temporary folder
+	public static TestScene OnTask(string name, string version, string platform, params string[] lines)
+	{
+		return new TestScene("RPlusTask", WriteTask(Path.Combine(Path.GetTempPath(), name + ".tskx"), version, platform, lines));
+	}
+
+	//a task file in the save format
+	public static string WriteTask(string path, string version, string platform, params string[] lines)
+	{
+		File.WriteAllText(path, "version 4.00\ncm_version " + version + "\nplatform " + platform + "\n" + string.Join("\n", lines) + "\n");
+		return path;
+	}
+
+	//the open task's lines as the save format writes them
+	public static string[] Source()
+	{
+		return TSKCommon.srcList.Select(e => e.toString()).ToArray();
+	}
+
+	//the keys pressed together in a frame, released in the next
+	public static void Keys(params KeyCode[] keys)
+	{
+		foreach (KeyCode key in keys) PlayerLoop.PressKey(key);
+		PlayerLoop.Step();
+		foreach (KeyCode key in keys) PlayerLoop.ReleaseKey(key);
+		PlayerLoop.Step();
 	}
 
 	public string Log
