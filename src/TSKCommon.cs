@@ -65,11 +65,7 @@ public static class TSKCommon
 				}
 			}
 		}
-		List<Element> list = new List<Element>();
-		for (int i = 0; i < lines.Count; i++)
-		{
-			list.Add(new Element(i + 1, lines[i]));
-		}
+		List<Element> list = lines.ConvertAll(line => new Element(line));
 		PlatformVersion = version;
 		srcList = list;
 		Platform = platform;
