@@ -16,6 +16,21 @@ public abstract class UIButtonBase : UIControlBase
 		}
 	}
 
+	public ButtonState EventState { get; set; }
+
+	//the colors it shows: the name of a ColorState is a color key of a ColorController
+	protected virtual ColorState ShapeState
+	{
+		get
+		{
+			if (!IsEnabled)
+				return ColorState.Disabled;
+			if (EventState == ButtonState.Pressed)
+				return ColorState.Pressed;
+			return EventState == ButtonState.MouseOvered ? ColorState.Hovered : ColorState.Idle;
+		}
+	}
+
 	//shows the state (colors and the like)
 	public virtual void UpdateShape()
 	{

@@ -12,21 +12,6 @@ public class UICommonButton : UIButtonBase
 	public Action onPressUp;
 	public Action<Vector2> onDrag;
 
-	public ButtonState EventState { get; private set; }
-
-	//the colors it shows: the name of a ColorState is a color key of the ColorController
-	protected virtual ColorState ShapeState
-	{
-		get
-		{
-			if (!IsEnabled)
-				return ColorState.Disabled;
-			if (EventState == ButtonState.Pressed)
-				return ColorState.Pressed;
-			return EventState == ButtonState.MouseOvered ? ColorState.Hovered : ColorState.Idle;
-		}
-	}
-
 	protected override void OnAwake()
 	{
 		if (window == null)

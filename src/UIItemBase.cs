@@ -32,8 +32,6 @@ public class UIItemBase : UIButtonBase
 		get { return _attributes.Count; }
 	}
 
-	public ButtonState EventState { get; set; }
-
 	public SelectedState SelectedState
 	{
 		get { return _selectedState; }
@@ -92,25 +90,22 @@ public class UIItemBase : UIButtonBase
 	{
 		ColorController colorController = background == null ? null : background.GetComponent<ColorController>();
 		if (colorController != null)
-			colorController.SetColorKey(_ShapeState.ToString());
+			colorController.SetColorKey(ShapeState.ToString());
 
 		if (onUpdateShape != null)
 			onUpdateShape();
 	}
 
-	private ColorState _ShapeState
+	//a pick shows over the press and the hover
+	protected override ColorState ShapeState
 	{
 		get
 		{
-			if (!IsEnabled)
-				return ColorState.Disabled;
-			if (SelectedState == SelectedState.Selected1)
+			if (IsEnabled && SelectedState == SelectedState.Selected1)
 				return ColorState.Selected1;
-			if (SelectedState == SelectedState.Selected2)
+			if (IsEnabled && SelectedState == SelectedState.Selected2)
 				return ColorState.Selected2;
-			if (EventState == ButtonState.Pressed)
-				return ColorState.Pressed;
-			return EventState == ButtonState.MouseOvered ? ColorState.Hovered : ColorState.Idle;
+			return base.ShapeState;
 		}
 	}
 
