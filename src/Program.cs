@@ -11,14 +11,14 @@ using UnityEngine;
 public class Program
 {
 	//windows the scene held several of; every other window is one object, wherever it is reached from
-	private static readonly Type[] several = { typeof(Window), typeof(UIConfirmWindow), typeof(SelectionWindow), typeof(PopupListWindow), typeof(ResultWindow), typeof(TutorialWindow), typeof(TrackableTutorialWindow) };
+	private static readonly Type[] several = { typeof(Window), typeof(UIConfirmWindow), typeof(SelectionWindow), typeof(PopupListWindow), typeof(ResultWindow), typeof(TutorialWindow), typeof(TrackableTutorialWindow), typeof(ReplaceItemWindow) };
 
 	//windows shown when the program starts; the others are opened by the code
-	private static readonly Type[] shown = { typeof(HomeWindow), typeof(BuiltInExamplesWindow), typeof(TopFrameWindow), typeof(WorkspaceWindow), typeof(DeviceMenuWindow), typeof(RemoconButtonsWindow), typeof(ParamWindowBase) };
+	private static readonly Type[] shown = { typeof(HomeWindow), typeof(BuiltInExamplesWindow), typeof(TopFrameWindow), typeof(WorkspaceWindow), typeof(DeviceMenuWindow), typeof(ParamWindowBase), typeof(PopupListWindow) };
 
 	//fields that name an object of another part of the scene, or that the code sets itself
 	private static readonly string[] references = { "window", "parentWindow", "groupWindow", "prev", "next", "itemsRootControl", "master", "tabGroup", "targetWindow", "dim",
-		"rootButton", "target", "taskObject", "mTargetObject", "focusTarget", "eventReceiver", "initWindow", "logger" };
+		"rootButton", "target", "taskObject", "mTargetObject", "focusTarget", "eventReceiver", "initWindow", "logger", "originalBackground" };
 
 	private static readonly Dictionary<Type, Component> _single = new Dictionary<Type, Component>();
 
@@ -49,11 +49,20 @@ public class Program
 
 		TaskEditor editor = (TaskEditor)_Make(typeof(TaskEditor), root.transform, "TaskEditor");
 		editor.uiFonts = new UIFont[] { _font };
+		editor.applicationName = "R+Task";
+		_Make(typeof(UIToastWindow), root.transform, "Toast");
 		//the dialogs dim what is behind them and take Return and Escape
 		foreach (Window dialog in new Window[] { editor.progressWindow, editor.confirmWindow, editor.messageWindow, editor.promptWindow, editor.fileWindow,
 			editor.contextMenuWindow, editor.controllerWindow, editor.portWindow, editor.programWindow.deviceVariableWindow })
 		{
 			dialog.dim = (UIWidget)_Make(typeof(UIWidget), dialog.transform, "dim");
+		}
+		foreach (UITextEditor question in new UITextEditor[] { editor.confirmWindow.textViewer, editor.messageWindow.textViewer, editor.promptWindow.textViewer })
+		{
+			//a question is a label, localized as it is shown
+			UnityEngine.Object.DestroyImmediate(question.input.gameObject);
+			question.input = null;
+			question.label.gameObject.AddComponent<UIChangableLocalize>();
 		}
 		_Tabs(editor.mainTab, null, editor.homeWindow, editor.programWindow, editor.monitorWindow);
 
@@ -65,6 +74,20 @@ public class Program
 		ProgrammingWindow program = editor.programWindow;
 		_Tabs(program.outlineTabGroup, null, program.instuctionWindow, program.variableWindow, program.functionWindow, program.searchWindow, program.errorWindow);
 		_Tabs(editor.controllerWindow.versionTab, null, null, null);
+		UITaskSource source = program.workspaceWindow.source;
+		source.indexList.master = source;
+		//the view beside an open outline: narrower, as high
+		source.background2.transform.localScale = new Vector3(400.0f, 600.0f, 1.0f);
+		//the menu's commands show their keys
+		GameObject key = _Child(editor.contextMenuWindow.itemPrefab.transform, "shortcut", true);
+		key.AddComponent<UILabel>();
+		key.AddComponent<UIShortcutLabel>();
+
+		//the phone remote's panels, the buttons first
+		RemoconGroupWindow remote = (RemoconGroupWindow)_single[typeof(RemoconGroupWindow)];
+		UITabButtonGroup panels = _Child(remote.transform, "panels", true).AddComponent<UITabButtonGroup>();
+		_Tabs(panels, null, remote.buttonsWindow, remote.joystickWindow, remote.sensorWindow);
+		remote.onOpen = () => panels.Tab(0);
 
 		//the operand windows: each a child of the window that hosts them, with the parameter kinds it edits
 		Transform host = program.deviceVariableWindow.transform;
@@ -105,6 +128,12 @@ public class Program
 			_Shortcut(KeyCode.O, KeyCombine.Ctrl, editor, "OnClickOpen"),
 			_Shortcut(KeyCode.S, KeyCombine.Ctrl, editor, "OnClickSave"),
 			_Shortcut(KeyCode.S, KeyCombine.Ctrl_Shift, editor, "OnClickSaveAs"),
+			_Shortcut(KeyCode.P, KeyCombine.Ctrl, program.printWindow, "Open"),
+			_Shortcut(KeyCode.F12, KeyCombine.None, program.workspaceWindow, "GoToDefinition"),
+			_Shortcut(KeyCode.Space, KeyCombine.None, source, "InsertLine"),
+			_Shortcut(KeyCode.Delete, KeyCombine.None, source, "DeleteLine"),
+			_Shortcut(KeyCode.Backspace, KeyCombine.None, source, "ClearLine"),
+			_Shortcut(KeyCode.E, KeyCombine.Ctrl, source, "ToggleEnable"),
 		};
 
 		GameObject singletons = _Child(root.transform, "Singletons", true);
@@ -181,6 +210,7 @@ public class Program
 		else if (component is UISlaveList)
 		{
 			((UIList3)component).listItemPrefab = _Template(typeof(UIIndexItem));
+			_Columns(((UIList3)component).listItemPrefab, typeof(UILabel));
 		}
 		InstructionOutLineWindow instructions = component as InstructionOutLineWindow;
 		if (instructions != null)
@@ -200,14 +230,15 @@ public class Program
 		}
 		if (list != null && list.listItemPrefab == null)
 		{
-			list.listItemPrefab = _Template(list.transform.parent.GetComponent<BuiltInExamplesWindow>() != null || list.transform.parent.GetComponent<RecentProjectWindow>() != null
-				? typeof(UIExampleListItem) : typeof(UIListItem3));
-			if (list.transform.parent.GetComponent<UIFileWindow>() != null)
-			{
-				UIItemBase row = list.listItemPrefab.GetComponent<UIItemBase>();
-				row._attributes.Add((UIWidget)_Make(typeof(UISprite), row.transform, "icon"));
-				row._attributes.Add(row.label);
-			}
+			//the row of each list and the widgets of the columns it binds: a sprite for an icon, textures for the brands' images
+			Component owner = list.transform.parent.GetComponent<Window>();
+			bool brands = list.name == "exampleCategoryList";
+			list.listItemPrefab = _Template(brands ? typeof(UIBrandItem) : owner is BuiltInExamplesWindow || owner is RecentProjectWindow ? typeof(UIExampleListItem) : typeof(UIListItem3));
+			_Columns(list.listItemPrefab, brands ? new[] { typeof(UITexture), typeof(UITexture) }
+				: owner is ParamAddressItemWindowBase ? new[] { typeof(UISprite), typeof(UILabel), typeof(UILabel), typeof(UILabel) }
+				: owner is UIFileWindow || owner is DeviceVariableWindow ? new[] { typeof(UISprite), typeof(UILabel) }
+				: owner is ControllerWindow || owner is PortListWindow || owner is ResultWindow || owner is ErrorOutLineWindow ? new[] { typeof(UILabel), typeof(UILabel) }
+				: new[] { typeof(UILabel) });
 		}
 	}
 
@@ -249,6 +280,17 @@ public class Program
 		UISprite background = template is UIPrintLine ? ((UIPrintLine)template).background : ((UIControlBase)template).background;
 		background.transform.localScale = new Vector3(800.0f, 24.0f, 1.0f);
 		return template.gameObject;
+	}
+
+	//the widgets of a row's columns: the row's own label shows the first text
+	private static void _Columns(GameObject template, params Type[] widgets)
+	{
+		UIItemBase row = template.GetComponent<UIItemBase>();
+		foreach (Type widget in widgets)
+		{
+			bool own = widget == typeof(UILabel) && !row._attributes.Contains(row.label);
+			row._attributes.Add(own ? row.label : (UIWidget)_Make(widget, row.transform, "column" + row._attributes.Count));
+		}
 	}
 
 	//a tab a window: tab i opens windows[i]

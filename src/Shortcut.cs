@@ -14,9 +14,14 @@ public class Shortcut : MonoBehaviour
 		public GameObject target;
 		public string functionName;
 
+		//a closed window is hidden and takes no message: its Open is called on it
 		public void Run()
 		{
-			target.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
+			Window window = target.GetComponent<Window>();
+			if (window != null && functionName == "Open")
+				window.Open();
+			else
+				target.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

@@ -161,6 +161,7 @@ public class DownloadTests
 					RemoconButtonsWindow buttons = remote.remoconWindow.buttonsWindow;
 					buttons.upButton.SendMessage("OnPress", true);
 					Until(scene, () => line.Log.Contains("RC-100: U"), 5);
+					Assert.Equal("U\n1", buttons.stateLabel.text);
 					buttons.upButton.SendMessage("OnPress", false);
 					Until(scene, () => line.Log.Contains("RC-100: none"), 5);
 					Assert.DoesNotContain("Exception", scene.Log);

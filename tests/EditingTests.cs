@@ -40,6 +40,32 @@ public class EditingTests
 		}
 	}
 
+	//the keys that the context menu names, on the line picked by its number; a new task's lines all in view
+	[Fact]
+	public void TheMenuKeysEditTheLinePickedByItsNumber()
+	{
+		using (TestScene scene = Open())
+		{
+			TaskEditor.Source.indexList.items[2].SendMessage("OnClick");
+			Assert.Equal(2, TaskEditor.Source.PickedLast.ItemIndex);
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.E);
+			Assert.Equal("x load param_dest:var:a param_src:dec_num:1", TestScene.Source()[2]);
+			TestScene.Keys(KeyCode.Delete);
+			Assert.Equal(new[] { "o main", "o begin", "o load param_dest:var:b param_src:dec_num:2", "o end" }, TestScene.Source());
+			TestScene.Keys(KeyCode.Backspace);
+			Assert.Equal(TSKCommand.LINESTATE.BLANK, TSKCommon.srcList[2].lineState);
+
+			scene.editor.OnClickNewFile();
+			scene.editor.confirmWindow.okButton.SendMessage("OnClick");
+			scene.editor.controllerWindow.okButton.SendMessage("OnClick");
+			TaskEditor.Source.Pick(2, SelectedState.Selected1);
+			for (int i = 0; i < 16; i++) TestScene.Keys(KeyCode.Space);
+			Assert.Equal(20, TaskEditor.Source.ItemCount);
+			Assert.All(TaskEditor.Source.items, line => Assert.True(line.CachedGameObject.activeInHierarchy));
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
 	[Fact]
 	public void UndoRestoresTheLinesAndRedoRepeatsTheChange()
 	{

@@ -144,8 +144,44 @@ public class JobTests
 		}
 	}
 
+	//the item lists of the operand window: a controller item, and a Dynamixel item with the ID picked in its popup
 	[Fact]
-	public void AFunctionIsCalledFromTheOutlineAndTextIsFound()
+	public void AControllerItemAndADynamixelItemWithItsIdArePickedForTheOperands()
+	{
+		using (TestScene scene = TestScene.OnTask("items", "1.0", "CM-530", "o main", "o begin", "o load param_dest:? param_src:?", "o end"))
+		{
+			DeviceVariableWindow operand = scene.editor.programWindow.deviceVariableWindow;
+			System.Func<int, string, ParamAddressItemWindowBase> open = (block, category) =>
+			{
+				Focus(2, block);
+				scene.editor.programWindow.workspaceWindow.EditBlock();
+				operand.categoryList.Pick(operand.categoryList.GetColumns<string>((int)Index.ParameterCate.Key).ToList().IndexOf(category), SelectedState.Selected1);
+				scene.Seconds(0.1f);
+				return (ParamAddressItemWindowBase)operand.currentWindow;
+			};
+			ParamAddressItemWindowBase controller = open(1, "cm");
+			UIItemBase led = controller.itemList.items.First(row => row.label.text == "ctitem_led");
+			Assert.Equal("led", led.GetRowWidget((int)ListItem.Icon).spriteName);
+			led.SendMessage("OnClick");
+			operand.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o load param_dest:cm:1005 param_src:?", TestScene.Source()[2]);
+
+			ParamModuleItemWindow motor = (ParamModuleItemWindow)open(2, "motor");
+			motor.idPopupList.popupButton.SendMessage("OnClick");
+			Assert.True(motor.idPopupList.listWindow.IsOpened);
+			motor.idPopupList.popupList.items.First(row => row.label.text == "3").SendMessage("OnClick");
+			Assert.False(motor.idPopupList.listWindow.IsOpened);
+			motor.itemList.items.First(row => row.label.text == "ctitem_led").SendMessage("OnClick");
+			operand.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o load param_dest:cm:1005 param_src:motor:3:2002", TestScene.Source()[2]);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void AFunctionIsCalledFromTheOutlineRenamedAndTextIsFound()
 	{
 		using (TestScene scene = OpenTask("o main", "o begin", " ", "o end", "o function faddr_src:blink", "o begin", "o end"))
 		{
@@ -158,8 +194,15 @@ public class JobTests
 			scene.Seconds(0.1f);
 			Assert.Equal("o call faddr_dest:blink", TestScene.Source()[2]);
 
+			program.functionWindow.replaceButton.SendMessage("OnClick");
+			program.functionWindow.replaceWindow.replaceInput.text = "flash";
+			program.functionWindow.replaceWindow.okButton.SendMessage("OnClick");
+			scene.Seconds(0.1f);
+			Assert.Equal("o call faddr_dest:flash", TestScene.Source()[2]);
+			Assert.Equal("o function faddr_src:flash", TestScene.Source()[4]);
+
 			program.outlineTabGroup.Tab(3);
-			program.searchWindow.searchInput.text = "blink";
+			program.searchWindow.searchInput.text = "flash";
 			program.searchWindow.findButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
 			Assert.Equal(new[] { 3, 5 }, program.searchWindow.resultList.GetColumns<int>(0));
@@ -175,6 +218,7 @@ public class JobTests
 			TaskEditor editor = scene.editor;
 			editor.OnClickNewFile();
 			Assert.True(editor.confirmWindow.IsOpened);
+			Assert.Equal("Close the current task? Changes that are not saved will be lost.", editor.confirmWindow.textViewer.label.text);
 			TestScene.Keys(KeyCode.Escape);
 			Assert.False(editor.confirmWindow.IsOpened);
 			Assert.Equal(3, TSKCommon.srcList.Count);
@@ -182,11 +226,13 @@ public class JobTests
 			TSKCommon.srcList.Insert(2, new Element("o exit"));
 			TestScene.Keys(KeyCode.LeftControl, KeyCode.S);
 			Assert.Contains("o exit", File.ReadAllLines(Path.Combine(Path.GetTempPath(), "job.tskx")));
+			Assert.Equal("Saved.", UnityEngine.Object.FindObjectsOfType<UIToastWindow>().Single().label.text);
 
 			editor.OnClickNewFile();
 			TestScene.Keys(KeyCode.Return);
 			Assert.False(editor.confirmWindow.IsOpened);
 			Assert.Equal(new[] { "o main", "o begin", " ", "o end" }, TestScene.Source());
+
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -203,7 +249,8 @@ public class JobTests
 			using (TestScene scene = OpenTask("o main", "o begin", "o load param_dest:var:a param_src:dec_num:7", "o end"))
 			{
 				PrintDocumentWindow print = scene.editor.programWindow.printWindow;
-				print.Open();
+				TestScene.Keys(KeyCode.LeftControl, KeyCode.P);
+				Assert.True(print.IsOpened);
 				print.typeToggleButtons[1].SendMessage("OnClick");
 				print.okButton.SendMessage("OnClick");
 				scene.Seconds(1.0f);
@@ -242,6 +289,8 @@ public class JobTests
 			PlayerLoop.ReleaseMouse(1);
 			scene.Seconds(0.1f);
 			Assert.True(menu.IsOpened);
+			System.Func<string, UILabel> key = name => menu.GetComponentsInChildren<UICommonButton>().First(b => b.label.text == name).GetComponentsInChildren<UIShortcutLabel>().Single().CachedLabel;
+			Assert.Equal("Ctrl+E", key("Enable/Disable").text);
 			run("Enable/Disable");
 			Assert.False(menu.IsOpened);
 			Assert.Equal("x load param_dest:var:a param_src:dec_num:1", TestScene.Source()[2]);
@@ -249,6 +298,15 @@ public class JobTests
 			scene.editor.programWindow.workspaceWindow.OpenContextMenu();
 			run("Clear Line");
 			Assert.Equal(TSKCommand.LINESTATE.BLANK, TSKCommon.srcList[2].lineState);
+
+			//the preferences' hotkeys box shows or hides the keys
+			UIToggleButton hotkeys = scene.editor.homeWindow.settingWindow.hotkeys;
+			foreach (bool shown in new[] { !hotkeys.IsChecked, hotkeys.IsChecked })
+			{
+				hotkeys.IsChecked = shown;
+				scene.editor.programWindow.workspaceWindow.OpenContextMenu();
+				Assert.Equal(shown, key("Delete Line").CachedTransform.localScale.x > UIControlBase.hideSizeVector.x);
+			}
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}

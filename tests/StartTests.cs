@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 //The start: the scene built in code, stepped through Awake, Start and its first seconds
@@ -10,6 +11,11 @@ public class StartTests
 		{
 			Assert.True(scene.editor.homeWindow.IsOpened);
 			Assert.False(scene.editor.progressWindow.IsOpened);
+
+			scene.editor.SendMessage("OnClickQuit");
+			Assert.Equal("Quit R+Task?", scene.editor.confirmWindow.textViewer.label.text);
+			TestScene.Keys(KeyCode.Escape);
+			Assert.False(scene.editor.confirmWindow.IsOpened);
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
