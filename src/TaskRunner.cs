@@ -148,6 +148,7 @@ public class TaskRunner : MonoBehaviour
         taskScene.Visible = true;
         taskScene.Image = TaskTester.BgImage;
         taskScene.Color = TaskTester.Color;
+        taskScene.UpdateEvent();
 
         var taskObjectIndex = 0;
         while (taskObjectIndex < taskObjects.Count)
