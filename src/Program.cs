@@ -28,7 +28,8 @@ public class Program
 
 	public static void Main(string[] args)
 	{
-		BuildScene();
+		if (args.Length > 0 && args[0] == "stage") BuildStage();
+		else BuildScene();
 		PlayerLoop.Run();
 	}
 
@@ -152,6 +153,34 @@ public class Program
 		examples.languagePack.Add(new ExampleLanguagePack("en", examples.subPath, categories,
 			_Textures(categories.Length), _Textures(categories.Length)));
 		return editor;
+	}
+
+	//the stage simulator's scene: the stage fills the screen, two objects on it, and the speech bubble's template
+	public static TaskRunner BuildStage()
+	{
+		_templates = new GameObject("Templates").transform;
+		_templates.gameObject.SetActive(false);
+		GameObject root = new GameObject("UI Root");
+		root.AddComponent<UIRoot>();
+		GameObject camera = _Child(root.transform, "Camera", true);
+		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
+
+		TaskRunner runner = (TaskRunner)_Make(typeof(TaskRunner), root.transform, "TaskRunner");
+		Vector2 screen = ScreenResolution.VirtualScreenSize;
+		runner.taskScene.transform.localScale = new Vector3(screen.x, screen.y, 1.0f);
+		TaskObject[] objects = _Parts<TaskObject>(runner.transform, "taskObject", 2);
+		foreach (TaskObjectBase shape in new TaskObjectBase[] { runner.taskScene, objects[0], objects[1] })
+		{
+			shape.gameObject.AddComponent<UITexture>();
+			shape.gameObject.AddComponent<BoxCollider>();
+			shape.gameObject.AddComponent<AudioSource>();
+		}
+		runner.bgImages = _Textures(2);
+		runner.images = _Textures(2);
+		runner.colors = new Color[] { Color.white, new Color(1.0f, 0.5f, 0.0f), Color.green, new Color(0.3f, 0.5f, 1.0f) };
+		runner.sounds = new AudioClip[] { new AudioClip(), new AudioClip() };
+		return runner;
 	}
 
 	private static GameObject _Child(Transform parent, string name, bool active)
