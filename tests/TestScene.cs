@@ -61,7 +61,12 @@ public class TestScene : IDisposable
 
 	public void Seconds(float seconds)
 	{
-		for (int frames = (int)(seconds * 60); frames > 0; frames--)
+		Frames((int)(seconds * 60));
+	}
+
+	public static void Frames(int frames)
+	{
+		for (; frames > 0; frames--)
 		{
 			PlayerLoop.Step();
 		}
@@ -70,7 +75,13 @@ public class TestScene : IDisposable
 	public void Dispose()
 	{
 		Console.SetOut(_console);
-		Transform root = editor.transform;
+		Destroy(editor);
+	}
+
+	//the scene that a part of it belongs to, torn down
+	public static void Destroy(Component part)
+	{
+		Transform root = part.transform;
 		while (root.parent != null) root = root.parent;
 		UnityEngine.Object.DestroyImmediate(root.gameObject);
 		PlayerLoop.Step();
