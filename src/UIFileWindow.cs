@@ -76,7 +76,7 @@ public class UIFileWindow : Window, IFileWindow
 		if (string.IsNullOrEmpty(_directory))
 		{
 			string last = Configuration.GetValue("dialogPathKey");
-			_directory = Directory.Exists(last) ? last : Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+			_directory = Directory.Exists(last) ? last : Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 		}
 		nameInput.CachedGameObject.SetActive(_save);
 		_ShowDirectory(_directory);

@@ -129,4 +129,28 @@ public class EditingTests
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
+
+	[Fact]
+	public void WithoutADocumentsFolderTheFileWindowOpensInTheHomeFolder()
+	{
+		string home = Path.Combine(Path.GetTempPath(), "rplustask-home");
+		if (Directory.Exists(home)) Directory.Delete(home, true);
+		Directory.CreateDirectory(home);
+		string before = System.Environment.GetEnvironmentVariable("HOME");
+		System.Environment.SetEnvironmentVariable("HOME", home);
+		Configuration.SetValue("dialogPathKey", string.Empty);
+		try
+		{
+			using (TestScene scene = new TestScene())
+			{
+				scene.editor.OnClickOpen();
+				Assert.Equal(home, scene.editor.fileWindow.pathLabel.text);
+				Assert.DoesNotContain("Exception", scene.Log);
+			}
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("HOME", before);
+		}
+	}
 }
