@@ -49,9 +49,10 @@ public class Configuration
 		File.WriteAllLines(FilePath, lines);
 	}
 
+	//a setting never saved yet is on, as the program starts
 	public static bool GetBool(string key)
 	{
 		bool value;
-		return bool.TryParse(GetValue(key), out value) && value;
+		return !bool.TryParse(GetValue(key), out value) || value;
 	}
 }

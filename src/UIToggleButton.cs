@@ -7,14 +7,12 @@ public class UIToggleButton : UICommonButton
 
 	private bool _isChecked;
 
-	//a change calls onCheck
+	//setting it applies the value through onCheck, a change or not
 	public bool IsChecked
 	{
 		get { return _isChecked; }
 		set
 		{
-			if (_isChecked == value)
-				return;
 			_isChecked = value;
 			UpdateShape();
 			if (onCheck != null)

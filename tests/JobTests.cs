@@ -362,21 +362,26 @@ public class JobTests
 	}
 
 	[Fact]
-	public void PreferencesAreKeptAndTheAboutPageOpensTheHomepage()
+	public void PreferencesAreAppliedAtTheNextStartAndTheAboutPageOpensTheHomepage()
 	{
+		Configuration.SetValue("tutorials", bool.TrueString);
 		using (TestScene scene = new TestScene())
 		{
 			HomeWindow home = scene.editor.homeWindow;
 			home.preferencesButton.SendMessage("OnClick");
 			Assert.True(home.settingWindow.IsOpened);
-			bool tutorials = Configuration.GetBool("tutorials");
 			home.settingWindow.tutorials.SendMessage("OnClick");
-			Assert.Equal(!tutorials, TaskEditor.IsTutorialMode);
-			Assert.Equal(!tutorials, Configuration.GetBool("tutorials"));
-
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+		using (TestScene scene = new TestScene())
+		{
+			HomeWindow home = scene.editor.homeWindow;
+			home.preferencesButton.SendMessage("OnClick");
+			Assert.False(home.settingWindow.tutorials.IsChecked);
 			home.aboutButton.SendMessage("OnClick");
 			Assert.True(home.aboutWindow.IsOpened);
 			Assert.False(home.settingWindow.IsOpened);
+			Assert.False(home.aboutWindow.tutorialWindow.IsOpened);
 			home.aboutWindow.homepageButton.SendMessage("OnClick");
 			Assert.Contains("OpenURL: http://www.norsalio.com", scene.Log);
 			Assert.DoesNotContain("Exception", scene.Log);
@@ -384,30 +389,19 @@ public class JobTests
 	}
 
 	[Fact]
-	public void ATutorialHintPlaysItsRepeatsOnlyWhenTutorialsAreOn()
+	public void ATutorialHintPlaysItsRepeatsWhenThePreferencesTurnTutorialsOn()
 	{
-		bool before = TaskEditor.IsTutorialMode;
-		try
+		Configuration.SetValue("tutorials", bool.FalseString);
+		using (TestScene scene = new TestScene())
 		{
-			using (TestScene scene = new TestScene())
-			{
-				HomeWindow home = scene.editor.homeWindow;
-				TaskEditor.IsTutorialMode = true;
-				home.aboutButton.SendMessage("OnClick");
-				Assert.True(home.aboutWindow.tutorialWindow.IsOpened);
-				scene.Seconds(2.5f);
-				Assert.False(home.aboutWindow.tutorialWindow.IsOpened);
-
-				TaskEditor.IsTutorialMode = false;
-				home.preferencesButton.SendMessage("OnClick");
-				home.aboutButton.SendMessage("OnClick");
-				Assert.False(home.aboutWindow.tutorialWindow.IsOpened);
-				Assert.DoesNotContain("Exception", scene.Log);
-			}
-		}
-		finally
-		{
-			TaskEditor.IsTutorialMode = before;
+			HomeWindow home = scene.editor.homeWindow;
+			home.preferencesButton.SendMessage("OnClick");
+			home.settingWindow.tutorials.SendMessage("OnClick");
+			home.aboutButton.SendMessage("OnClick");
+			Assert.True(home.aboutWindow.tutorialWindow.IsOpened);
+			scene.Seconds(2.5f);
+			Assert.False(home.aboutWindow.tutorialWindow.IsOpened);
+			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
 

@@ -20,6 +20,8 @@ public class TestScene : IDisposable
 		//what a new process starts with
 		TSKCommon.onChangePlatform = null;
 		TSKCommon.ClearSrc();
+		TaskEditor.IsTutorialMode = true;
+		typeof(Configuration).GetField("_values", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Window.dimStack.GetData().Clear();
 		Console.SetOut(_log);
 		editor = Program.BuildScene();
