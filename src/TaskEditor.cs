@@ -526,7 +526,7 @@ public class TaskEditor : GUIMainBase
         {
             confirmWindow.onCancel = () =>
             {
-                _fileFullPath = _prevFileFullPath;
+                SetFilePath(_prevFileFullPath);
             };
             confirmWindow.onOK = save;
             confirmWindow.textViewer.Text = "msg_FileAlreadyExist";

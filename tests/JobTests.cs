@@ -405,6 +405,28 @@ public class JobTests
 		}
 	}
 
+	[Fact]
+	public void SavingAsOverAnotherFileAndCancellingKeepsTheOpenFileAndItsName()
+	{
+		TestScene.WriteTask(Path.Combine(Path.GetTempPath(), "other.tskx"), "2.0", "OpenCM7.0", "o main", "o begin", "o end");
+		Configuration.SetValue("dialogPathKey", Path.GetTempPath());
+		using (TestScene scene = OpenTask("o main", "o begin", "o end"))
+		{
+			TaskEditor editor = scene.editor;
+			editor.OnClickSaveAs();
+			editor.fileWindow.nameInput.text = "other";
+			editor.fileWindow.okButton.SendMessage("OnClick");
+			Assert.True(editor.confirmWindow.IsOpened);
+			editor.confirmWindow.cancelButton.SendMessage("OnClick");
+
+			TSKCommon.srcList.Insert(2, new Element("o exit"));
+			editor.OnClickSave();
+			Assert.Contains("o exit", File.ReadAllLines(Path.Combine(Path.GetTempPath(), "job.tskx")));
+			Assert.Equal("job.tskx", editor.topWindow.openButton.label.text);
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
 	//on Windows the file dialogs run on their own thread; the stand-in of the dialog accepts the file it proposes
 	[Fact]
 	public void OnWindowsSavingAsOverTheOpenFileAsksFirst()
