@@ -225,12 +225,12 @@ public class PortListWindow : SubWindowBase
             return;
         }
 
-        SavePortName();
-
         string[] portArray = GetPorts();
         int index = -1;
         index = Array.IndexOf(portArray, portName);
         portList.Pick(index, SelectedState.Selected1);
+
+        SavePortName();
 
         GUIMainBase.Log(GUIMainBase.LogType.Notice, SingletonBase<Localization>.Instance.Get("msg_FoundController") + "\n" + portName);
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,22 @@ public class DownloadTests
 			_master.Dispose();
 			PlatformPluginsManager.Selected = null;
 			Configuration.SetValue("recentDevice", string.Empty);
+		}
+	}
+
+	//the system's serial ports as the program lists them: only the test's own, so a search probes no other terminal
+	private sealed class OwnPorts : SerialPortConnection
+	{
+		private readonly string[] _ports;
+
+		public OwnPorts(params string[] ports) : base(SingletonBase<PlatformPluginsManager>.Instance)
+		{
+			_ports = ports;
+		}
+
+		public override string[] DoSearchBluetooth(Action<string> action)
+		{
+			return _ports.Select(SerialPortConnection.PortListEntry).ToArray();
 		}
 	}
 
@@ -171,6 +188,28 @@ public class DownloadTests
 		finally
 		{
 			Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+		}
+	}
+
+	//the search tries each listed port; the one where the controller answers is picked and kept as the recent device
+	[Fact]
+	public void AutoSearchPicksAndKeepsThePortWhereTheControllerAnswers()
+	{
+		string silent;
+		using (FileStream master = PseudoTerminal.Open(out silent))
+		using (Line line = new Line("OpenCM7.0", "3"))
+		using (TestScene scene = TestScene.OnTask("download", "2.0", "OpenCM7.0", "o main", "o begin", "o end"))
+		{
+			Configuration.SetValue("recentDevice", string.Empty);
+			typeof(PlatformPluginsManager).GetField("_bluetooth", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new OwnPorts(silent, line.Port));
+			scene.editor.programWindow.downloadWindow.portListButton.SendMessage("OnClick");
+			PortListWindow ports = scene.editor.portWindow;
+			Assert.Equal(SerialPortConnection.PortListEntry(silent), ports.GetCurrentPortInfo());
+			ports.autoSearch.SendMessage("OnClick");
+			Until(scene, () => !ports.IsOpened, 20);
+			Assert.Equal(line.Port, PlatformPluginsManager.Selected);
+			Assert.Equal(line.Port, Configuration.GetValue("recentDevice"));
+			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
 }

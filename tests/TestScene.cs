@@ -22,6 +22,7 @@ public class TestScene : IDisposable
 		TSKCommon.ClearSrc();
 		TaskEditor.IsTutorialMode = true;
 		typeof(Configuration).GetField("_values", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(PlatformPluginsManager).GetField("_bluetooth", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Window.dimStack.GetData().Clear();
 		Console.SetOut(_log);
 		editor = Program.BuildScene();
