@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in (Unity cannot run here): Input, the keys and mouse buttons that a driver or test presses through PlayerLoop.
+// Part of the Unity engine stand-in (Unity cannot run here): Input, the keys and mouse buttons that a driver or test presses through PlayerLoop, and the tilt it gives.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,12 +7,12 @@ namespace UnityEngine
 	{
 		private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		private static readonly List<KeyValuePair<KeyCode, bool>> queued = new List<KeyValuePair<KeyCode, bool>>();
-		internal static Vector3 mousePositionField;
+		internal static Vector3 mousePositionField, accelerationField;
 
 		public static Vector3 mousePosition { get { return mousePositionField; } }
 
-		// No accelerometer.
-		public static Vector3 acceleration { get { return Vector3.zero; } }
+		// The accelerometer: the tilt set through PlayerLoop.Tilt.
+		public static Vector3 acceleration { get { return accelerationField; } }
 
 		public static bool anyKey { get { return held.Count > 0; } }
 

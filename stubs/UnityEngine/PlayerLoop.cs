@@ -75,6 +75,8 @@ namespace UnityEngine
 
 		public static void MoveMouse(Vector3 position) { Input.mousePositionField = position; }
 
+		public static void Tilt(Vector3 acceleration) { Input.accelerationField = acceleration; }
+
 		private static void Send(string message)
 		{
 			int count = behaviours.Count;
