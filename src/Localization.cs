@@ -12,7 +12,12 @@ public class Localization : SingletonBase<Localization>
 
 	public Action<string> onChangeLanguage;
 
-	public string currentLanguageCode { get; private set; } = "en";
+	private string _currentLanguageCode = "en";
+	public string currentLanguageCode
+	{
+		get { return _currentLanguageCode; }
+		private set { _currentLanguageCode = value; }
+	}
 
 	private string[] _columns = new string[0];
 	private List<string[]> _rows = new List<string[]>();

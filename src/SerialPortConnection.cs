@@ -35,7 +35,12 @@ public class SerialPortConnection : BluetoothBase
 	}
 
 	//counted by the reading coroutines of BluetoothBase, frame by frame
-	public override int ReadTimeout { get; set; } = 500;
+	private int _readTimeout = 500;
+	public override int ReadTimeout
+	{
+		get { return _readTimeout; }
+		set { _readTimeout = value; }
+	}
 
 	public override int BufferCount
 	{

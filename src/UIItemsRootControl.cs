@@ -36,10 +36,18 @@ public abstract class UIItemsRootControl : UIItemsRootBase
 	//where Shift starts a range
 	private UIItemBase _anchor;
 
-	public List<UIItemBase> items { get; } = new List<UIItemBase>();
+	private readonly List<UIItemBase> _items = new List<UIItemBase>();
+	public List<UIItemBase> items
+	{
+		get { return _items; }
+	}
 
 	//in the order they were picked
-	public List<UIItemBase> PickedItems { get; } = new List<UIItemBase>();
+	private readonly List<UIItemBase> _pickedItems = new List<UIItemBase>();
+	public List<UIItemBase> PickedItems
+	{
+		get { return _pickedItems; }
+	}
 
 	public bool IsUpdateFrame { get; set; }
 

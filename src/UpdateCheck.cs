@@ -12,9 +12,18 @@ public class UpdateCheck
 		NotExistUpdator,
 	}
 
-	public static UpdateCheck Instance { get; } = new UpdateCheck();
+	private static readonly UpdateCheck _instance = new UpdateCheck();
+	public static UpdateCheck Instance
+	{
+		get { return _instance; }
+	}
 
-	public UpdateCondition UpdateState { get; private set; } = UpdateCondition.NoUpdate;
+	private UpdateCondition _updateState = UpdateCondition.NoUpdate;
+	public UpdateCondition UpdateState
+	{
+		get { return _updateState; }
+		private set { _updateState = value; }
+	}
 
 	private static string UpdatorPath
 	{
