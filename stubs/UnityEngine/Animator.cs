@@ -5,6 +5,8 @@ namespace UnityEngine
 	{
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-		public float speed { get; set; } = 1f;
+		private float speedField = 1f;
+
+		public float speed { get { return speedField; } set { speedField = value; } }
 	}
 }

@@ -8,6 +8,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		internal static bool quitRequested, quitCancelled;
+		private static int targetFrameRateField = 60;
 
 		// OSXPlayer unless UNITY_PLATFORM names another RuntimePlatform value.
 		public static RuntimePlatform platform
@@ -44,7 +45,7 @@ namespace UnityEngine
 
 		public static bool isPlaying { get { return true; } }
 
-		public static int targetFrameRate { get; set; } = 60;
+		public static int targetFrameRate { get { return targetFrameRateField; } set { targetFrameRateField = value; } }
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 

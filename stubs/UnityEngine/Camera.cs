@@ -3,7 +3,9 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float orthographicSize { get; set; } = 1f;
+		private float orthographicSizeField = 1f;
+
+		public float orthographicSize { get { return orthographicSizeField; } set { orthographicSizeField = value; } }
 
 		public RenderTexture targetTexture { get; set; }
 

@@ -3,6 +3,8 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
+		private bool enabledField = true;
+
+		public bool enabled { get { return enabledField; } set { enabledField = value; } }
 	}
 }

@@ -3,7 +3,9 @@ namespace UnityEngine
 {
 	public class RuntimeAnimatorController : Object
 	{
+		private AnimationClip[] animationClipsField = new AnimationClip[0];
+
 		// Settable here, as the scene is built in code.
-		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+		public AnimationClip[] animationClips { get { return animationClipsField; } set { animationClipsField = value; } }
 	}
 }
