@@ -207,8 +207,8 @@ public class TaskRunner : MonoBehaviour
                     taskObject.PositionY = taskScene.MouseY;
                 }
 
-                taskObject.PositionX -= taskScene.TiltX / 90 * 20;
-                taskObject.PositionY -= taskScene.TiltY / 90 * 20;
+                taskObject.PositionX -= taskScene.TiltX * 20 / 90;
+                taskObject.PositionY -= taskScene.TiltY * 20 / 90;
 
                 taskObject.Move = TaskTester.Speed;
 

@@ -40,6 +40,27 @@ public class StageTests : IDisposable
 		Assert.All(runner.taskObjects, o => Assert.InRange(o.PositionY, pointer.y - 11, pointer.y + 11));
 	}
 
+	//half a tilt moves the objects half as far as a full tilt (objects heading straight up move sideways by the tilt only)
+	[Fact]
+	public void ATiltMovesTheObjects()
+	{
+		foreach (TaskObject shape in runner.taskObjects)
+		{
+			shape.PositionX = shape.PositionY = 0;
+			shape.Angle = 90;
+		}
+		PlayerLoop.Tilt(new Vector3(0.5f, 0.0f, -1.0f));
+		try
+		{
+			TestScene.Frames(1);
+		}
+		finally
+		{
+			PlayerLoop.Tilt(Vector3.zero);
+		}
+		Assert.All(runner.taskObjects, o => Assert.Equal(10, o.PositionX));
+	}
+
 	[Fact]
 	public void AnObjectPastAnEdgeIsPutOnItAndFlips()
 	{
