@@ -268,6 +268,9 @@ public class Program
 				: owner is UIFileWindow || owner is DeviceVariableWindow ? new[] { typeof(UISprite), typeof(UILabel) }
 				: owner is ControllerWindow || owner is PortListWindow || owner is ResultWindow || owner is ErrorOutLineWindow ? new[] { typeof(UILabel), typeof(UILabel) }
 				: new[] { typeof(UILabel) });
+			//the operand categories and items show their names, which are text keys
+			if (owner is DeviceVariableWindow || owner is ParamAddressItemWindowBase)
+				list.listItemPrefab.GetComponent<UIItemBase>()._attributes[1].gameObject.AddComponent<UIChangableLocalize>();
 		}
 	}
 
@@ -338,6 +341,7 @@ public class Program
 	private static T _Param<T>(Transform host, int parameterCount, params string[] keys) where T : ParamWindowBase
 	{
 		T window = (T)_Make(typeof(T), host, typeof(T).Name);
+		window.parentWindow = host.GetComponent<DeviceVariableWindow>();
 		window.parammeterCount = parameterCount;
 		if (keys.Length > 0) window.possibleKeys = keys;
 		return window;

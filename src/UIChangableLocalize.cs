@@ -12,6 +12,13 @@ public class UIChangableLocalize : MonoBehaviour
 		Localize();
 	}
 
+	//a text set anew after it was shown is a new key
+	private void Update()
+	{
+		if (GetComponent<UILabel>().text != _shown)
+			Localize();
+	}
+
 	public void Localize()
 	{
 		UILabel label = GetComponent<UILabel>();

@@ -160,7 +160,9 @@ public class JobTests
 				return (ParamAddressItemWindowBase)operand.currentWindow;
 			};
 			ParamAddressItemWindowBase controller = open(1, "cm");
-			UIItemBase led = controller.itemList.items.First(row => row.label.text == "ctitem_led");
+			//the rows show the names their keys give
+			Assert.Equal("Controller", operand.categoryList.items.First(row => row.GetData<string>((int)Index.ParameterCate.Key) == "cm").label.text);
+			UIItemBase led = controller.itemList.items.First(row => row.label.text == "LED");
 			Assert.Equal("led", led.GetRowWidget((int)ListItem.Icon).spriteName);
 			led.SendMessage("OnClick");
 			operand.okButton.SendMessage("OnClick");
@@ -172,7 +174,7 @@ public class JobTests
 			Assert.True(motor.idPopupList.listWindow.IsOpened);
 			motor.idPopupList.popupList.items.First(row => row.label.text == "3").SendMessage("OnClick");
 			Assert.False(motor.idPopupList.listWindow.IsOpened);
-			motor.itemList.items.First(row => row.label.text == "ctitem_led").SendMessage("OnClick");
+			motor.itemList.items.First(row => row.label.text == "LED").SendMessage("OnClick");
 			operand.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
 			Assert.Equal("o load param_dest:cm:1005 param_src:motor:3:2002", TestScene.Source()[2]);
@@ -308,6 +310,39 @@ public class JobTests
 				Assert.Equal(shown, key("Delete Line").CachedTransform.localScale.x > UIControlBase.hideSizeVector.x);
 			}
 			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void TheRC100OperandWindowShowsTheButtonsOfTheLinesValue()
+	{
+		using (TestScene scene = OpenTask("o main", "o begin", "o if param_src:cm:1010 lop:== param_src:rc100_num:17 rop:then", "o end"))
+		{
+			TaskEditor.Source.Pick(2, SelectedState.Selected1);
+			Focus(2, 4);
+			scene.editor.programWindow.workspaceWindow.EditBlock();
+			scene.Seconds(0.1f);
+			ParamRC100ButtonWindow rc100 = (ParamRC100ButtonWindow)scene.editor.programWindow.deviceVariableWindow.currentWindow;
+			Assert.Equal(new[] { true, false, false, false, true, false }, rc100.buttons.Take(6).Select(b => b.IsChecked));
+			Assert.DoesNotContain("Exception", scene.Log);
+		}
+	}
+
+	[Fact]
+	public void HotkeysSavedOffHideTheContextMenusKeysAtTheNextStart()
+	{
+		Configuration.SetValue("hotkeys", bool.FalseString);
+		try
+		{
+			using (TestScene scene = OpenTask("o main", "o begin", "o end"))
+			{
+				scene.editor.programWindow.workspaceWindow.OpenContextMenu();
+				Assert.All(scene.editor.contextMenuWindow.GetComponentsInChildren<UIShortcutLabel>(), key => Assert.Equal(UIControlBase.hideSizeVector, key.CachedLabel.CachedTransform.localScale));
+			}
+		}
+		finally
+		{
+			Configuration.SetValue("hotkeys", bool.TrueString);
 		}
 	}
 

@@ -26,22 +26,10 @@ namespace RPlus
 			return kept.ToString();
 		}
 
-		//the components of type T in the scene, inactive ones too: those under the root of every active object
-		public static List<T> FindObjectsInScene<T>()
+		//the components of type T in the scene, inactive ones too: those under an inactive root as well
+		public static List<T> FindObjectsInScene<T>() where T : Object
 		{
-			List<T> found = new List<T>();
-			List<Transform> roots = new List<Transform>();
-			foreach (Transform t in Object.FindObjectsOfType<Transform>())
-			{
-				Transform root = t;
-				while (root.parent != null)
-					root = root.parent;
-				if (roots.Contains(root))
-					continue;
-				roots.Add(root);
-				found.AddRange(root.GetComponentsInChildren<T>(true));
-			}
-			return found;
+			return new List<T>(Resources.FindObjectsOfTypeAll<T>());
 		}
 	}
 }

@@ -46,6 +46,19 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
+		// The components of every live object, inactive ones too.
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object
+		{
+			var found = new List<T>();
+			foreach (GameObject go in GameObject.all)
+			{
+				if (go.destroyed) continue;
+				foreach (Component c in go.components)
+					if (c is T && !c.destroyed) found.Add((T)(Object)c);
+			}
+			return found.ToArray();
+		}
+
 		private static IEnumerable<string> Roots()
 		{
 			if (!Directory.Exists(Application.dataPath)) return new string[0];
