@@ -341,7 +341,7 @@ public class Program
 	private static T _Param<T>(Transform host, int parameterCount, params string[] keys) where T : ParamWindowBase
 	{
 		T window = (T)_Make(typeof(T), host, typeof(T).Name);
-		window.parentWindow = host.GetComponent<DeviceVariableWindow>();
+		_Owner(window, host.GetComponent<DeviceVariableWindow>());
 		window.parammeterCount = parameterCount;
 		if (keys.Length > 0) window.possibleKeys = keys;
 		return window;

@@ -74,17 +74,17 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type)
 		{
-			Object[] found = FindObjectsOfType(type);
+			Object[] found = FindObjectsOfType(type, false);
 			return found.Length > 0 ? found[0] : null;
 		}
 
-		// Components of live, active GameObjects.
-		private static Object[] FindObjectsOfType(Type type)
+		// Components of live GameObjects, the inactive ones too if asked.
+		internal static Object[] FindObjectsOfType(Type type, bool inactive)
 		{
 			var found = new List<Object>();
 			foreach (GameObject go in GameObject.all)
 			{
-				if (go.destroyed || !go.activeInHierarchy) continue;
+				if (go.destroyed || !(inactive || go.activeInHierarchy)) continue;
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
@@ -94,7 +94,7 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
-			return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
+			return Array.ConvertAll(FindObjectsOfType(typeof(T), false), o => (T)o);
 		}
 
 		public static Object Instantiate(Object original)

@@ -49,14 +49,7 @@ namespace UnityEngine
 		// The components of every live object, inactive ones too.
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object
 		{
-			var found = new List<T>();
-			foreach (GameObject go in GameObject.all)
-			{
-				if (go.destroyed) continue;
-				foreach (Component c in go.components)
-					if (c is T && !c.destroyed) found.Add((T)(Object)c);
-			}
-			return found.ToArray();
+			return Array.ConvertAll(Object.FindObjectsOfType(typeof(T), true), o => (T)o);
 		}
 
 		private static IEnumerable<string> Roots()
