@@ -26,6 +26,7 @@ public class ExampleLanguagePack
 		{
 			bool find = false;
 			string resourceDir = string.Format("{0}/{1}/{2}", rootDirectory, languageCode, categoryNames[i]);
+			if (!System.IO.Directory.Exists(appPath + "/" + resourceDir)) continue;
 			string[] exampleTypeDirs = System.IO.Directory.GetDirectories(appPath + "/" + resourceDir);
 			ExampleProductCategory category = new ExampleProductCategory(categoryNames[i], categoryColorLogos[i], categoryWhiteLogos[i]);
 			for (int j = 0, cnt = exampleTypeDirs.Length; j < cnt; j++) 

@@ -408,7 +408,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
                     Debug.Log("1. Return key Down ");
                     focusedOKButton.onClick();
                 }
-                else
+                else if (!focusedOKButton.window.IsOpened)
                 {
                     Debug.Log("2. Return key Down ");
                     OnKeyDownReturn();

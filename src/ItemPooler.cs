@@ -45,13 +45,13 @@ public class ItemPooler<T> where T : Component
 
 	public void ReleaseObject(T item)
 	{
-		if (item == null)
+		if (item == null || _pool.Contains(item))
 			return;
 
 		if (onReleaseObject != null)
 			onReleaseObject(item);
 
-		if (_pool.Count < _maxPoolCount && !_pool.Contains(item))
+		if (_pool.Count < _maxPoolCount)
 			_Store(item);
 		else
 			UnityEngine.Object.Destroy(item.gameObject);

@@ -296,8 +296,6 @@ public class MonitoringWindow : MainWindowBase
         for (int i = 0; i < inputHeap.Count; ++i)
         {
             string printText                = (i == 0) ? ((string)targetItem.attributes[0]) + inputHeap[i] : inputHeap[i];
-            if (printText.Length != 0 && printText[0] != ' ')
-                printText                  += ' ';
             var borderSpilt                 = _CalculateBorderAndSpiltLine(printText);
             
             for (int k = 0; k < borderSpilt.Count; ++k)

@@ -74,7 +74,7 @@ public class ParamTimerWindow : ParamConstantWindowBase
     {
         base.InitUi();
         inputTimer.selected = false;
-        string currentTimerType = _currentParamToken[1];
+        string currentTimerType = ParamWindowBase.currentCategory;
 
         switch (currentTimerType)
         {

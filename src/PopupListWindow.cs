@@ -51,7 +51,7 @@ public class PopupListWindow : SubWindowBase
                 //Localize
                 if (textLabel != null)
                 {
-                    if (showItems != null && showItems.Count == items.Count)
+                    if (showItems != null && showItems.Count == items.Count && items.Contains(value))
                     {
                         int index = items.IndexOf(value);
                         displayText = showItems[index];

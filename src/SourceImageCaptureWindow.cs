@@ -165,7 +165,7 @@ public class SourceImageCaptureWindow : SubWindowBase
 				// 추가 적용시 라인의 갯수가 출력 제한 라인 갯수를 넘는가?
 				if (linePosition+1 > _maxLineNumber)
 				{
-					_ClearLine(printLine);
+					while (printLines.Contains(printLine)) _ClearLine(printLines[printLines.Count - 1]);
 					return -1;
 				}
 

@@ -25,7 +25,7 @@ public abstract class SubWindowBase : Window, ITutorialOperator
         set
         {
             _tutorialHide = value;
-            if (value)
+            if (value && tutorialWindow != null)
                 tutorialWindow.Hide();
         }
     }

@@ -71,6 +71,7 @@ public class TSKCompiler{
 		checkBasicRule(srcTree);
 
 		if(errorList.Count == 0){
+			int packed = 0;		//each packed parameter is computed into a variable of its own: ____smarttemp1, then 3, 4...
 			for(int i = _srcList.Count-1 ; i >= 0 ; i--){
 				for(int j = _srcList[i].paramList.Count-1 ; j >= 0 ; j--){
 					string param = _srcList[i].paramList[j];
@@ -90,20 +91,22 @@ public class TSKCompiler{
 						if(UnityEngine.Application.isEditor){
 							UnityEngine.Debug.LogWarning(e.realLineNumber + ":" + e.command + "|" + param);
 						}
+						string temp = packed++ == 0 ? "____smarttemp1" : "____smarttemp" + (packed + 1);
 						List<Element> templist = new List<Element>();
-						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:____smarttemp1 param_src:{0}:{1} aop:* param_src:dec_num:16777216", type1 , strLong)));
+						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:{2} param_src:{0}:{1} aop:* param_src:dec_num:16777216", type1 , strLong, temp)));
 						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:____smarttemp2 param_src:{0}:{1} aop:* param_src:dec_num:65536", type2 , strInt)));
-						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:____smarttemp1 param_src:var:____smarttemp1 aop:| param_src:var:____smarttemp2")));
+						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:{0} param_src:var:{0} aop:| param_src:var:____smarttemp2", temp)));
 						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:____smarttemp2 param_src:{0}:{1} aop:* param_src:dec_num:256", type3 , strShort)));
-						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:____smarttemp1 param_src:var:____smarttemp1 aop:| param_src:var:____smarttemp2")));
-						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:____smarttemp1 param_src:var:____smarttemp1 aop:| param_src:{0}:{1}", type4 , strByte)));
+						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:{0} param_src:var:{0} aop:| param_src:var:____smarttemp2", temp)));
+						templist.Add(new Element(e.realLineNumber, string.Format("o compute param_dest:var:{2} param_src:var:{2} aop:| param_src:{0}:{1}", type4 , strByte, temp)));
 						
 						switch(e.command){
 						case TSKCommand.COMMAND.COMPUTE:
 						case TSKCommand.COMMAND.LOAD:
 						case TSKCommand.COMMAND.WAIT:
 							_srcList.InsertRange(i,templist);
-							e.paramList[j] = string.Format("{0}:var:____smarttemp1",Tool.SplitColon(e.paramList[j])[0]);
+							i += templist.Count;
+							e.paramList[j] = string.Format("{0}:var:{1}",Tool.SplitColon(e.paramList[j])[0], temp);
 							break;
 						case TSKCommand.COMMAND.IF:
 						case TSKCommand.COMMAND.ELSEIF:
@@ -112,22 +115,29 @@ public class TSKCompiler{
 							int ii = i+1;
 							if(_srcList.Count <= ii) break;
 							if(_srcList[ii].command == TSKCommand.COMMAND.BEGIN){
-								for(int k = ii ; k < _srcList.Count ; k++){
-									if(_srcList[k].command == TSKCommand.COMMAND.END){
+								for(int k = ii, depth = 0 ; k < _srcList.Count ; k++){
+									if(_srcList[k].command == TSKCommand.COMMAND.BEGIN) depth++;
+									if(_srcList[k].command == TSKCommand.COMMAND.END && --depth == 0){
 										_srcList.InsertRange(k,templist);
 										break;
 									}
 								}
 							}
 							else{
-								int k = i+1;
-								if(_srcList.Count <= k) break;
+								int k = i+2;
+								if(_srcList.Count < k) break;
 								_srcList.Insert(k,new Element("o end"));
 								_srcList.InsertRange(k,templist);
 								_srcList.Insert(ii,new Element("o begin"));
 							}
-							_srcList.InsertRange(i,templist);
-							e.paramList[j] = string.Format("{0}:var:____smarttemp1",Tool.SplitColon(e.paramList[j])[0]);
+							int head = i;
+							for(int depth = 0; e.command == TSKCommand.COMMAND.ELSEIF && (depth > 0 || _srcList[head].command != TSKCommand.COMMAND.IF); head--){
+								if(_srcList[head].command == TSKCommand.COMMAND.END) depth++;
+								if(_srcList[head].command == TSKCommand.COMMAND.BEGIN) depth--;
+							}
+							_srcList.InsertRange(head,templist);
+							i += templist.Count;
+							e.paramList[j] = string.Format("{0}:var:{1}",Tool.SplitColon(e.paramList[j])[0], temp);
 							break;
 						}
 					}
@@ -284,6 +294,7 @@ public class TSKCompiler{
 	public static string setMotionCtrlToASMParam(string id, string itemidx) {
 		string pre = "dev_cc ";
 		HwMap.Item mapItem = HwProperty.FindControllerItem(itemidx);
+		if (mapItem == null) return null;
 		int len = int.Parse(mapItem.length);
 		if (TSKCommon.PlatformVersion == "1.0") { 
 			pre += "w 200 " ;

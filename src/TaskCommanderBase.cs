@@ -237,7 +237,7 @@ public abstract class TaskCommanderBase : MonoBehaviour
 	{
 		double ret = -1;
 
-		double.TryParse(_DownloadFirmwareVersion, out ret);
+		double.TryParse(_DownloadFirmwareVersion, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out ret);
 
 		return ret;
 	}

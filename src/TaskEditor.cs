@@ -449,13 +449,19 @@ public class TaskEditor : GUIMainBase
         }
         UnityEngine.Debug.Log("Open Task File :" + filePath);
 
-		FileStream fs = new FileStream(filePath, FileMode.Open);
+		FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
         StreamReader sr = new StreamReader(fs, System.Text.Encoding.UTF8);
 		TSKCommon.currentSourceName = Path.GetFileName(filePath);
 
-		_LoadSource(sr);
-		fs.Close();
-		sr.Close();
+		try
+		{
+			_LoadSource(sr);
+		}
+		finally
+		{
+			fs.Close();
+			sr.Close();
+		}
 
 		homeWindow.recentProjectWindow.ApplyRecentFile(filePath);
 	}
@@ -489,7 +495,7 @@ public class TaskEditor : GUIMainBase
             return;
         }
 
-        _fileFullPath = _fileFullPath.EndsWith(".tsk") ? _fileFullPath.Replace(".tsk", ".tskx") : _fileFullPath;
+        _fileFullPath = _fileFullPath.EndsWith(".tsk") ? _fileFullPath + "x" : _fileFullPath;
         UnityEngine.Debug.LogWarning(_fileFullPath);
         System.Action save = () =>
         {
@@ -674,6 +680,7 @@ public class TaskEditor : GUIMainBase
 			imageStream.Add(bytes);
 			File.WriteAllBytes(path, bytes);
 		}
+		foreach (Texture2D image in printImages) Destroy(image);
 		printImages.Clear();
 
 		printTargetWindow.ClearScreen();

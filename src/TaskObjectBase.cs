@@ -18,7 +18,7 @@ public abstract class TaskObjectBase : CachedComponentBase
             {
                 _cachedTexture = GetComponent<UITexture>();
 
-                OnCachedGameObject();
+                OnCachedTexture();
             }
 
             return _cachedTexture;
@@ -48,7 +48,7 @@ public abstract class TaskObjectBase : CachedComponentBase
             {
                 _cachedCollider = GetComponent<Collider>();
 
-                OnCachedGameObject();
+                OnCachedCollider();
             }
 
             return _cachedCollider;

@@ -274,7 +274,7 @@ public class TreeNode
 			if(ret==0) 
 			{
 				ret = children[i].walkChildren(callbackHandler);
-				if(ret>2)
+				if(ret>=2)
 				{
 					return ret;
 				}

@@ -124,10 +124,10 @@ public class UIList3 : UIItemsRootControl
 	protected override void OnAwake()
 	{
 		base.OnAwake();
-		arrowUpKey.onProcess = () => _ArrowKey(-_Columns);
-		arrowDownKey.onProcess = () => _ArrowKey(_Columns);
-		arrowLeftKey.onProcess = () => _ArrowKey(-1);
-		arrowRightKey.onProcess = () => _ArrowKey(1);
+		arrowUpKey.onProcess = () => _ArrowKey(direction == Direction.Horizontal ? -1 : -_Columns);
+		arrowDownKey.onProcess = () => _ArrowKey(direction == Direction.Horizontal ? 1 : _Columns);
+		arrowLeftKey.onProcess = () => _ArrowKey(direction == Direction.Horizontal ? -_Columns : -1);
+		arrowRightKey.onProcess = () => _ArrowKey(direction == Direction.Horizontal ? _Columns : 1);
 		pageUpKey.onProcess = () => _PageKey(-1);
 		pageDownKey.onProcess = () => _PageKey(1);
 		if (scrollbar != null)
@@ -275,7 +275,7 @@ public class UIList3 : UIItemsRootControl
 	private void _Delete(int itemIndex)
 	{
 		UIItemBase item = items[itemIndex];
-		PickedItems.Remove(item);
+		ForceMultiPick(item, SelectedState.Deselected, false);
 		items.RemoveAt(itemIndex);
 		Pooler.ReleaseObject(item);
 	}

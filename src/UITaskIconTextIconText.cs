@@ -15,6 +15,7 @@ public class UITaskIconTextIconText : UITaskElement
     private UISprite _background2;
     
     Color _idleColor;
+    Color _idleColor2;
 
     public void SetBackground2Active(bool active)
 	{
@@ -85,6 +86,7 @@ public class UITaskIconTextIconText : UITaskElement
         _text.color = dualElement.textColor;
         _text2.color = dualElement.textColor2;
         _idleColor = dualElement.textColor;
+        _idleColor2 = dualElement.textColor2;
 
         float textSize = _text.relativeSize.x * _text.CachedTransform.localScale.y + fontMargin;
         float textSize2 = _text2.relativeSize.x * _text2.CachedTransform.localScale.y + fontMargin;
@@ -122,7 +124,7 @@ public class UITaskIconTextIconText : UITaskElement
     {
         base.OnDepickParentLine();
         _text.color = _idleColor;
-        _text2.color = _idleColor;
+        _text2.color = _idleColor2;
 		SetBackground2Active(true);
     }
 }

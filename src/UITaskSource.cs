@@ -216,7 +216,7 @@ public class UITaskSource : UIList3
 
 		OnFocused(taskElement.ParentLine.ItemIndex, taskElement.columnIndex, cached);
 
-		if(UITaskLine.Focused.ItemIndex != taskElement.ParentLine.ItemIndex)
+		if(UITaskLine.Focused == null || UITaskLine.Focused.ItemIndex != taskElement.ParentLine.ItemIndex)
 		{
 			TaskEditor.Source.Pick(taskElement.ParentLine, SelectedState.Selected1);
 		}
@@ -1901,7 +1901,7 @@ public class UITaskSource : UIList3
 								element.fromString(content_split[1]);
 								copiedList.Add(element);
 							}
-							else if (content_split[1] == "Block")
+							else if (content_split[0] == "Block")
 							{
 								Debug.Log("block copy");
 							}

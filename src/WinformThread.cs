@@ -45,6 +45,7 @@ public class WinformThread
 			{
 			}
 		});
+		thread.TrySetApartmentState(ApartmentState.STA);	//the file dialogs run on a single-threaded apartment only
 		thread.IsBackground = true;
 		thread.Name = "Dialog";
 		thread.Start();

@@ -93,8 +93,9 @@ public class DownloadTests
 		Assert.Equal(port, PlatformPluginsManager.Selected);
 	}
 
-	//the download panel's button; the image the controller saved is the compiled task padded to 63 bytes with FF, and its byte sum
-	private static void Download(string version, string platform, string firmware)
+	//the download panel's button; the image the controller saved is the compiled task padded to 63 bytes with FF, and its byte sum.
+	//A firmware older than the controller needs is refused: no image.
+	private static void Download(string version, string platform, string firmware, bool accepted = true)
 	{
 		using (Line line = new Line(platform, firmware))
 		using (TestScene scene = TestScene.OnTask("download", version, platform, "o main", "o begin", "o load param_dest:var:a param_src:dec_num:5", "o end"))
@@ -106,6 +107,8 @@ public class DownloadTests
 			TaskCommanderBase.Current.onDownload = () => done = true;
 			panel.downloadButton.SendMessage("OnClick");
 			Until(scene, () => done, 20);
+			Assert.Equal(accepted, File.Exists(Path.Combine(line.Folder, "task.bin")));
+			if (!accepted) return;
 
 			List<byte> image = TSKCompiler.binList.ToList();
 			Assert.NotEmpty(image);
@@ -128,6 +131,17 @@ public class DownloadTests
 	public void ATaskIsDownloadedToACM530WithStrings()
 	{
 		Download("1.0", "CM-530", "1.1968");
+		//read alike where the locale writes a decimal comma
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Download("1.0", "CM-530", "1.19", false);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	//the port chosen before (the recentDevice setting); the monitor shows what the controller prints and sends RC-100 keys
@@ -149,6 +163,11 @@ public class DownloadTests
 
 				line.Device.Send("hello robot\r\n");
 				Until(scene, () => monitor.printList.GetColumns<string>(0).Any(text => text.Contains("hello robot")), 5);
+				//a word that comes in two reads is shown whole
+				line.Device.Send("wor");
+				Until(scene, () => monitor.printList.GetColumns<string>(0).Any(text => text.StartsWith("wor")), 5);
+				line.Device.Send("ld\r\n");
+				Until(scene, () => monitor.printList.GetColumns<string>(0).Any(text => text.StartsWith("world")), 5);
 
 				monitor.directionUpBtn.SendMessage("OnPress", true);
 				Until(scene, () => line.Log.Contains("RC-100: U"), 5);

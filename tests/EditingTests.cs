@@ -102,6 +102,13 @@ public class EditingTests
 			Click(2);
 			TestScene.Keys(KeyCode.LeftControl, KeyCode.X);
 			Assert.Equal(lines[3], TestScene.Source()[2]);
+
+			//the lines of a copy are pasted, a copied block among them is passed over
+			string line = "o load param_dest:var:c param_src:dec_num:3";
+			GUIUtility.systemCopyBuffer = TaskEditor.Source.copiedFormat + "\nLine(@)" + line + "\nBlock(@)" + line + "\n";
+			Click(2);
+			TestScene.Keys(KeyCode.LeftControl, KeyCode.V);
+			Assert.Equal(new[] { line, lines[2] }, TestScene.Source().Skip(2).Take(2));
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}

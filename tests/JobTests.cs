@@ -57,6 +57,9 @@ public class JobTests
 		using (TestScene scene = new TestScene())
 		{
 			TaskEditor editor = scene.editor;
+			//a language without a folder for one of the categories has the others
+			ExampleLanguagePack pack = new ExampleLanguagePack("en", "BuiltInExample", new[] { "BIOLOID", "MINI" }, new Texture2D[2], new Texture2D[2]);
+			Assert.Equal(new[] { "BIOLOID" }, pack.categories.Select(c => c.productName));
 			editor.OnClickExampleTab();
 			BuiltInExamplesWindow examples = editor.homeWindow.builtInExampleWindow;
 			examples.exampleCategoryList.Pick(1, SelectedState.Selected1);
@@ -278,6 +281,21 @@ public class JobTests
 		}
 	}
 
+	//a page of the picture ends before a line whose wrapped rest would pass its last row; the next page begins with it
+	[Fact]
+	public void APageOfTheListingsPictureEndsBeforeALineThatWrapsPastIt()
+	{
+		string condition = string.Join(" rop:&& ", Enumerable.Range(0, 30).Select(k => "param_src:var:variable" + k + " lop:== param_src:dec_num:" + k));
+		string load = "o load param_dest:var:a param_src:dec_num:1";
+		using (TestScene scene = OpenTask(new[] { "o main", "o begin" }.Concat(Enumerable.Repeat(load, 45)).Concat(new[] { "o if " + condition + " rop:then", load, "o end" }).ToArray()))
+		{
+			SourceImageCaptureWindow capture = scene.editor.printTargetWindow;
+			Assert.Equal(47, capture.LoadTaskSourceImage(0));
+			PlayerLoop.Step();
+			Assert.Equal(47, capture.itemRoot.GetComponentsInChildren<UIPrintLine>(true).Max(line => line.lineNumber));
+		}
+	}
+
 	[Fact]
 	public void TheContextMenuOfARightClickedLineDisablesAndClearsIt()
 	{
@@ -316,14 +334,26 @@ public class JobTests
 	[Fact]
 	public void TheRC100OperandWindowShowsTheButtonsOfTheLinesValue()
 	{
-		using (TestScene scene = OpenTask("o main", "o begin", "o if param_src:cm:1010 lop:== param_src:rc100_num:17 rop:then", "o end"))
+		using (TestScene scene = OpenTask("o main", "o begin", "o if param_src:cm:1010 lop:== param_src:rc100_num:17 rop:then", "o load param_dest:cm:1002 param_src:dec_num:5", "o end"))
 		{
 			TaskEditor.Source.Pick(2, SelectedState.Selected1);
 			Focus(2, 4);
+			DeviceVariableWindow operand = scene.editor.programWindow.deviceVariableWindow;
 			scene.editor.programWindow.workspaceWindow.EditBlock();
 			scene.Seconds(0.1f);
-			ParamRC100ButtonWindow rc100 = (ParamRC100ButtonWindow)scene.editor.programWindow.deviceVariableWindow.currentWindow;
+			ParamRC100ButtonWindow rc100 = (ParamRC100ButtonWindow)operand.currentWindow;
 			Assert.Equal(new[] { true, false, false, false, true, false }, rc100.buttons.Take(6).Select(b => b.IsChecked));
+			operand.cancelButton.SendMessage("OnClick");
+
+			//the timer window is set for the category picked, not the one the line holds
+			TaskEditor.Source.Pick(3, SelectedState.Selected1);
+			Focus(3, 2);
+			scene.editor.programWindow.workspaceWindow.EditBlock();
+			operand.categoryList.Pick(operand.categoryList.GetColumns<string>((int)Index.ParameterCate.Key).ToList().IndexOf("timer_num"), SelectedState.Selected1);
+			scene.Seconds(0.1f);
+			ParamTimerWindow timer = (ParamTimerWindow)operand.currentWindow;
+			Assert.Equal(UIString.Time.SecondStr, timer.timerUnitLabel.text);
+			Assert.False(timer.specialMelodyButton.CachedGameObject.activeSelf);
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}

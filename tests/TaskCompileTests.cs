@@ -206,6 +206,27 @@ public class TaskCompileTests
 			"compute var ____smarttemp1 var ____smarttemp1 | const 1",
 			"load var a var ____smarttemp1",
 		}, TSKCompiler.asmList.Skip(3).Take(7));
+
+		Compile("OpenCM7.0", "2.0", "o main", "o begin",
+			"o compute param_dest:var:a param_src:scrpos0_num:1,b,3,4 aop:+ param_src:scrpos0_num:5,6,7,c",
+			"o while param_src:var:a lop:< param_src:scrpos0_num:1,b,3,4 rop:then", "o begin",
+			"o if param_src:var:a lop:== param_src:dec_num:1 rop:then", "o begin", "o load param_dest:var:b param_src:dec_num:2", "o end",
+			"o load param_dest:var:c param_src:dec_num:3", "o end",
+			"o if param_src:var:a lop:== param_src:scrpos0_num:1,b,3,4 rop:then", "o load param_dest:var:b param_src:dec_num:2",
+			"o elseif param_src:var:a lop:== param_src:scrpos0_num:5,6,7,c rop:then", "o load param_dest:var:b param_src:dec_num:4",
+			"o end");
+		List<string> asm = TSKCompiler.asmList;
+		Assert.Empty(TSKCompiler.errorList);
+		//two packed operands of a line, each computed into a variable of its own
+		Assert.Equal(new[] { "compute var ____smarttemp6 var ____smarttemp6 | const 1", "compute var a var ____smarttemp6 + var ____smarttemp5" },
+			asm.Skip(asm.IndexOf("compute var a var ____smarttemp6 + var ____smarttemp5") - 1).Take(2));
+		Assert.Contains("compute var ____smarttemp5 var ____smarttemp5 | const 5", asm);
+		//a loop computes its operand again at its own end, after the block inside it
+		Assert.Equal(new[] { "load var c const 3", "compute var ____smarttemp4 const 4 * const 16777216" }, asm.Skip(asm.IndexOf("load var c const 3")).Take(2));
+		//an if and its elseif compute their operands before the if; the statement of an if without begin is in its block
+		Assert.Equal(new[] { "compute var ____smarttemp3 var ____smarttemp3 | const 1", "if var a == var ____smarttemp3 then jump 48start_block",
+			"elseif var a == var ____smarttemp1 then jump 58start_block", "jump 68end_block", "label 48start_block", "load var b const 2",
+			"compute var ____smarttemp3 const 4 * const 16777216" }, asm.Skip(asm.IndexOf("if var a == var ____smarttemp3 then jump 48start_block") - 1).Take(7));
 	}
 
 	[Fact]
