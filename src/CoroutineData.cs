@@ -6,6 +6,6 @@ public abstract class CoroutineData<T>
 
     public sealed override string ToString()
     {
-        return data.ToString();
+        return data == null ? string.Empty : data.ToString();
     }
 }

@@ -123,6 +123,6 @@ public class Element
 	}
 
 	public override int GetHashCode() {
-		return base.GetHashCode();
+		return (int)command;
 	}
 }

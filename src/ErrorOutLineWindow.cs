@@ -114,7 +114,7 @@ public class ErrorOutLineWindow : ResultWindow
     private void _UpdateProgrameResult(int maxProgramSize, int programSize)
     {
         programCountLabel.text = programSize > 0 ? string.Format("{0}/{1}", programSize, maxProgramSize) : "-";
-        programPercentLabel.text = programSize > 0 ? ((float)programSize / (float)maxProgramSize * 100).ToString("f2") : "-";
+        programPercentLabel.text = programSize > 0 && maxProgramSize > 0 ? ((float)programSize / (float)maxProgramSize * 100).ToString("f2") : "-";
 
         if (programSize > maxProgramSize)
         {

@@ -47,6 +47,7 @@ public class HwMap
 					XmlNodeList childNodes3 = xmlNode.ChildNodes;
 					for (int k = 0; k < childNodes3.Count; k++)
 					{
+						if (childNodes3[k].NodeType != XmlNodeType.Element) continue;
 						string value = childNodes3[k].Attributes["port"].Value;
 						string value2 = childNodes3[k].Attributes["item"].Value;
 						auxPorts.Add(new AuxPort

@@ -20,6 +20,7 @@ public class ParamMotorPositionWindow : ParamConstantWindowBase
             set
             {
                 _binary = value;
+                dataLabel.text = DataString;
             }
         }
 

@@ -7,7 +7,7 @@ public class ParamRC100ButtonWindow : ParamButtonCombineWindowBase
 
     public override void DefaultKeyFocus()
     {
-        buttons[9].KeyFocus();
+        buttons[currentCategory == "rc100z_num" ? 9 : 7].KeyFocus();
     }
 
     protected override void InitUi()

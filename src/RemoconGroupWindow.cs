@@ -7,6 +7,8 @@ public class RemoconGroupWindow : SubWindowBase
     public RemoconJoyStickWindow joystickWindow;
     public RemoconSensorWindow sensorWindow;
 
+    private bool _autoDisconnecting;
+
     public override void OnLoadData()
     {
         buttonsWindow.OnLoadData();
@@ -59,8 +61,9 @@ public class RemoconGroupWindow : SubWindowBase
             isTransmitSuccess = RC100.Transmit();
         }
 
-        if (BluetoothBase.IsConnected == false || isTransmitSuccess == false)
+        if ((BluetoothBase.IsConnected == false || isTransmitSuccess == false) && !_autoDisconnecting)
         {
+            _autoDisconnecting = true;
             GUIMain.StartCoroutine(AutoDisconnect());
         }
     }
@@ -69,6 +72,7 @@ public class RemoconGroupWindow : SubWindowBase
     {
         yield return GUIMain.StartCoroutine(DisconnectPortAsync());
         Close();
+        _autoDisconnecting = false;
         GUIMain.portWindow.Open();
     }
 

@@ -77,6 +77,7 @@ public class UIDragListItem : UIListItem3
         itemsRootControl.PickProcess(this);
 
         _isDragging = true;
+        _inBoundary = true;     //the cursor is the default one, as over the drop area
 
         draggingObject = new GameObject("Block Clone");
         draggingObject.AddComponent<UIPanel>();

@@ -167,7 +167,7 @@ public class UINumericInputEx : UIInput
 
         if (text.Length > 1)
         {
-            var intFixedText = long.Parse(text).ToString();
+            var intFixedText = System.Numerics.BigInteger.Parse(text).ToString();
             if (text.Length != intFixedText.Length)
             {
                 text = intFixedText;
@@ -312,7 +312,7 @@ public class UINumericInputEx : UIInput
                 break;
 
             case NumericUiType.Degree:
-                labelText = ((long)outputText).ToString("0.00 d");
+                labelText = outputText.ToString("0.00 d");
                 break;
 
             case NumericUiType.Hex:

@@ -138,7 +138,7 @@ public class UIPreview : CachedComponentBase
 			title.text = previewItem.title;
 			title.SendMessage("Localize", UnityEngine.SendMessageOptions.DontRequireReceiver);
 		}
-		if (subTitle != null && !string.IsNullOrEmpty(previewItem.title))
+		if (subTitle != null && !string.IsNullOrEmpty(previewItem.subTitle))
 		{
 			subTitle.text = previewItem.subTitle;
 			subTitle.SendMessage("Localize", UnityEngine.SendMessageOptions.DontRequireReceiver);

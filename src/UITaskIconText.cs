@@ -90,6 +90,6 @@ public class UITaskIconText : UITaskElement
     {
         base.OnDepickParentLine();
         _text.color = _idleTextColor;
-		SetBackground2Active(true);
+		SetBackground2Active(background.enabled);
     }
 }

@@ -48,6 +48,6 @@ public class UpdateCheck
 	public void ExcuteUpdate()
 	{
 		if (File.Exists(UpdatorPath))
-			Process.Start(UpdatorPath);
+			using (Process.Start(UpdatorPath)) { }
 	}
 }
