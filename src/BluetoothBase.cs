@@ -621,7 +621,7 @@ public abstract class BluetoothBase
 		}
 	}
 
-	public IEnumerator WriteDxlAsnyc( CoroutineCommResult result, int id, int address, int length, byte[] txParam )
+	public IEnumerator WriteDxlAsync( CoroutineCommResult result, int id, int address, int length, byte[] txParam )
 	{
 		byte[] txPacket = new byte[ length + 12 ];
 		CoroutineByteArray rxPacket = new CoroutineByteArray( 12 );
@@ -640,14 +640,14 @@ public abstract class BluetoothBase
 	public IEnumerator WriteByteAsync( CoroutineCommResult result, int id, int address, int txParam )
 	{
 		byte[] data = new byte[] { (byte) txParam };
-		yield return mono.StartCoroutine( WriteDxlAsnyc( result, id, address, 1, data ) );
+		yield return mono.StartCoroutine( WriteDxlAsync( result, id, address, 1, data ) );
 
 	}
 
 	public IEnumerator WriteWordDxlAsync( CoroutineCommResult result, int id, int address, int txParam )
 	{
 		byte[] data = new byte[] { Dynamixel.getLowByte( (short) txParam ), Dynamixel.getHighByte( (short) txParam ) };
-		yield return mono.StartCoroutine( WriteDxlAsnyc( result, id, address, 2, data ) );
+		yield return mono.StartCoroutine( WriteDxlAsync( result, id, address, 2, data ) );
 	}
 
 	public IEnumerator ReadDxlAsync( CoroutineCommResult result, int id, int address, int length, CoroutineByteArray rxParam )
@@ -841,17 +841,17 @@ public abstract class BluetoothBase
 	
 	public IEnumerator ParseReceivedData( CoroutineStringArray rxStringArray )
 	{
-		CoroutineString recieved = new CoroutineString();
+		CoroutineString received = new CoroutineString();
 		List<string> parsed = new List<string>();
 
-		yield return mono.StartCoroutine( ReadToAsync( recieved, null, new string[] { "{" } ) );
-		if( recieved.data == null )
+		yield return mono.StartCoroutine( ReadToAsync( received, null, new string[] { "{" } ) );
+		if( received.data == null )
 		{
 			yield break;
 		}
 
-		yield return mono.StartCoroutine( ReadToAsync( recieved, null, new string[] { "}" } ) );
-		if( recieved.data == null )
+		yield return mono.StartCoroutine( ReadToAsync( received, null, new string[] { "}" } ) );
+		if( received.data == null )
 		{
 			yield break;
 		}
@@ -859,15 +859,15 @@ public abstract class BluetoothBase
 		{
 			string splited;
 
-			if( recieved.data.Contains( "[" ) &&
-				recieved.data.Contains( "]" ) )
+			if( received.data.Contains( "[" ) &&
+				received.data.Contains( "]" ) )
 			{
-				int idx1 = recieved.data.IndexOf( "[" );
-				int idx2 = recieved.data.IndexOf( "]" );
+				int idx1 = received.data.IndexOf( "[" );
+				int idx2 = received.data.IndexOf( "]" );
 				if( idx1 < idx2 )
 				{
-					splited = recieved.data.Substring( idx1 + 1, idx2 - idx1 - 1 );
-					recieved.data = recieved.data.Remove( 0, idx2 + 1 );
+					splited = received.data.Substring( idx1 + 1, idx2 - idx1 - 1 );
+					received.data = received.data.Remove( 0, idx2 + 1 );
 				}
 				else
 				{
@@ -877,8 +877,8 @@ public abstract class BluetoothBase
 			}
 			else
 			{
-				if( recieved.data.Contains( "[" ) ||
-					recieved.data.Contains( "]" ) )
+				if( received.data.Contains( "[" ) ||
+					received.data.Contains( "]" ) )
 				{
 					rxStringArray.data = null;
 					yield break;

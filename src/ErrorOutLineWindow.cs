@@ -50,7 +50,7 @@ public class ErrorOutLineWindow : ResultWindow
 
         _UpdateVariableResult(0, 0);
         _UpdateCallbackResult(0, 0);
-        _UpdateProgrameResult(0, 0);
+        _UpdateProgramResult(0, 0);
         _CheckNavigationButton();
     }
 
@@ -86,7 +86,7 @@ public class ErrorOutLineWindow : ResultWindow
 
         _UpdateVariableResult(maxVariableSize, variableSize);
         _UpdateCallbackResult(maxCallbackSize, callbackSize);
-        _UpdateProgrameResult(maxProgramSize, programSize);
+        _UpdateProgramResult(maxProgramSize, programSize);
 
         _UpdateErrorMessage(TSKCompiler.errorList);
     }
@@ -111,7 +111,7 @@ public class ErrorOutLineWindow : ResultWindow
             TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, SingletonBase<Localization>.Instance.Get("msg_MaximumCallback")));
         }
     }
-    private void _UpdateProgrameResult(int maxProgramSize, int programSize)
+    private void _UpdateProgramResult(int maxProgramSize, int programSize)
     {
         programCountLabel.text = programSize > 0 ? string.Format("{0}/{1}", programSize, maxProgramSize) : "-";
         programPercentLabel.text = programSize > 0 && maxProgramSize > 0 ? ((float)programSize / (float)maxProgramSize * 100).ToString("f2") : "-";

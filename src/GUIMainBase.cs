@@ -657,7 +657,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
             () =>
                 {
                     if (!Application.isEditor)
-                        UpdateCheck.Instance.ExcuteUpdate();
+                        UpdateCheck.Instance.ExecuteUpdate();
                     else
                         Debug.Log("Start Update");
                 };
@@ -684,7 +684,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
                 () =>
                     {
                         if (!Application.isEditor)
-                            UpdateCheck.Instance.ExcuteUpdate();
+                            UpdateCheck.Instance.ExecuteUpdate();
                         else                        
                             Debug.Log("Start Update");
                         

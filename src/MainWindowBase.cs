@@ -15,7 +15,7 @@ public abstract class MainWindowBase : Window, ITutorialOperator
 	}
 	#endregion 
 
-	#region ITutroialOperator
+	#region ITutorialOperator
 	public TutorialWindow tutorialWindow;
 
 	private bool _tutorialHide;

@@ -296,9 +296,9 @@ public class MonitoringWindow : MainWindowBase
         for (int i = 0; i < inputHeap.Count; ++i)
         {
             string printText                = (i == 0) ? ((string)targetItem.attributes[0]) + inputHeap[i] : inputHeap[i];
-            var borderSpilt                 = _CalculateBorderAndSpiltLine(printText);
+            var borderSplit                 = _CalculateBorderAndSplitLine(printText);
             
-            for (int k = 0; k < borderSpilt.Count; ++k)
+            for (int k = 0; k < borderSplit.Count; ++k)
             {
                 if (!(i == 0 && k == 0 && targetItem != null))
                 {
@@ -306,7 +306,7 @@ public class MonitoringWindow : MainWindowBase
                     _CheckMaxLine();
                 }
                 
-                targetItem.attributes[0]    = borderSpilt[k];
+                targetItem.attributes[0]    = borderSplit[k];
                 printList.Bind(_lineIndex++, targetItem);
             }
         }
@@ -319,7 +319,7 @@ public class MonitoringWindow : MainWindowBase
         Debug.LogWarning("removeCount : " + removeCount);
     }
     
-    private System.Collections.Generic.List<string> _CalculateBorderAndSpiltLine(string inputData)
+    private System.Collections.Generic.List<string> _CalculateBorderAndSplitLine(string inputData)
     {
         var newTempLines                    = new System.Collections.Generic.List<string>();
         var size                            = (string.IsNullOrEmpty(inputData)) ? Vector2.one : _TargetLabel.font.CalculatePrintedSize(inputData, _TargetLabel.symbolStyle);

@@ -62,10 +62,10 @@ public abstract class ParamButtonCombineWindowBase : ParamWindowBase
     {
         for (int i = 0; i < buttons.Length; i++) {
             if (buttons[i].IsEnabled) {
-                decimal comparisionValue = ValueShift(i);
-                if ((decimal)((long)value & (long)comparisionValue) == comparisionValue) {
+                decimal comparisonValue = ValueShift(i);
+                if ((decimal)((long)value & (long)comparisonValue) == comparisonValue) {
                     buttons[i].IsChecked = true;
-                    Value += comparisionValue;
+                    Value += comparisonValue;
                 }
             }
         }

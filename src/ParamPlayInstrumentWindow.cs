@@ -74,25 +74,25 @@ public class ParamPlayInstrumentWindow : ParamWindowBase
         }
 
         string str = Param1String;
-        UInt32 paraseInst = 0;
+        UInt32 parsedParam = 0;
 
-        if (UInt32.TryParse(str, out paraseInst))
+        if (UInt32.TryParse(str, out parsedParam))
         {
-            int tempInst = (int)((paraseInst & 0x00FF0000) >> 16) - 1;
+            int tempInst = (int)((parsedParam & 0x00FF0000) >> 16) - 1;
             if (tempInst < 0 || tempInst >= instrumentList.items.Count)
             {
                 tempInst = 0;
             }
             instrumentList.selection = instrumentList.items[(int)tempInst];
 
-            tempInst = (int)((paraseInst & 0x0000FF00) >> 8) - 1;
+            tempInst = (int)((parsedParam & 0x0000FF00) >> 8) - 1;
             if (tempInst < 0 || tempInst >= octaveList.items.Count)
             {
                 tempInst = 2;
             }
             octaveList.selection = octaveList.items[(int)tempInst];
 
-            tempInst = (int)(paraseInst & 0x000000FF) - 1;
+            tempInst = (int)(parsedParam & 0x000000FF) - 1;
             if (tempInst < 0 || tempInst >= scaleList.items.Count)
             {
                 tempInst = 0;

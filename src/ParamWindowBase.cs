@@ -30,7 +30,7 @@ public abstract class ParamWindowBase : Window
     public static string currentSubCategory;
 
     public string[] possibleKeys;
-    public int parammeterCount;
+    public int parameterCount;
     protected string[] _currentParamToken;
 
     protected bool CategoryIsNotMatch { get { return _currentParamToken == null || currentCategory != _currentParamToken[1]; } }
@@ -39,7 +39,7 @@ public abstract class ParamWindowBase : Window
     protected bool Param1IsEmpty { get { return string.IsNullOrEmpty(Param1String); } }
     protected bool Param1IsNotNumber { get { decimal result; return !decimal.TryParse(Param1String, out result); } }
     protected string Param2String { get { return _currentParamToken[3]; } }
-    protected decimal GetParam2Number { get { return decimal.Parse(Param2String); } }
+    protected decimal Param2Number { get { return decimal.Parse(Param2String); } }
     protected bool Param2IsEmpty { get { return string.IsNullOrEmpty(Param2String); } }
     protected bool Param2IsNotNumber { get { decimal result; return !decimal.TryParse(Param2String, out result); } }
     protected string Param3String { get { return _currentParamToken[4]; } }
@@ -65,7 +65,7 @@ public abstract class ParamWindowBase : Window
     {
         Open();
         _currentParamToken = paramToken;
-        SetReturnParamInit(parammeterCount);
+        SetReturnParamInit(parameterCount);
         InitUi();
         SetParamUi();
     }
@@ -73,7 +73,7 @@ public abstract class ParamWindowBase : Window
     public void RefreshWindow(string[] paramToken)
     {
         _currentParamToken = paramToken;
-        SetReturnParamInit(parammeterCount);
+        SetReturnParamInit(parameterCount);
         InitUi();
         SetParamUi();
     }

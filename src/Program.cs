@@ -73,7 +73,7 @@ public class Program
 			home.builtInExampleWindow, home.recentProjectWindow, home.settingWindow, home.aboutWindow);
 
 		ProgrammingWindow program = editor.programWindow;
-		_Tabs(program.outlineTabGroup, null, program.instuctionWindow, program.variableWindow, program.functionWindow, program.searchWindow, program.errorWindow);
+		_Tabs(program.outlineTabGroup, null, program.instructionWindow, program.variableWindow, program.functionWindow, program.searchWindow, program.errorWindow);
 		_Tabs(editor.controllerWindow.versionTab, null, null, null);
 		UITaskSource source = program.workspaceWindow.source;
 		source.indexList.master = source;
@@ -342,7 +342,7 @@ public class Program
 	{
 		T window = (T)_Make(typeof(T), host, typeof(T).Name);
 		_Owner(window, host.GetComponent<DeviceVariableWindow>());
-		window.parammeterCount = parameterCount;
+		window.parameterCount = parameterCount;
 		if (keys.Length > 0) window.possibleKeys = keys;
 		return window;
 	}

@@ -8,7 +8,7 @@ public class ProgrammingWindow : MainWindowBase
     public DeviceVariableWindow     deviceVariableWindow;
     public UITabButtonGroup         outlineTabGroup;
 
-    public InstructionOutLineWindow instuctionWindow;
+    public InstructionOutLineWindow instructionWindow;
     public VariableOutLineWindow    variableWindow;
     public FunctionOutLineWindow    functionWindow;
     public FindOutLineWindow        searchWindow;
@@ -31,7 +31,7 @@ public class ProgrammingWindow : MainWindowBase
     {
         workspaceWindow.OnRegisterEvent();
         deviceVariableWindow.OnRegisterEvent();
-        instuctionWindow.OnRegisterEvent();
+        instructionWindow.OnRegisterEvent();
         variableWindow.OnRegisterEvent();
         functionWindow.OnRegisterEvent();
         searchWindow.OnRegisterEvent();
@@ -52,14 +52,14 @@ public class ProgrammingWindow : MainWindowBase
         
         Action checkButtonEnable = () => {
             bool isPicked                   = TaskEditor.Source.IsPicked;
-            string foramt                   = ClipboardHelper.GetFormat();
+            string format                   = ClipboardHelper.GetFormat();
             
             if (cutButtonEnable)
                 cutButton.IsEnabled         = isPicked;
             if (copyButtonEnable)
                 copyButton.IsEnabled        = isPicked;
             if (pasteButtonEnable)
-                pasteButton.IsEnabled       = (isPicked && foramt == TaskEditor.Source.copiedFormat);
+                pasteButton.IsEnabled       = (isPicked && format == TaskEditor.Source.copiedFormat);
         };
         
         if (cutButtonEnable || copyButtonEnable || pasteButtonEnable)
@@ -72,7 +72,7 @@ public class ProgrammingWindow : MainWindowBase
         }
 
         
-        instuctionWindow.onClose            = () =>
+        instructionWindow.onClose            = () =>
         {
             TaskEditor.Source.ChangeViewRange(true);
             outlineTabGroup.tabList[0].SelectedState = SelectedState.Deselected;
@@ -102,7 +102,7 @@ public class ProgrammingWindow : MainWindowBase
             outlineTabGroup.tabList[4].SelectedState = SelectedState.Deselected;
         };
         
-        instuctionWindow.onOpen             = () =>
+        instructionWindow.onOpen             = () =>
         {
             TaskEditor.Source.ChangeViewRange(false);
         };
@@ -132,7 +132,7 @@ public class ProgrammingWindow : MainWindowBase
     {
         workspaceWindow.OnLoadData();
         deviceVariableWindow.OnLoadData();
-        instuctionWindow.OnLoadData();
+        instructionWindow.OnLoadData();
         variableWindow.OnLoadData();
         functionWindow.OnLoadData();
         searchWindow.OnLoadData();

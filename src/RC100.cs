@@ -96,7 +96,7 @@ public static class RC100
         CheckState(false);
     }
 
-    public static void DirectionAssgin(ButtonFlag buttonFlag)
+    public static void DirectionAssign(ButtonFlag buttonFlag)
     {
         directionKey = (int)buttonFlag;
         CheckState(false);

@@ -98,8 +98,8 @@ public class RecentProjectWindow : SubWindowBase
 			UIExampleListItem item = recentFileList.AddItem() as UIExampleListItem;
 			recentFileList.Bind(i, data);
 
-		    string previwText = SingletonBase<TaskExampleDatabase>.Instance.MakeComment(_recentFiles[i], 10);
-            item.SetPreview("", "", previwText);
+		    string previewText = SingletonBase<TaskExampleDatabase>.Instance.MakeComment(_recentFiles[i], 10);
+            item.SetPreview("", "", previewText);
 		}
 
 		recentFileList.UpdateItems(0, UIItemsRootControl.AutoFocus.None);

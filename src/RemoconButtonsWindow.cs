@@ -22,68 +22,68 @@ public class RemoconButtonsWindow : RemoconSubWindow
 
         upButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.Up);
+            RC100.DirectionAssign(RC100.ButtonFlag.Up);
         };
         upLeftButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.UpLeft);
+            RC100.DirectionAssign(RC100.ButtonFlag.UpLeft);
         };
         upRightButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.UpRight);
+            RC100.DirectionAssign(RC100.ButtonFlag.UpRight);
         };
         downButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.Down);
+            RC100.DirectionAssign(RC100.ButtonFlag.Down);
         };
         downLeftButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.DownLeft);
+            RC100.DirectionAssign(RC100.ButtonFlag.DownLeft);
         };
         downRightButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.DownRight);
+            RC100.DirectionAssign(RC100.ButtonFlag.DownRight);
         };
         leftButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.Left);
+            RC100.DirectionAssign(RC100.ButtonFlag.Left);
         };
         rightButton.onPressDown += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.Right);
+            RC100.DirectionAssign(RC100.ButtonFlag.Right);
         };
 
         upButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
         upLeftButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
         upRightButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
         downButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
         downLeftButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
         downRightButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
         leftButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
         rightButton.onPressUp += () =>
         {
-            RC100.DirectionAssgin(RC100.ButtonFlag.None);
+            RC100.DirectionAssign(RC100.ButtonFlag.None);
         };
     }
 }

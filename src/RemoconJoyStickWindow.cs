@@ -77,7 +77,7 @@ public class RemoconJoyStickWindow : RemoconSubWindow
 		}
 		else
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.None);
+			RC100.DirectionAssign(RC100.ButtonFlag.None);
 		}
 
 		return newPosition;
@@ -92,35 +92,35 @@ public class RemoconJoyStickWindow : RemoconSubWindow
 
 		if (value >= 15 && value < 60)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.UpRight);
+			RC100.DirectionAssign(RC100.ButtonFlag.UpRight);
 		}
 		else if (value >= 60 && value < 105)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.Up);
+			RC100.DirectionAssign(RC100.ButtonFlag.Up);
 		}
 		else if (value >= 105 && value < 150)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.UpLeft);
+			RC100.DirectionAssign(RC100.ButtonFlag.UpLeft);
 		}
 		else if (value >= 150 && value < 195)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.Left);
+			RC100.DirectionAssign(RC100.ButtonFlag.Left);
 		}
 		else if (value >= 195 && value < 240)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.DownLeft);
+			RC100.DirectionAssign(RC100.ButtonFlag.DownLeft);
 		}
 		else if (value >= 240 && value < 285)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.Down);
+			RC100.DirectionAssign(RC100.ButtonFlag.Down);
 		}
 		else if (value >= 285 && value < 330)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.DownRight);
+			RC100.DirectionAssign(RC100.ButtonFlag.DownRight);
 		}
 		else
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.Right);
+			RC100.DirectionAssign(RC100.ButtonFlag.Right);
 		}
 	}
 }

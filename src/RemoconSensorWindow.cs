@@ -37,7 +37,7 @@ public class RemoconSensorWindow : RemoconSubWindow
 		// 현재는 가로 모드 상태에서만 동작함. (Android, iOS
 		if (IsOpened)
 		{
-			RC100.DirectionAssgin(RC100.ButtonFlag.None);
+			RC100.DirectionAssign(RC100.ButtonFlag.None);
 
 			Vector3 accelval = Input.acceleration;
 

@@ -167,11 +167,11 @@ public abstract class RemoconSubWindow : SubWindowBase
     {
         yield return null;
 
-        float accumulrated = 0;
+        float accumulated = 0;
         while (number5Button.EventState == ButtonState.Pressed)
         {
-            accumulrated += Time.deltaTime;
-            if (accumulrated > 1.5f)
+            accumulated += Time.deltaTime;
+            if (accumulated > 1.5f)
             {
                 Number5AutoPress = true;
                 yield break;
@@ -183,11 +183,11 @@ public abstract class RemoconSubWindow : SubWindowBase
     {
         yield return null;
 
-        float accumulrated = 0;
+        float accumulated = 0;
         while (number6Button.EventState == ButtonState.Pressed)
         {
-            accumulrated += Time.deltaTime;
-            if (accumulrated > 1.5f)
+            accumulated += Time.deltaTime;
+            if (accumulated > 1.5f)
             {
                 Number6AutoPress = true;
                 yield break;

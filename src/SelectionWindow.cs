@@ -17,8 +17,8 @@ public class SelectionWindow : Window {
         list.Clear();
         
         SetSize(
-            list.ItemWidth * list.columsCount,
-            list.ItemHeight * Mathf.Ceil( (float)Mathf.Min(items.Length, viewMaxCount) / (float)list.columsCount )
+            list.ItemWidth * list.columnsCount,
+            list.ItemHeight * Mathf.Ceil( (float)Mathf.Min(items.Length, viewMaxCount) / (float)list.columnsCount )
         );
         
         list.Refresh();

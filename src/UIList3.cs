@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 //A list of rows made from listItemPrefab (taken from a pool, given back to it). The rows are laid out under itemsRoot,
-//columsCount a row, from the top (from the left when the direction is Horizontal); the view is the background, and
+//columnsCount a row, from the top (from the left when the direction is Horizontal); the view is the background, and
 //only the rows in it are active. The view scrolls by the wheel, by dragging, by the scrollbar and to show the pick.
 public class UIList3 : UIItemsRootControl
 {
@@ -19,7 +19,7 @@ public class UIList3 : UIItemsRootControl
 	public Transform itemsRoot;
 	public UIScrollBar scrollbar;
 	public Direction direction = Direction.Vertical;
-	public float columsCount = 1;
+	public float columnsCount = 1;
 	public float scrollSpeed = 1;
 	public int maxPoolCount = 20;
 	//a drag carries the items away (drag and drop) instead of scrolling
@@ -28,7 +28,7 @@ public class UIList3 : UIItemsRootControl
 	protected ItemBasePooler _pooler;
 	protected bool _isDragging;
 	protected float _deltaTime;
-	protected Vector2 _downScreenPostion;
+	protected Vector2 _downScreenPosition;
 	protected float _accumulationDragDelta;
 	protected float _scrollMount;
 	protected float _scrollValue;
@@ -97,7 +97,7 @@ public class UIList3 : UIItemsRootControl
 
 	private int _Columns
 	{
-		get { return Mathf.Max(1, (int)columsCount); }
+		get { return Mathf.Max(1, (int)columnsCount); }
 	}
 
 	private float _RowCount
@@ -387,7 +387,7 @@ public class UIList3 : UIItemsRootControl
 
 		OnHover(true);
 		_isDragging = true;
-		_downScreenPostion = UICamera.lastTouchPosition;
+		_downScreenPosition = UICamera.lastTouchPosition;
 		_ResetDragDelta();
 	}
 
@@ -443,9 +443,9 @@ public class UIList3 : UIItemsRootControl
 			if (_isDragging)
 			{
 				Vector2 touch = UICamera.lastTouchPosition;
-				float movement = direction == Direction.Horizontal ? _downScreenPostion.x - touch.x : touch.y - _downScreenPostion.y;
-				movement = movement * columsCount / (_ItemGapsize * ScreenResolution.HeightScale);
-				_downScreenPostion = touch;
+				float movement = direction == Direction.Horizontal ? _downScreenPosition.x - touch.x : touch.y - _downScreenPosition.y;
+				movement = movement * columnsCount / (_ItemGapsize * ScreenResolution.HeightScale);
+				_downScreenPosition = touch;
 				_FocusByDeltaFloatIndex(movement);
 				_accumulationDragDelta += movement;
 			}

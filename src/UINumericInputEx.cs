@@ -15,7 +15,7 @@ public class UINumericInputEx : UIInput
     public NumericUiType subLabelFormat;
     [HideInInspector]
     public float subMax;
-    protected float _accumulcatedTime;
+    protected float _accumulatedTime;
     protected bool _increaseButtonPressed;
     protected bool _decreaseButtonPressed;
 
@@ -40,8 +40,8 @@ public class UINumericInputEx : UIInput
 
         if (_increaseButtonPressed)
         {
-            _accumulcatedTime += Time.deltaTime;
-            if (_accumulcatedTime > _pressSpeed)
+            _accumulatedTime += Time.deltaTime;
+            if (_accumulatedTime > _pressSpeed)
             {
                 ValueUp();
             }
@@ -49,8 +49,8 @@ public class UINumericInputEx : UIInput
 
         if (_decreaseButtonPressed)
         {
-            _accumulcatedTime += Time.deltaTime;
-            if (_accumulcatedTime > _pressSpeed)
+            _accumulatedTime += Time.deltaTime;
+            if (_accumulatedTime > _pressSpeed)
             {
                 ValueDown();
             }
@@ -352,7 +352,7 @@ public class UINumericInputEx : UIInput
     public void ReleaseIncreaseButton()
     {
         _increaseButtonPressed = false;
-        _accumulcatedTime = 0f;
+        _accumulatedTime = 0f;
     }
 
     public void PressDecreaseButton()
@@ -365,7 +365,7 @@ public class UINumericInputEx : UIInput
     public void ReleaseDecreaseButton()
     {
         _decreaseButtonPressed = false;
-        _accumulcatedTime = 0f;
+        _accumulatedTime = 0f;
     }
 
     public void SetValue(decimal value)

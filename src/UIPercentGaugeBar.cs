@@ -62,12 +62,12 @@ public class UIPercentGaugeBar : UIControlBase
             barBackground.CachedTransform.localScale.z);
 
 
-        float overGage = _cachedValue - 100;
-        overGage = overGage < 0 ? 0 : overGage;
+        float overGauge = _cachedValue - 100;
+        overGauge = overGauge < 0 ? 0 : overGauge;
 
         barForegroundOver.CachedTransform.localScale = new Vector3(
             barBackground.CachedTransform.localScale.x,
-            barBackground.CachedTransform.localScale.y *  overGage / _FullSize,
+            barBackground.CachedTransform.localScale.y *  overGauge / _FullSize,
             barBackground.CachedTransform.localScale.z);
     }
 

@@ -401,12 +401,12 @@ public class UITaskSource : UIList3
 
                 switch (direction) {
                     case Direction.Horizontal:
-                        movement_y = -UICamera.lastTouchPosition.x + _downScreenPostion.x;
-                        movement_x = UICamera.lastTouchPosition.y - _downScreenPostion.y;
+                        movement_y = -UICamera.lastTouchPosition.x + _downScreenPosition.x;
+                        movement_x = UICamera.lastTouchPosition.y - _downScreenPosition.y;
 						break;
                     case Direction.Vertical:
-                        movement_y = UICamera.lastTouchPosition.y - _downScreenPostion.y;
-                        movement_x = -UICamera.lastTouchPosition.x + _downScreenPostion.x;
+                        movement_y = UICamera.lastTouchPosition.y - _downScreenPosition.y;
+                        movement_x = -UICamera.lastTouchPosition.x + _downScreenPosition.x;
 						break;
 					default:
 						break;
@@ -422,9 +422,9 @@ public class UITaskSource : UIList3
                         dragDirection = Direction.Horizontal;
                     }
                 }
-                movement_y = movement_y * columsCount / (_ItemGapsize * ScreenResolution.HeightScale);
+                movement_y = movement_y * columnsCount / (_ItemGapsize * ScreenResolution.HeightScale);
                 movement_x = movement_x / (ViewWidth * ScreenResolution.HeightScale);
-                _downScreenPostion = UICamera.lastTouchPosition;
+                _downScreenPosition = UICamera.lastTouchPosition;
 
                 if (dragDirection == Direction.Vertical && movement_y != 0)
                 {

@@ -45,7 +45,7 @@ public class UpdateCheck
 	}
 
 	//starts the updater, which updates the application
-	public void ExcuteUpdate()
+	public void ExecuteUpdate()
 	{
 		if (File.Exists(UpdatorPath))
 			using (Process.Start(UpdatorPath)) { }

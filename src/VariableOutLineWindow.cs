@@ -98,9 +98,9 @@ public class VariableOutLineWindow : OutLineWindowBase
 
                     else if (p[1] == "scrpos0_num"
                              && !string.IsNullOrEmpty(p[2])) {
-                        var scrpos0Spilt = Tool.SplitComma(p[2]);
-                        for (int j = 0; j < scrpos0Spilt.Length; j++) {
-                            if (scrpos0Spilt[j] == value)
+                        var scrpos0Split = Tool.SplitComma(p[2]);
+                        for (int j = 0; j < scrpos0Split.Length; j++) {
+                            if (scrpos0Split[j] == value)
                                 paramPart = 2;
                         }
                     }
