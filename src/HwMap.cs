@@ -28,51 +28,49 @@ public class HwMap
 				XmlNode xmlNode = childNodes[i];
 				if (xmlNode.Name == "BaseInfo")
 				{
-					XmlNodeList childNodes2 = xmlNode.ChildNodes;
-					for (int j = 0; j < childNodes2.Count; j++)
+					XmlNodeList baseInfoNodes = xmlNode.ChildNodes;
+					for (int j = 0; j < baseInfoNodes.Count; j++)
 					{
-						if (childNodes2[j].Name == "TaskLimit")
+						if (baseInfoNodes[j].Name == "TaskLimit")
 						{
 							taskLimit = new TaskLimit
 							{
-								max_callback_size = childNodes2[j].Attributes["max_callback_size"].Value,
-								max_num_of_var = childNodes2[j].Attributes["max_num_of_var"].Value,
-								max_task_size = childNodes2[j].Attributes["max_task_size"].Value
+								max_callback_size = baseInfoNodes[j].Attributes["max_callback_size"].Value,
+								max_num_of_var = baseInfoNodes[j].Attributes["max_num_of_var"].Value,
+								max_task_size = baseInfoNodes[j].Attributes["max_task_size"].Value
 							};
 						}
 					}
 				}
 				else if (xmlNode.Name == "PortInfo")
 				{
-					XmlNodeList childNodes3 = xmlNode.ChildNodes;
-					for (int k = 0; k < childNodes3.Count; k++)
+					XmlNodeList portNodes = xmlNode.ChildNodes;
+					for (int k = 0; k < portNodes.Count; k++)
 					{
-						if (childNodes3[k].NodeType != XmlNodeType.Element) continue;
-						string value = childNodes3[k].Attributes["port"].Value;
-						string value2 = childNodes3[k].Attributes["item"].Value;
+						if (portNodes[k].NodeType != XmlNodeType.Element) continue;
 						auxPorts.Add(new AuxPort
 						{
-							port = value,
-							items = value2
+							port = portNodes[k].Attributes["port"].Value,
+							items = portNodes[k].Attributes["item"].Value
 						});
 					}
 				}
 				else
 				{
-					if (!(xmlNode.Name == "Group"))
+					if (xmlNode.Name != "Group")
 					{
 						continue;
 					}
 					string key = xmlNode.Attributes["key"].Value;
-					XmlAttribute xmlAttribute = xmlNode.Attributes["icon"];
-					string value3 = ((xmlAttribute != null) ? xmlAttribute.Value : null);
-					XmlAttribute xmlAttribute2 = xmlNode.Attributes["name"];
-					string value4 = ((xmlAttribute2 != null) ? xmlAttribute2.Value : null);
-					XmlAttribute xmlAttribute3 = xmlNode.Attributes["rw"];
-					string value5 = ((xmlAttribute3 != null) ? xmlAttribute3.Value : null);
+					XmlAttribute iconAttribute = xmlNode.Attributes["icon"];
+					string icon = iconAttribute != null ? iconAttribute.Value : null;
+					XmlAttribute nameAttribute = xmlNode.Attributes["name"];
+					string name = nameAttribute != null ? nameAttribute.Value : null;
+					XmlAttribute rwAttribute = xmlNode.Attributes["rw"];
+					string rw = rwAttribute != null ? rwAttribute.Value : null;
 					if (!groups.ContainsKey(key))
 					{
-						groups.Add(key, new Group(key, value3, value4, value5));
+						groups.Add(key, new Group(key, icon, name, rw));
 					}
 					groups[key].AddItems(xmlNode);
 				}
@@ -159,11 +157,11 @@ public class HwMap
 				if (childNodes[i].Name == "SubGroup")
 				{
 					string key = childNodes[i].Attributes["key"].Value;
-					XmlAttribute xmlAttribute = childNodes[i].Attributes["icon"];
-					string value = ((xmlAttribute != null) ? xmlAttribute.Value : null);
-					XmlAttribute xmlAttribute2 = childNodes[i].Attributes["name"];
-					string value2 = ((xmlAttribute2 != null) ? xmlAttribute2.Value : null);
-					subGroups.Add(key, new SubGroup(key, this.key, value, value2));
+					XmlAttribute iconAttribute = childNodes[i].Attributes["icon"];
+					string icon = iconAttribute != null ? iconAttribute.Value : null;
+					XmlAttribute nameAttribute = childNodes[i].Attributes["name"];
+					string name = nameAttribute != null ? nameAttribute.Value : null;
+					subGroups.Add(key, new SubGroup(key, this.key, icon, name));
 					subGroups[key].AddItems(childNodes[i]);
 				}
 			}
@@ -280,26 +278,26 @@ public class HwMap
 				{
 					continue;
 				}
-				string value = childNodes[i].Attributes["itemidx"].Value;
-				items.Add(value, new Item());
-				items[value].itemidx = value;
-				items[value].address = childNodes[i].Attributes["address"].Value;
-				items[value].length = childNodes[i].Attributes["length"].Value;
+				string itemidx = childNodes[i].Attributes["itemidx"].Value;
+				items.Add(itemidx, new Item());
+				items[itemidx].itemidx = itemidx;
+				items[itemidx].address = childNodes[i].Attributes["address"].Value;
+				items[itemidx].length = childNodes[i].Attributes["length"].Value;
 				if (childNodes[i].Attributes["increase"] != null)
 				{
-					items[value].increase = childNodes[i].Attributes["increase"].Value;
+					items[itemidx].increase = childNodes[i].Attributes["increase"].Value;
 				}
 				if (childNodes[i].Attributes["key"] != null)
 				{
-					items[value].auxKey = childNodes[i].Attributes["key"].Value;
+					items[itemidx].auxKey = childNodes[i].Attributes["key"].Value;
 				}
 				if (childNodes[i].Attributes["type"] != null)
 				{
-					items[value].type = childNodes[i].Attributes["type"].Value;
+					items[itemidx].type = childNodes[i].Attributes["type"].Value;
 				}
 				if (childNodes[i].Attributes["combolist"] != null)
 				{
-					items[value].combolist = childNodes[i].Attributes["combolist"].Value;
+					items[itemidx].combolist = childNodes[i].Attributes["combolist"].Value;
 				}
 			}
 		}
@@ -332,11 +330,11 @@ public class HwMap
 
 		public Item FindItemByAddress(string address)
 		{
-			foreach (Item value in items.Values)
+			foreach (Item item in items.Values)
 			{
-				if (value.address == address)
+				if (item.address == address)
 				{
-					return value;
+					return item;
 				}
 			}
 			return null;
@@ -344,11 +342,11 @@ public class HwMap
 
 		public Item FindItemByAuxkey(string auxKey)
 		{
-			foreach (Item value in items.Values)
+			foreach (Item item in items.Values)
 			{
-				if (value.auxKey == auxKey)
+				if (item.auxKey == auxKey)
 				{
-					return value;
+					return item;
 				}
 			}
 			return null;

@@ -4,10 +4,6 @@ using UnityEngine;
 
 public class HwParameterFinder
 {
-	private static Dictionary<string, int> oc;
-
-	private static Dictionary<string, int> od;
-
 	public List<HwMap.Group> groups = new List<HwMap.Group>();
 
 	public HwParameterFinder(string targetInstruction, string[] referParamToken)
@@ -21,59 +17,57 @@ public class HwParameterFinder
 			HwProperty.ReadOnly = true;
 		}
 		List<HwMap.Group> controllerDeviceGroups = HwProperty.GetControllerDeviceGroups();
-		bool flag = referParamToken != null;
-		foreach (HwMap.Group item in controllerDeviceGroups)
+		bool hasReferParam = referParamToken != null;
+		foreach (HwMap.Group deviceGroup in controllerDeviceGroups)
 		{
-			bool flag2 = HwProperty.ReadOnly && item.rw.Contains("R");
-			bool flag3 = !HwProperty.ReadOnly && item.rw.Contains("W");
-			if (!flag2 && !flag3)
+			bool readable = HwProperty.ReadOnly && deviceGroup.rw.Contains("R");
+			bool writable = !HwProperty.ReadOnly && deviceGroup.rw.Contains("W");
+			if (!readable && !writable)
 			{
 				continue;
 			}
-			HwMap.Group group = GetHwGroup(item.key);
+			HwMap.Group group = GetHwGroup(deviceGroup.key);
 			if (group == null)
 			{
-				group = new HwMap.Group(item.key, item.icon, item.name, item.rw);
+				group = new HwMap.Group(deviceGroup.key, deviceGroup.icon, deviceGroup.name, deviceGroup.rw);
 				groups.Add(group);
 			}
-			if (flag && group.key.Contains("const"))
+			if (hasReferParam && group.key.Contains("const"))
 			{
-				string text = HookReferCategory(referParamToken[1]);
-				Debug.Log((object)("referenceCategory : " + text));
-				if (!(text == "?") && !(text == "var") && !(text == "custom") && !(text == "rcustom") && !(text == "pcustom") && !(text == "cm_custom") && !group.key.Contains(text))
+				string referCategory = HookReferCategory(referParamToken[1]);
+				Debug.Log("referenceCategory : " + referCategory);
+				if (referCategory != "?" && referCategory != "var" && referCategory != "custom" && referCategory != "rcustom" && referCategory != "pcustom" && referCategory != "cm_custom" && !group.key.Contains(referCategory))
 				{
 					continue;
 				}
+				foreach (KeyValuePair<string, HwMap.SubGroup> subGroup in deviceGroup.subGroups)
 				{
-					foreach (KeyValuePair<string, HwMap.SubGroup> subGroup in item.subGroups)
+					if (TSKCommon.IsControllerCategory(referParamToken[1]))
 					{
-						if (TSKCommon.IsControllerCategory(referParamToken[1]))
+						HwMap.ControlItem controlItem = HwProperty.FindCtItem(GetParam(referParamToken));
+						if (controlItem != null && controlItem.constant.Contains(subGroup.Value.key))
 						{
-							HwMap.ControlItem controlItem = HwProperty.FindCtItem(GetParam(referParamToken));
-							if (controlItem != null && controlItem.constant.Contains(subGroup.Value.key))
-							{
-								group.subGroups.Add(subGroup.Value.key, HwProperty.FindSubGroup(subGroup.Value.key));
-							}
-						}
-						else if (TSKCommon.IsModuleCategory(referParamToken[1]))
-						{
-							HwMap.ControlItem controlItem2 = HwProperty.FindCtItem(GetParam(referParamToken));
-							if (controlItem2 != null && controlItem2.constant.Contains(subGroup.Value.key))
-							{
-								group.subGroups.Add(subGroup.Value.key, HwProperty.FindSubGroup(subGroup.Value.key));
-							}
-						}
-						else
-						{
-							group.subGroups.Add(subGroup.Value.key, subGroup.Value);
+							group.subGroups.Add(subGroup.Value.key, HwProperty.FindSubGroup(subGroup.Value.key));
 						}
 					}
-					continue;
+					else if (TSKCommon.IsModuleCategory(referParamToken[1]))
+					{
+						HwMap.ControlItem controlItem = HwProperty.FindCtItem(GetParam(referParamToken));
+						if (controlItem != null && controlItem.constant.Contains(subGroup.Value.key))
+						{
+							group.subGroups.Add(subGroup.Value.key, HwProperty.FindSubGroup(subGroup.Value.key));
+						}
+					}
+					else
+					{
+						group.subGroups.Add(subGroup.Value.key, subGroup.Value);
+					}
 				}
+				continue;
 			}
-			foreach (KeyValuePair<string, HwMap.SubGroup> subGroup2 in item.subGroups)
+			foreach (KeyValuePair<string, HwMap.SubGroup> subGroup in deviceGroup.subGroups)
 			{
-				group.subGroups.Add(subGroup2.Value.key, HwProperty.FindSubGroup(subGroup2.Value.key));
+				group.subGroups.Add(subGroup.Value.key, HwProperty.FindSubGroup(subGroup.Value.key));
 			}
 		}
 	}
@@ -92,17 +86,17 @@ public class HwParameterFinder
 
 	public HwMap.SubGroup GetSubGroup(string[] targetParams, string[] refParams)
 	{
-		string text = ((refParams != null) ? refParams[1] : "?");
-		string text2 = targetParams[1];
+		string refCategory = refParams != null ? refParams[1] : "?";
+		string targetCategory = targetParams[1];
 		string param = GetParam(targetParams);
-		if (text2 == "?" && text != "?")
+		if (targetCategory == "?" && refCategory != "?")
 		{
-			return _FindConstCategory(text, refParams);
+			return _FindConstCategory(refCategory, refParams);
 		}
 		for (int i = 0; i < groups.Count; i++)
 		{
 			HwMap.Group group = groups[i];
-			if (text2 != group.key)
+			if (targetCategory != group.key)
 			{
 				continue;
 			}
@@ -120,26 +114,26 @@ public class HwParameterFinder
 		}
 		for (int j = 0; j < groups.Count; j++)
 		{
-			HwMap.Group group2 = groups[j];
-			foreach (KeyValuePair<string, HwMap.SubGroup> subGroup2 in group2.subGroups)
+			HwMap.Group group = groups[j];
+			foreach (KeyValuePair<string, HwMap.SubGroup> subGroup in group.subGroups)
 			{
-				if (subGroup2.Value.key == text2)
+				if (subGroup.Value.key == targetCategory)
 				{
-					return subGroup2.Value;
+					return subGroup.Value;
 				}
 			}
 		}
-		return _FindConstCategory(text, refParams);
+		return _FindConstCategory(refCategory, refParams);
 	}
 
 	private HwMap.SubGroup _FindConstCategory(string refCategory, string[] refParamToken)
 	{
-		string text = GetParam(refParamToken);
-		if (HwProperty.ContainsCtItem(text))
+		string itemidx = GetParam(refParamToken);
+		if (HwProperty.ContainsCtItem(itemidx))
 		{
-			HwMap.ControlItem controlItem = HwProperty.FindCtItem(text);
-			string[] array = Tool.SplitComma(controlItem.constant);
-			string key = array[array.Length - 1];
+			HwMap.ControlItem controlItem = HwProperty.FindCtItem(itemidx);
+			string[] constants = Tool.SplitComma(controlItem.constant);
+			string key = constants[constants.Length - 1];
 			foreach (HwMap.Group group in groups)
 			{
 				foreach (KeyValuePair<string, HwMap.SubGroup> subGroup in group.subGroups)

@@ -8,8 +8,6 @@ public class ParamAngleWindow : ParamConstantWindowBase
     public UIAngleSlider positionAngleSlider;
     public UICommonButton zero, positive90, negative90, flip, min, max;
 
-	static Dictionary<string, int> lx;
-
     #region Base Override Methods
 
     public override void OnRegisterEvent()

@@ -42,8 +42,6 @@ public class ParamMotorPositionWindow : ParamConstantWindowBase
 
     #endregion Inspector
 
-	static Dictionary<string, int> mp;
-
     #region Base Override Methods
 
     public override void OnRegisterEvent()
