@@ -104,7 +104,7 @@ public abstract class BluetoothBase
 			}
 		}
 
-		if( result.data == COMM_RESULT.RX_SUCCESS && id != 0xfe )
+		if( result.data == COMM_RESULT.RX_SUCCESS && id != BROADCAST_ID )
 		{
 			PrintData( rxpacket.data );
 			ping.id = rxpacket.data[ PKT_ID ];
@@ -128,7 +128,7 @@ public abstract class BluetoothBase
 		CoroutineByteArray rxpacket = new CoroutineByteArray( 378 );
 		CoroutineInt rxValidLength = new CoroutineInt();
 
-		txPacket[ PKT_ID ] = 0xfe;
+		txPacket[ PKT_ID ] = BROADCAST_ID;
 		txPacket[ PKT_LENGTH_L ] = 3;
 		txPacket[ PKT_LENGTH_H ] = 0;
 		txPacket[ PKT_INSTRUCTION ] = INST_PING;
@@ -667,7 +667,7 @@ public abstract class BluetoothBase
 
 		yield return mono.StartCoroutine( _TxRxPacketAsync( result, txpacket, rxpacket ) );
 
-		if( result.data == COMM_RESULT.RX_SUCCESS && id != 0xfe )
+		if( result.data == COMM_RESULT.RX_SUCCESS && id != BROADCAST_ID )
 		{
 			try
 			{

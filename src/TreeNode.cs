@@ -237,14 +237,14 @@ public class TreeNode
 		int ret = 0;
 		if (isRoot())
 		{
-			ret = 0;
+			ret = TreeNodeCallbackConst.CONTINUE;
 		}
 		else
 		{
 			ret = callbackHandler.handleTreeNode(this);
 		}
 
-		if(ret!=0) 
+		if(ret!=TreeNodeCallbackConst.CONTINUE) 
 		{
 			return ret;
 		}
@@ -252,7 +252,7 @@ public class TreeNode
 		for(int i=0, mi=children.Count; i<mi; i++) 
 		{
 			ret = children[i].walkTree(callbackHandler);
-			if(ret>=2) 
+			if(ret>=TreeNodeCallbackConst.CONTINUE_PARENT) 
 			{
 				return ret;
 			}
@@ -266,15 +266,15 @@ public class TreeNode
 		for(int i=0, mi=children.Count; i<mi; i++) 
 		{
 			ret = callbackHandler.handleTreeNode(children[i]);
-			if(ret >= 2)
+			if(ret >= TreeNodeCallbackConst.CONTINUE_PARENT)
 			{
 				return ret;
 			}
 
-			if(ret==0) 
+			if(ret==TreeNodeCallbackConst.CONTINUE) 
 			{
 				ret = children[i].walkChildren(callbackHandler);
-				if(ret>=2)
+				if(ret>=TreeNodeCallbackConst.CONTINUE_PARENT)
 				{
 					return ret;
 				}

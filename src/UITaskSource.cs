@@ -1095,11 +1095,11 @@ public class UITaskSource : UIList3
         }
         else if (e.command == TSKCommand.COMMAND.BEGIN)
         {
-            _AddElement(position, TextIconType.bracket1, TSK.COLOR.Keyword, 20.0f, false);
+            _AddElement(position, TextIconType.bracket1, TSK.COLOR.Keyword, UITaskElement.iconSize, false);
         }
         else if (e.command == TSKCommand.COMMAND.END)
         {
-            _AddElement(position, TextIconType.bracket2, TSK.COLOR.Keyword, 20.0f, false);
+            _AddElement(position, TextIconType.bracket2, TSK.COLOR.Keyword, UITaskElement.iconSize, false);
         }
         else if (e.command == TSKCommand.COMMAND.RETURN)
         {
@@ -1155,13 +1155,13 @@ public class UITaskSource : UIList3
         else if (e.command == TSKCommand.COMMAND.FOR)
         {
             _AddElement(position, null, TSKCommand.getUiText(e.command), TSK.COLOR.Keyword, true);
-            _AddElement(position, TextIconType.parenthesis1, TSK.COLOR.Default, 20.0f, false);
+            _AddElement(position, TextIconType.parenthesis1, TSK.COLOR.Default, UITaskElement.iconSize, false);
             _SetParam(position, e.paramList[0]);
 			_AddElement(position, TextIconType.load, TSK.COLOR.Default, 10, false);
             _SetParam(position, e.paramList[1]);
             _AddElement(position, null, " ~ ", TSK.COLOR.Default, false);
             _SetParam(position, e.paramList[2]);
-            _AddElement(position, TextIconType.parenthesis2, TSK.COLOR.Default, 20.0f, false);
+            _AddElement(position, TextIconType.parenthesis2, TSK.COLOR.Default, UITaskElement.iconSize, false);
         }
         else if (e.command == TSKCommand.COMMAND.COMPUTE)
         {
@@ -1189,12 +1189,12 @@ public class UITaskSource : UIList3
             {
                 _AddElement(position, null, TSKCommand.getUiText(e.command), TSK.COLOR.Keyword, true);
             }
-            _AddElement(position, TextIconType.parenthesis1, TSK.COLOR.Default, 20.0f, false);
+            _AddElement(position, TextIconType.parenthesis1, TSK.COLOR.Default, UITaskElement.iconSize, false);
             for (int i = 0, length = e.paramList.Count; i < length; ++i)
             {
                 _SetParam(position, e.paramList[i]);
             }
-            _AddElement(position, TextIconType.parenthesis2, TSK.COLOR.Default, 20.0f, true);
+            _AddElement(position, TextIconType.parenthesis2, TSK.COLOR.Default, UITaskElement.iconSize, true);
         }
 		else
 		{
@@ -1314,7 +1314,7 @@ public class UITaskSource : UIList3
 			if(tokens[1] != "then")
 			{
 				TextIconType type = TextIconType.NOT_USE;
-				float size = 20.0f;
+				float size = UITaskElement.iconSize;
 				switch(tokens[1])
 				{
 					case "==":
@@ -1672,7 +1672,7 @@ public class UITaskSource : UIList3
                     
                     _backgrounds[backgroundIndex].depth = depth;
                     _backgrounds[backgroundIndex].start = idx;
-                    _backgrounds[backgroundIndex].background.CachedTransform.localPosition = new Vector3(28.0f * (depth - 1), items[idx].CachedTransform.localPosition.y + ItemHeight * 0.5f, 0.0f);
+                    _backgrounds[backgroundIndex].background.CachedTransform.localPosition = new Vector3(UITaskElement.height * (depth - 1), items[idx].CachedTransform.localPosition.y + ItemHeight * 0.5f, 0.0f);
                     _backgrounds[backgroundIndex].background.CachedTransform.localScale = new Vector3(6000.0f, ItemHeight * TSKCommon.srcList.Count, 1.0f);
 
                     ++backgroundIndex;
@@ -1689,7 +1689,7 @@ public class UITaskSource : UIList3
                     
                     _backgrounds[backgroundIndex].depth = depth;
                     _backgrounds[backgroundIndex].start = i;
-                    _backgrounds[backgroundIndex].background.CachedTransform.localPosition = new Vector3(28.0f * (depth - 1), items[i].CachedTransform.localPosition.y + ItemHeight * 0.5f, 0.0f);
+                    _backgrounds[backgroundIndex].background.CachedTransform.localPosition = new Vector3(UITaskElement.height * (depth - 1), items[i].CachedTransform.localPosition.y + ItemHeight * 0.5f, 0.0f);
                     _backgrounds[backgroundIndex].background.CachedTransform.localScale = new Vector3(6000.0f, ItemHeight * TSKCommon.srcList.Count, 1.0f);
 
                     ++backgroundIndex;

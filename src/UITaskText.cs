@@ -30,8 +30,8 @@ public class UITaskText : UITaskElement
 		_text.color = element.textColor;
 		_idleColor = element.textColor;
 		
-		float newLength = _text.relativeSize.x * _text.CachedTransform.localScale.y + 6 + (element.clickable ? 8 : 4);
-		Vector3 colliderSize = new Vector3(newLength, 28, 1f);
+		float newLength = _text.relativeSize.x * _text.CachedTransform.localScale.y + fontMargin + (element.clickable ? clickMargin : clickMargin / 2);
+		Vector3 colliderSize = new Vector3(newLength, height, 1f);
 		_text.CachedTransform.localPosition = new Vector3(0, 0, -5);
 		background.CachedTransform.localScale = colliderSize;
 		
