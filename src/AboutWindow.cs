@@ -14,7 +14,7 @@ public class AboutWindow : SubWindowBase
 
 		supportButton.onClick += () =>
 		{
-			string lang = SingletonBase<Localization>.Instance.currentLanguageCode;
+			string lang = Localization.Instance.currentLanguageCode;
 
 			string url;
 

@@ -23,7 +23,7 @@ public class BuiltInExamplesWindow : SubWindowBase
 		exampleLevelList.onPick = OnPickLevelList;
 		exampleTaskList.onPick = OnPickExampleList;
 		exampleTaskList.onDoublePick = OnDoublePickExampleItemList;
-		SingletonBase<Localization>.Instance.onChangeLanguage += (string lang) =>
+		Localization.Instance.onChangeLanguage += (string lang) =>
 		{ 
 		};
 	}
@@ -33,8 +33,8 @@ public class BuiltInExamplesWindow : SubWindowBase
 		if (Application.isPlaying)
 		{
 			if (_tskExamples == null)
-				_tskExamples = SingletonBase<TaskExampleDatabase>.Instance.GetLanguagePack(
-					SingletonBase<Localization>.Instance.currentLanguageCode);
+				_tskExamples = TaskExampleDatabase.Instance.GetLanguagePack(
+					Localization.Instance.currentLanguageCode);
 
 			if (IsOpened)
 			{
@@ -96,7 +96,7 @@ public class BuiltInExamplesWindow : SubWindowBase
 			for (int j = 0; j < levels.Count; j++)
 			{
 				DataListItem data = new DataListItem(2);
-				data.attributes[0] = SingletonBase<Localization>.Instance.Get(levels[j].levelName);
+				data.attributes[0] = Localization.Instance.Get(levels[j].levelName);
 				data.attributes[1] = levels[j].examples;
 
 				exampleLevelList.AddItem();
@@ -132,19 +132,19 @@ public class BuiltInExamplesWindow : SubWindowBase
 				string name;
 				if (split.Length == 2)
 				{
-					name = string.Format("{0}. {1}", int.Parse(split[0]), SingletonBase<Localization>.Instance.Get(split[1]));
+					name = string.Format("{0}. {1}", int.Parse(split[0]), Localization.Instance.Get(split[1]));
 				}
 				else if (split.Length == 3)
 				{
 					name = string.Format("{0}. {1} ({2})", int.Parse(split[0]), 
-						SingletonBase<Localization>.Instance.Get(split[1]),
-						SingletonBase<Localization>.Instance.Get(split[2]));
+						Localization.Instance.Get(split[1]),
+						Localization.Instance.Get(split[2]));
 				}
 				else if (split.Length == 4)
 				{
 					name = string.Format("{0}. {1} ({2}{3})", int.Parse(split[0]), 
-						SingletonBase<Localization>.Instance.Get(split[1]),
-						SingletonBase<Localization>.Instance.Get(split[2]),
+						Localization.Instance.Get(split[1]),
+						Localization.Instance.Get(split[2]),
 						int.Parse(split[3]));
 				}
 				else

@@ -34,11 +34,11 @@ public class DeviceDownloadMenuWindow : DeviceMenuWindow
 		_isDownloading = true;
 		TaskCommanderBase.SelectCommander();
 		CoroutineBool connected = new CoroutineBool();
-		yield return GUIMain.StartCoroutine(SingletonBase<PlatformPluginsManager>.Instance.RequestConnectBluetooth(PlatformPluginsManager.Selected, connected));
+		yield return GUIMain.StartCoroutine(PlatformPluginsManager.Instance.RequestConnectBluetooth(PlatformPluginsManager.Selected, connected));
 		if (connected.data)
 			yield return GUIMain.StartCoroutine(TaskCommanderBase.Current.DownloadTaskAsync());
 		else
-			SingletonBase<PlatformPluginsManager>.Instance.ConnectedMessage(false);
+			PlatformPluginsManager.Instance.ConnectedMessage(false);
 		_isDownloading = false;
 	}
 }

@@ -30,7 +30,7 @@ public class DeviceTerminalMenuWindow : DeviceMenuWindow
                 blockingWindow.Open();
             }
             
-            connectionStatusLabel.text = SingletonBase<Localization>.Instance.Get(_state.ToString());
+            connectionStatusLabel.text = Localization.Instance.Get(_state.ToString());
 		}
 	}
 
@@ -140,9 +140,7 @@ public class DeviceTerminalMenuWindow : DeviceMenuWindow
 			}
 			else
 			{
-				bool check = PlatformPluginsManager.bluetooth.CheckAlive();
-
-				if (check == false)
+				if (PlatformPluginsManager.bluetooth.CheckAlive() == false)
 				{
 					State = ConnectState.LostConnection;
 					yield return GUIMain.StartCoroutine(DisconnectPortAsync());
@@ -163,9 +161,9 @@ public class DeviceTerminalMenuWindow : DeviceMenuWindow
 		TaskCommanderBase.SelectCommander();
 
 		CoroutineBool succeed = new CoroutineBool();
-		yield return GUIMain.StartCoroutine(SingletonBase<PlatformPluginsManager>.Instance.RequestConnectBluetooth(PlatformPluginsManager.Selected, succeed));
+		yield return GUIMain.StartCoroutine(PlatformPluginsManager.Instance.RequestConnectBluetooth(PlatformPluginsManager.Selected, succeed));
 
-		SingletonBase<PlatformPluginsManager>.Instance.ConnectedMessage(succeed.data);
+		PlatformPluginsManager.Instance.ConnectedMessage(succeed.data);
 
 		if (succeed.data)
 		{

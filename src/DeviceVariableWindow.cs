@@ -80,7 +80,7 @@ public class DeviceVariableWindow : SubWindowBase
 	public void SetTitle(UILabel titleLabel, UISprite titleIcon)
 	{
 		if (titleLabel != null)
-			titleLabel.text = SingletonBase<Localization>.Instance.Get(_currentSubGroup.name);
+			titleLabel.text = Localization.Instance.Get(_currentSubGroup.name);
 		if (titleIcon != null)
 		{
 			titleIcon.SetSprite(_currentSubGroup.icon);

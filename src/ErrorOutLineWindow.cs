@@ -98,7 +98,7 @@ public class ErrorOutLineWindow : ResultWindow
 
         if (variableSize > maxVariableSize)
         {
-            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, string.Format(SingletonBase<Localization>.Instance.Get("msg_MaximumVariable"), maxVariableSize)));
+            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, string.Format(Localization.Instance.Get("msg_MaximumVariable"), maxVariableSize)));
         }
     }
     private void _UpdateCallbackResult(int maxCallbackSize, int callbackSize)
@@ -108,7 +108,7 @@ public class ErrorOutLineWindow : ResultWindow
 
         if (callbackSize > maxCallbackSize)
         {
-            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, SingletonBase<Localization>.Instance.Get("msg_MaximumCallback")));
+            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, Localization.Instance.Get("msg_MaximumCallback")));
         }
     }
     private void _UpdateProgramResult(int maxProgramSize, int programSize)
@@ -118,7 +118,7 @@ public class ErrorOutLineWindow : ResultWindow
 
         if (programSize > maxProgramSize)
         {
-            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, SingletonBase<Localization>.Instance.Get("msg_MaximumMemory")));
+            TSKCompiler.errorList.Add(string.Format("{0}::{1}", 0, Localization.Instance.Get("msg_MaximumMemory")));
         }
     }
 
@@ -135,13 +135,13 @@ public class ErrorOutLineWindow : ResultWindow
 
         if (errors.Count == 0)
         {
-            var message = SingletonBase<Localization>.Instance.Get("msg_SucceedCompile");
+            var message = Localization.Instance.Get("msg_SucceedCompile");
             GUIMainBase.Log(GUIMainBase.LogType.Notice, message, true);
             resultTitleLabel.text = "Good!";
         }
         else
         {
-            var message = SingletonBase<Localization>.Instance.Get("msg_FailedCompile");
+            var message = Localization.Instance.Get("msg_FailedCompile");
             GUIMainBase.Log(GUIMainBase.LogType.Error, message, true);
             resultTitleLabel.text = "Bad!";
         }

@@ -429,17 +429,17 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
 
         Debug.Log("[Initialize 2] SystemLanguage : " + systemLanguage);
 
-        SingletonBase<Localization>.Instance.onChangeLanguage = lang =>
+        Localization.Instance.onChangeLanguage = lang =>
         {
-            foreach (string local in SingletonBase<Localization>.Instance.data)
+            foreach (string local in Localization.Instance.data)
             {
                 for (int i = 0; i < uiFonts.Length; i++)
                     uiFonts[i].Request(local);
             }
         };
 
-        SingletonBase<Localization>.Instance.InitializeData();
-        SingletonBase<Localization>.Instance.ChangeLanguage(systemLanguage);
+        Localization.Instance.InitializeData();
+        Localization.Instance.ChangeLanguage(systemLanguage);
     }
 
     protected abstract void OnAwakeEvent();
@@ -557,7 +557,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
 
     protected virtual void OnClickQuit()
     {
-        confirmWindow.textViewer.Text = string.Format(SingletonBase<Localization>.Instance.Get("msg_Quit"), applicationName);
+        confirmWindow.textViewer.Text = string.Format(Localization.Instance.Get("msg_Quit"), applicationName);
         confirmWindow.onCancel = null;
         confirmWindow.onOK = _Quit;
         confirmWindow.Open();
@@ -651,7 +651,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
 
         if (UpdateCheck.Instance.UpdateState == UpdateCheck.UpdateCondition.UpdateAvailable)
         {
-            confirmWindow.textViewer.Text = string.Format(SingletonBase<Localization>.Instance.Get("msg_UpdateNotification"), applicationName);
+            confirmWindow.textViewer.Text = string.Format(Localization.Instance.Get("msg_UpdateNotification"), applicationName);
             confirmWindow.onOK = null;
             confirmWindow.onOK += 
             () =>
@@ -678,7 +678,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
         switch (UpdateCheck.Instance.UpdateState)
         {
             case UpdateCheck.UpdateCondition.UpdateAvailable:
-                confirmWindow.textViewer.Text = string.Format(SingletonBase<Localization>.Instance.Get("msg_UpdateNotification"), applicationName);
+                confirmWindow.textViewer.Text = string.Format(Localization.Instance.Get("msg_UpdateNotification"), applicationName);
                 confirmWindow.onOK = null;
                 confirmWindow.onOK += 
                 () =>
@@ -808,9 +808,9 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
     
     public static void Log(LogType type, string message, bool centerAlignment = true)
     {
-        message = SingletonBase<Localization>.Instance.Get(message);
+        message = Localization.Instance.Get(message);
         
-        var logger = SingletonBase<GUIMainBase>.Instance.logger;
+        var logger = GUIMainBase.Instance.logger;
         if (logger == null)
         {
             switch (type)
@@ -847,7 +847,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
     
     public static void ClearLog()
     {
-        var logger = SingletonBase<GUIMainBase>.Instance.logger;
+        var logger = GUIMainBase.Instance.logger;
         if (logger != null)
             logger.list.Clear();
     }

@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class HomeWindow : MainWindowBase
 {
-    public HomeWindow() { }
-
 	#region exposed MonoBehavior's members
 	#region components
 	public BuiltInExamplesWindow builtInExampleWindow;

@@ -151,7 +151,7 @@ public class InstructionOutLineWindow : OutLineWindowBase
         {
             var o = outlineItems[i];
 
-            categoryGroup.tabList[i].label.text = SingletonBase<Localization>.Instance.Get(o.Category);
+            categoryGroup.tabList[i].label.text = Localization.Instance.Get(o.Category);
 
             subInstructionList[i].Clear();
 
@@ -160,14 +160,14 @@ public class InstructionOutLineWindow : OutLineWindowBase
                 var item = o.Items[j];
 
                 DataListItem l_item = new DataListItem(2);
-                l_item.attributes[0] = SingletonBase<Localization>.Instance.Get(item[1]);
+                l_item.attributes[0] = Localization.Instance.Get(item[1]);
                 l_item.attributes[1] = item[0];
 
                 subInstructionList[i].AddItem();
                 subInstructionList[i].Bind(j, l_item);
 
                 subInstructionList[i].items[j].IsEnabled = true;
-                subInstructionList[i].items[j].tooltipText = SingletonBase<Localization>.Instance.Get(item[2]);
+                subInstructionList[i].items[j].tooltipText = Localization.Instance.Get(item[2]);
             }
 
             subInstructionList[i].UpdateItems(0, UIItemsRootControl.AutoFocus.PickAndFocused);

@@ -8,7 +8,7 @@ public abstract class MainWindowBase : Window, ITutorialOperator
 		get 
 		{
 			if (_guiMain == null)
-				_guiMain = SingletonBase<GUIMainBase>.Instance as TaskEditor;
+				_guiMain = GUIMainBase.Instance as TaskEditor;
 
 			return _guiMain;
 		}

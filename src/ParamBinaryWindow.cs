@@ -118,7 +118,7 @@ public class ParamBinaryWindow : ParamConstantWindowBase
     protected override void InitUi()
     {
         base.InitUi();
-        binaryType = (BinaryType)(TSKCommon.PlatformVersion == "1.0" ? (int)BinaryType.Word : (int)BinaryType.DWord);
+        binaryType = TSKCommon.PlatformVersion == "1.0" ? BinaryType.Word : BinaryType.DWord;
 
         switch (binaryType)
         {

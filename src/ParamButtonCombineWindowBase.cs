@@ -63,7 +63,7 @@ public abstract class ParamButtonCombineWindowBase : ParamWindowBase
         for (int i = 0; i < buttons.Length; i++) {
             if (buttons[i].IsEnabled) {
                 decimal comparisonValue = ValueShift(i);
-                if ((decimal)((long)value & (long)comparisonValue) == comparisonValue) {
+                if (((long)value & (long)comparisonValue) == comparisonValue) {
                     buttons[i].IsChecked = true;
                     Value += comparisonValue;
                 }

@@ -74,7 +74,7 @@ public class ParamCustomWindow : ParamWindowBase
             return true;
         }
 
-        GUIMainBase.Log(GUIMainBase.LogType.Error, SingletonBase<Localization>.Instance.Get("msg_IncorrectName"), false);
+        GUIMainBase.Log(GUIMainBase.LogType.Error, Localization.Instance.Get("msg_IncorrectName"), false);
         return false;
     }
 
@@ -143,7 +143,7 @@ public class ParamCustomWindow : ParamWindowBase
     {
         if (index > -1 && index < typeWindow.items.Count)
         {
-            typeWindow.selection = typeWindow.items[(int)index];
+            typeWindow.selection = typeWindow.items[index];
         }
         else
         {

@@ -55,7 +55,7 @@ public class ParamScreenCustomWindow : ParamWindowBase {
         t += string.Format(",{0}", inputItem.text);
         t += string.Format(",{0}", inputSize.text);
         t += string.Format(",{0}", inputColor.text);
-        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = t.ToString();
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = t;
     }
     
     public override bool CheckValidParameters() {
@@ -65,7 +65,7 @@ public class ParamScreenCustomWindow : ParamWindowBase {
         if( !TSKCommon.CheckNameOrNumberString(inputItem.text, 0, 200) ) result = false;
         if( !TSKCommon.CheckNameOrNumberString(inputSize.text, 0, 255) ) result = false;
         if( !TSKCommon.CheckNameOrNumberString(inputColor.text, 0, 9) ) result = false;
-        if( !result ) GUIMainBase.Log(GUIMainBase.LogType.Error, SingletonBase<Localization>.Instance.Get("msg_IncorrectSmartCustomConst"), false);
+        if( !result ) GUIMainBase.Log(GUIMainBase.LogType.Error, Localization.Instance.Get("msg_IncorrectSmartCustomConst"), false);
         
         return result;
     }
@@ -192,10 +192,10 @@ public class ParamScreenCustomWindow : ParamWindowBase {
         
         previewLabel.text = string.Format(
             "[{0}:{4}],[{1}:{5}],[{2}:{6}],[{3}:{7}]",
-            SingletonBase<Localization>.Instance.Get("Position"),
-            SingletonBase<Localization>.Instance.Get("Item"),
-            SingletonBase<Localization>.Instance.Get("Size"),
-            SingletonBase<Localization>.Instance.Get("Color"),
+            Localization.Instance.Get("Position"),
+            Localization.Instance.Get("Item"),
+            Localization.Instance.Get("Size"),
+            Localization.Instance.Get("Color"),
             p, inputItem.text, inputSize.text, u
         );
     }

@@ -78,8 +78,8 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
     public override void OnRegisterEvent()
     {
         base.OnRegisterEvent();
-        positionTabGroup.onTab = new Action<int>(OnTabPosition);
-        resetToggleButton.onClick = new Action(OnToggleResetPosition);
+        positionTabGroup.onTab = OnTabPosition;
+        resetToggleButton.onClick = OnToggleResetPosition;
 
         itemPopupList.OnRegisterEvent();
         sizePopupList.OnRegisterEvent();
@@ -121,7 +121,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
 
         possibleKeys = new string[] { "scrpos1_num", "scrpos2_num", "scrpos3_num", "scrpos4_num" };
 
-        binder = new ParamScreenPositionWindow.Binder(dataLabel);
+        binder = new Binder(dataLabel);
     }
 
     public override void DefaultKeyFocus()
@@ -350,14 +350,14 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
 
             if (index != -1)
             {
-                positionTabGroup.Untab((int)index);
+                positionTabGroup.Untab(index);
             }
         }
         else
         if (inputIndex > 0)
         {
             resetToggleButton.IsChecked = false;
-            positionTabGroup.Tab((int)inputIndex - 1);
+            positionTabGroup.Tab(inputIndex - 1);
         }
 
         ((Binder)binder).Position = inputIndex;
@@ -370,7 +370,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
             inputIndex = 0;
         }
 
-        itemPopupList.selection = itemPopupList.items[(int)inputIndex];
+        itemPopupList.selection = itemPopupList.items[inputIndex];
         ((Binder)binder).Item = inputIndex;
     }
 
@@ -381,7 +381,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
             inputIndex = 0;
         }
 
-        sizePopupList.selection = sizePopupList.items[(int)inputIndex];
+        sizePopupList.selection = sizePopupList.items[inputIndex];
         ((Binder)binder).Size = inputIndex;
     }
 
@@ -392,7 +392,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
             inputIndex = 0;
         }
 
-        colorPopupList.selection = colorPopupList.items[(int)inputIndex];
+        colorPopupList.selection = colorPopupList.items[inputIndex];
         ((Binder)binder).Color = inputIndex;
     }
 }

@@ -74,9 +74,7 @@ public class ParamTimerWindow : ParamConstantWindowBase
     {
         base.InitUi();
         inputTimer.selected = false;
-        string currentTimerType = ParamWindowBase.currentCategory;
-
-        switch (currentTimerType)
+        switch (ParamWindowBase.currentCategory)
         {
             case "timer_num":
                 inputTimer.subLabelFormat = NumericUiType.Decimal;

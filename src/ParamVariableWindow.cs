@@ -36,7 +36,7 @@ public class ParamVariableWindow : ParamWindowBase {
         if( TSKCommon.CheckNameString(inputVariable.text) ) {
             return true;
         } else {
-            GUIMainBase.Log(GUIMainBase.LogType.Error, SingletonBase<Localization>.Instance.Get("msg_IncorrectName"), false);
+            GUIMainBase.Log(GUIMainBase.LogType.Error, Localization.Instance.Get("msg_IncorrectName"), false);
             return false;
         }
     }

@@ -103,12 +103,11 @@ public abstract class ParamWindowBase : Window
 
     public bool ContainsKey(string key)
     {
-        string _key = Array.Find(possibleKeys, x => x.Equals(key));
-        return !string.IsNullOrEmpty(_key);
+        return !string.IsNullOrEmpty(Array.Find(possibleKeys, x => x.Equals(key)));
     }
 
     public static decimal ValueShift(int shift)
     {
-        return (decimal)(1L << shift);
+        return 1L << shift;
     }
 }

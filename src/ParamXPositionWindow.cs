@@ -55,19 +55,19 @@ public class ParamXPositionWindow : ParamConstantWindowBase
         {
             float min = value * (float)inputDecimal.Length;
             min += (float)inputDecimal.Min;
-            _SetParamUi((decimal)(Mathf.RoundToInt(min)));
+            _SetParamUi(Mathf.RoundToInt(min));
         };
         minButton.onClick = () =>
         {
-            _SetParamUi((decimal)inputDecimal.Min);
+            _SetParamUi(inputDecimal.Min);
         };
         centerButton.onClick = () =>
         {
-            _SetParamUi((decimal)0);
+            _SetParamUi(0);
         };
         maxButton.onClick = () =>
         {
-            _SetParamUi((decimal)inputDecimal.Max);
+            _SetParamUi(inputDecimal.Max);
         };
     }
 

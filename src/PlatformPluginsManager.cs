@@ -60,7 +60,7 @@ public class PlatformPluginsManager : SingletonBase<PlatformPluginsManager>
 	//the in-program file browser of the scene
 	public static IFileWindow GetFileWindow()
 	{
-		return SingletonBase<GUIMainBase>.Instance.fileWindow;
+		return GUIMainBase.Instance.fileWindow;
 	}
 
 	public bool debugNow;
@@ -92,7 +92,7 @@ public class PlatformPluginsManager : SingletonBase<PlatformPluginsManager>
 			if (port.SplitNewline()[1] != recent)
 				ports.Add(port);
 		}
-		(SingletonBase<GUIMainBase>.Instance as TaskEditor).portWindow.LoadPortList(ports.ToArray());
+		(GUIMainBase.Instance as TaskEditor).portWindow.LoadPortList(ports.ToArray());
 		yield break;
 	}
 

@@ -52,7 +52,7 @@ public class PortListWindow : SubWindowBase
 
         if (PlatformPluginsManager.IsMobile || PlatformPluginsManager.IsOSX)
         {
-            SingletonBase<PlatformPluginsManager>.Instance.onFindDeviceAction = OnFindedBluetooth;
+            PlatformPluginsManager.Instance.onFindDeviceAction = OnFindedBluetooth;
         }
     }
 
@@ -83,7 +83,7 @@ public class PortListWindow : SubWindowBase
         if (autoSelectOption)
         {
             string info = findedDeviceInfo.SplitNewline()[1];
-            if (SingletonBase<PlatformPluginsManager>.Instance.recentAddress == info)
+            if (PlatformPluginsManager.Instance.recentAddress == info)
             {
                 int colCount = portList.ItemCount;
                 for (int i = 0; i < colCount; i++)
@@ -126,7 +126,7 @@ public class PortListWindow : SubWindowBase
         autoSelectOption = true;
         autoConnectOption = false;
 
-        GUIMain.StartCoroutine(SingletonBase<PlatformPluginsManager>.Instance.RequestSearchBluetooth());
+        GUIMain.StartCoroutine(PlatformPluginsManager.Instance.RequestSearchBluetooth());
     }
 
     public void AutoSearch()
@@ -166,7 +166,7 @@ public class PortListWindow : SubWindowBase
         if (PlatformPluginsManager.IsMobile)
         {
             string originalPortInfo = port;
-            string info2 = SingletonBase<Localization>.Instance.Get("Device");
+            string info2 = Localization.Instance.Get("Device");
             string[] originalInfo = originalPortInfo.Split(new char[] { '-', '.', ':' });
             if (originalInfo.Length >= 6)
             {
@@ -226,13 +226,12 @@ public class PortListWindow : SubWindowBase
         }
 
         string[] portArray = GetPorts();
-        int index = -1;
-        index = Array.IndexOf(portArray, portName);
+        int index = Array.IndexOf(portArray, portName);
         portList.Pick(index, SelectedState.Selected1);
 
         SavePortName();
 
-        GUIMainBase.Log(GUIMainBase.LogType.Notice, SingletonBase<Localization>.Instance.Get("msg_FoundController") + "\n" + portName);
+        GUIMainBase.Log(GUIMainBase.LogType.Notice, Localization.Instance.Get("msg_FoundController") + "\n" + portName);
 
         Close();
     }
@@ -383,7 +382,7 @@ public class PortListWindow : SubWindowBase
 
     private string _GetPortStateString(PortInfo.PortType portType)
     {
-        return SingletonBase<Localization>.Instance.Get(portType.ToString());
+        return Localization.Instance.Get(portType.ToString());
     }
 
     private UIItemBase _FindRecentPortItem()
@@ -395,7 +394,7 @@ public class PortListWindow : SubWindowBase
         {
             UIItemBase item = portList.items[i];
             string port = item.GetData<string>(1).SplitNewline()[1];
-            if (SingletonBase<PlatformPluginsManager>.Instance.recentAddress == port)
+            if (PlatformPluginsManager.Instance.recentAddress == port)
             {
                 selectedItem = item;
                 break;
@@ -465,7 +464,7 @@ public class PortListWindow : SubWindowBase
         autoSelectOption = true;
         autoConnectOption = true;
 
-        GUIMain.StartCoroutine(SingletonBase<PlatformPluginsManager>.Instance.RequestSearchBluetooth());
+        GUIMain.StartCoroutine(PlatformPluginsManager.Instance.RequestSearchBluetooth());
     }
 
     public void OnClickChangeFilter()

@@ -167,8 +167,7 @@ public class ProgrammingWindow : MainWindowBase
     
     public void UpdateController()
     {
-        string controllerText               = string.Format("{0} ({1})", TSKCommon.Platform, TSKCommon.PlatformVersion);
-        controllerLabel.text                = controllerText;
+        controllerLabel.text                = string.Format("{0} ({1})", TSKCommon.Platform, TSKCommon.PlatformVersion);
     }
     #endregion
 }

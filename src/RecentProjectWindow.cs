@@ -98,7 +98,7 @@ public class RecentProjectWindow : SubWindowBase
 			UIExampleListItem item = recentFileList.AddItem() as UIExampleListItem;
 			recentFileList.Bind(i, data);
 
-		    string previewText = SingletonBase<TaskExampleDatabase>.Instance.MakeComment(_recentFiles[i], 10);
+		    string previewText = TaskExampleDatabase.Instance.MakeComment(_recentFiles[i], 10);
             item.SetPreview("", "", previewText);
 		}
 

@@ -88,8 +88,8 @@ public class RemoconGroupWindow : SubWindowBase
         GUIMain.progressWindow.Open();
 
         CoroutineBool succeed = new CoroutineBool();
-        yield return GUIMain.StartCoroutine(SingletonBase<PlatformPluginsManager>.Instance.RequestConnectBluetooth(PlatformPluginsManager.Selected, succeed));
-        SingletonBase<PlatformPluginsManager>.Instance.ConnectedMessage(succeed.data);
+        yield return GUIMain.StartCoroutine(PlatformPluginsManager.Instance.RequestConnectBluetooth(PlatformPluginsManager.Selected, succeed));
+        PlatformPluginsManager.Instance.ConnectedMessage(succeed.data);
         if (succeed.data)
         {
             PlatformPluginsManager.bluetooth.ChangeBaudrate(57600);

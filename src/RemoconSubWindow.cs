@@ -37,8 +37,8 @@ public abstract class RemoconSubWindow : SubWindowBase
                         number5Button.CachedGameObject.activeInHierarchy)
                     {
                         GUIMainBase.Log(GUIMainBase.LogType.Notice,
-                            SingletonBase<Localization>.Instance.Get("Auto-Pressing") + " : " +
-                            SingletonBase<Localization>.Instance.Get("Num5"));
+                            Localization.Instance.Get("Auto-Pressing") + " : " +
+                            Localization.Instance.Get("Num5"));
                     }
                 }
                 else
@@ -48,8 +48,8 @@ public abstract class RemoconSubWindow : SubWindowBase
                         number5Button.CachedGameObject.activeInHierarchy)
                     {
                         GUIMainBase.Log(GUIMainBase.LogType.Notice,
-                            SingletonBase<Localization>.Instance.Get("Manual-Pressing") + " : " +
-                            SingletonBase<Localization>.Instance.Get("Num5"));
+                            Localization.Instance.Get("Manual-Pressing") + " : " +
+                            Localization.Instance.Get("Num5"));
                     }
                 }
             }
@@ -70,8 +70,8 @@ public abstract class RemoconSubWindow : SubWindowBase
                         number6Button.CachedGameObject.activeInHierarchy)
                     {
                         GUIMainBase.Log(GUIMainBase.LogType.Notice,
-                            SingletonBase<Localization>.Instance.Get("Auto-Pressing") + " : " +
-                            SingletonBase<Localization>.Instance.Get("Num6"));
+                            Localization.Instance.Get("Auto-Pressing") + " : " +
+                            Localization.Instance.Get("Num6"));
                     }
                 }
                 else
@@ -81,8 +81,8 @@ public abstract class RemoconSubWindow : SubWindowBase
                         number6Button.CachedGameObject.activeInHierarchy)
                     {
                         GUIMainBase.Log(GUIMainBase.LogType.Notice,
-                            SingletonBase<Localization>.Instance.Get("Manual-Pressing") + " : " +
-                            SingletonBase<Localization>.Instance.Get("Num6"));
+                            Localization.Instance.Get("Manual-Pressing") + " : " +
+                            Localization.Instance.Get("Num6"));
                     }
                 }
             }

@@ -58,7 +58,7 @@ public class ReplaceItemWindow : ResultWindow
         }
         else
         {
-            GUIMainBase.Log(GUIMainBase.LogType.Error, SingletonBase<Localization>.Instance.Get("msg_IncorrectName"), false);
+            GUIMainBase.Log(GUIMainBase.LogType.Error, Localization.Instance.Get("msg_IncorrectName"), false);
         }
     }
 }

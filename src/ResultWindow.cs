@@ -90,7 +90,7 @@ public class ResultWindow : SubWindowBase
     {
         if (resultLabel != null)
         {
-            resultLabel.text = string.Format("{0} : {1}", SingletonBase<Localization>.Instance.Get(_resultText), this.resultList.items.Count);
+            resultLabel.text = string.Format("{0} : {1}", Localization.Instance.Get(_resultText), this.resultList.items.Count);
         }
     }
 

@@ -18,7 +18,7 @@ public class SelectionWindow : Window {
         
         SetSize(
             list.ItemWidth * list.columnsCount,
-            list.ItemHeight * Mathf.Ceil( (float)Mathf.Min(items.Length, viewMaxCount) / (float)list.columnsCount )
+            list.ItemHeight * Mathf.Ceil( (float)Mathf.Min(items.Length, viewMaxCount) / list.columnsCount )
         );
         
         list.Refresh();

@@ -65,8 +65,7 @@ public class TSKCompiler{
 			}
 		}
 		
-		TreeNode srcTree =  new TreeNode(new Element());
-		srcTree = TSKCommon.makeSrcTree(_srcList);
+		TreeNode srcTree = TSKCommon.makeSrcTree(_srcList);
 
 		checkBasicRule(srcTree);
 
@@ -171,9 +170,7 @@ public class TSKCompiler{
 				return 4;
 			}
 			else if(value[1] == "cm_custom"){
-				return (
-					TSKCommon.isNumber(value[3]) ? 4 : 3
-				 );
+				return TSKCommon.isNumber(value[3]) ? 4 : 3;
 			}
 			else if(value[1] == "custom" || value[1] == "rcustom" || value[1] == "pcustom"){
 				if(TSKCommon.isNumber(value[3]) && TSKCommon.isNumber(value[4])){

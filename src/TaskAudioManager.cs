@@ -7,8 +7,8 @@ public class TaskAudioManager : UIAudioManager
 
 	public static void PlayTaskMelody(int melodyIndex)
 	{
-		TaskAudioManager taskAudioManager = (_Instance as TaskAudioManager);
-		_PlaySound(taskAudioManager, new UIAudioManager.SoundOption
+		TaskAudioManager taskAudioManager = _Instance as TaskAudioManager;
+		_PlaySound(taskAudioManager, new SoundOption
 		{
 			clip = taskAudioManager.taskMelodyList[melodyIndex],
 			volume = 1.0f

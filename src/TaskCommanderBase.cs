@@ -46,7 +46,7 @@ public abstract class TaskCommanderBase : MonoBehaviour
 		{
 			if(_guiMain == null)
 			{
-				_guiMain = SingletonBase<GUIMainBase>.Instance as TaskEditor;
+				_guiMain = GUIMainBase.Instance as TaskEditor;
 			}
 			return _guiMain;
 		}
@@ -77,7 +77,7 @@ public abstract class TaskCommanderBase : MonoBehaviour
 			GUIMain.progressWindow.contentLabel.text = string.Format("{0:f1}%\n{1}", (float)ix / portNames.Length * 100, portNames[ix]);
 
 			var succeed = new CoroutineBool();
-			yield return StartCoroutine(SingletonBase<PlatformPluginsManager>.Instance.RequestConnectBluetooth(portNames[ix], succeed));
+			yield return StartCoroutine(PlatformPluginsManager.Instance.RequestConnectBluetooth(portNames[ix], succeed));
 			if(succeed.data)
 			{
 				Debug.Log(portNames[ix] + ": O");
@@ -148,7 +148,7 @@ public abstract class TaskCommanderBase : MonoBehaviour
 			}
 			else
 			{
-				GUIMainBase.Log(GUIMainBase.LogType.Error, string.Format(SingletonBase<Localization>.Instance.Get("msg_InvalidFirmwareVersion"), DownloadControllerName, firmwareVersion, mustVersion), false);
+				GUIMainBase.Log(GUIMainBase.LogType.Error, string.Format(Localization.Instance.Get("msg_InvalidFirmwareVersion"), DownloadControllerName, firmwareVersion, mustVersion), false);
 			}
 		}
 		else
@@ -481,7 +481,7 @@ public abstract class TaskCommanderBase : MonoBehaviour
 					yield return new WaitForSeconds(0.5f);
 					if(!PlatformPluginsManager.bluetooth.WriteLineSafe("GM", true))	yield break;
 					
-					GUIMain.progressWindow.SetText(SingletonBase<Localization>.Instance.Get("Run Task!"), string.Empty);
+					GUIMain.progressWindow.SetText(Localization.Instance.Get("Run Task!"), string.Empty);
 					yield return new WaitForSeconds(0.5f);
 					if(!PlatformPluginsManager.bluetooth.WriteSafe(TaskPacketCommander.ping, TaskPacketCommander.ping.Length, true))
 																					yield break;
@@ -511,7 +511,7 @@ public abstract class TaskCommanderBase : MonoBehaviour
 					yield return new WaitForSeconds(0.2f);
 				}
 				
-				GUIMain.progressWindow.SetText(SingletonBase<Localization>.Instance.Get("Run Task!"), string.Empty);
+				GUIMain.progressWindow.SetText(Localization.Instance.Get("Run Task!"), string.Empty);
 				yield return new WaitForSeconds(1f);
 				if(!PlatformPluginsManager.bluetooth.WriteSafe(TaskPacketCommander.playMode, TaskPacketCommander.playMode.Length, true))
 																				yield break;

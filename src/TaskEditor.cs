@@ -512,8 +512,7 @@ public class TaskEditor : GUIMainBase
                     sb.Append("\n");
                 }
 
-                string final = sb.ToString();
-                File.WriteAllText(_fileFullPath, final, System.Text.Encoding.UTF8);
+                File.WriteAllText(_fileFullPath, sb.ToString(), System.Text.Encoding.UTF8);
             }
             catch (System.Exception e)
             {
@@ -587,7 +586,6 @@ public class TaskEditor : GUIMainBase
 
 	private string _MakeTextToPrint()
 	{
-		string text = string.Empty;
 		string space = " ";
 
 		System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -604,9 +602,7 @@ public class TaskEditor : GUIMainBase
 			}
 		}
 
-		text = sb.ToString().Replace("\t", "    ");
-
-		return text;
+		return sb.ToString().Replace("\t", "    ");
 	}
 
 	public IEnumerator ExportTXT()
@@ -646,7 +642,7 @@ public class TaskEditor : GUIMainBase
 		List<byte[]> imageStream = new List<byte[]>();
 
 		yield return StartCoroutine(_MakeImageToPrint(printImages));
-		Log(LogType.Notice, SingletonBase<Localization>.Instance.Get("Images Total") + " : " + printImages.Count, true);
+		Log(LogType.Notice, Localization.Instance.Get("Images Total") + " : " + printImages.Count, true);
 
 		string desktop = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
 		string fileName = Path.GetFileNameWithoutExtension(TSKCommon.currentSourceName);

@@ -106,7 +106,7 @@ public class TaskPacketCommander : TaskCommanderBase
 			yield return StartCoroutine(PlatformPluginsManager.bluetooth.PingController(commResult));
 
 			var info = BluetoothBase.controllerPing;
-			TaskCommanderBase._DownloadFirmwareVersion = info.firmwareVersion.ToString();
+			_DownloadFirmwareVersion = info.firmwareVersion.ToString();
 
 
 			if(_CheckModelNumber(info.modelNumber))

@@ -29,7 +29,7 @@ public class TextEditWindow : Window {
             if( TSKCommon.CheckNameString(textInput.text) ) {
                 base.OK();
             } else {
-                GUIMainBase.Log(GUIMainBase.LogType.Error, SingletonBase<Localization>.Instance.Get("msg_IncorrectName"), false);
+                GUIMainBase.Log(GUIMainBase.LogType.Error, Localization.Instance.Get("msg_IncorrectName"), false);
                 Debug.Log("1:" + textInput.selected);
                 Debug.Log("2:" + textInput.selected);
                 Cancel();

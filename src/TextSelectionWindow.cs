@@ -19,7 +19,7 @@ public class TextSelectionWindow : SelectionWindow {
 	public override void SetItems(string current, params string[] items) {
         _SetItems(items);
         
-        SetText(current == "?" ? SingletonBase<Localization>.Instance.Get("Default_name") : current);
+        SetText(current == "?" ? Localization.Instance.Get("Default_name") : current);
         int selectedIndex = System.Array.IndexOf(items, current);
         if( selectedIndex >= 0 ) {
             list.Pick(selectedIndex, SelectedState.Selected1);

@@ -8,7 +8,7 @@ public class TrackableTutorialWindow : TutorialWindow
 
 	protected override bool Process()
 	{
-		if ((bool)target && target.gameObject.activeInHierarchy)
+		if (target && target.gameObject.activeInHierarchy)
 		{
 			if (target.gameObject.activeInHierarchy)
 			{

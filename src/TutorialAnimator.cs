@@ -14,7 +14,7 @@ public class TutorialAnimator : SingletonBase<TutorialAnimator>
 	protected override void OnUpdate()
 	{
 		base.OnUpdate();
-		if (!current && (bool)next)
+		if (!current && next)
 		{
 			if (next.CachedGameObject.activeInHierarchy)
 			{
@@ -28,7 +28,7 @@ public class TutorialAnimator : SingletonBase<TutorialAnimator>
 	{
 		if (priority >= currentPriority)
 		{
-			if ((bool)current)
+			if (current)
 			{
 				current.Close();
 			}
@@ -46,14 +46,14 @@ public class TutorialAnimator : SingletonBase<TutorialAnimator>
 		current = tutorial;
 		currentRoutine = animationRoutine;
 		currentPriority = priority;
-		SingletonBase<TutorialAnimator>.Instance.StartCoroutine(currentRoutine);
+		Instance.StartCoroutine(currentRoutine);
 	}
 
 	public static void Stop(TutorialWindow tutorial)
 	{
-		if ((bool)current && current == tutorial)
+		if (current && current == tutorial)
 		{
-			SingletonBase<TutorialAnimator>.Instance.StopCoroutine(currentRoutine);
+			Instance.StopCoroutine(currentRoutine);
 			current = null;
 			currentRoutine = null;
 			currentPriority = int.MinValue;

@@ -42,7 +42,7 @@ public class TutorialWindow : Window
 
 	protected IEnumerator _AutoCloser()
 	{
-		float total = (_length * (float)repeatCount) / speed;
+		float total = _length * repeatCount / speed;
 		total -= Time.deltaTime * 2f;
 		yield return null;
 		while ((endlessLoop || total > 0f) && !Window.IsActiveDim())

@@ -154,7 +154,7 @@ public class UINumericInputEx : UIInput
 
         for (int i = 0; i < text.Length; i++)
         {
-            if (char.IsNumber(text[i]) || ((i == 0) && ((text[i] == '+') || (text[i] == '-'))))
+            if (char.IsNumber(text[i]) || (i == 0 && (text[i] == '+' || text[i] == '-')))
             {
                 sb.Append(text[i]);
             }

@@ -91,7 +91,7 @@ public class UIPreview : CachedComponentBase
 		Vector3 N2 = nl.localPosition;
 		Vector3 localScale = nl.localScale;
 
-		mSize = (Vector3)this.text.relativeSize;
+		mSize = this.text.relativeSize;
 		mSize.x *= localScale.x;
 		mSize.y *= localScale.y;
 		mSize.x += this.background.border.x + this.background.border.z + (N2.x - this.background.border.x) * 2f + this.backgroundOffset.x;

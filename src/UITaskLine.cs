@@ -163,7 +163,7 @@ public class UITaskLine : UIListItem3
             return;
         }
 
-        if (SingletonBase<GUIMainBase>.Instance.poolRoot != null)
+        if (GUIMainBase.Instance.poolRoot != null)
         {
             TaskEditor.Source.EnqueueTaskElement(elem);
         }

@@ -576,7 +576,7 @@ public class UITaskSource : UIList3
             }
             if (max > 0)
             {
-                var v = (float)size / max;
+                var v = size / max;
                 horizontalScrollbar.barSize = (v > 0.999f) ? 0.999f : v;
             }
             _ignoreScrollCallbacks2 = false;

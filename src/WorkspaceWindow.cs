@@ -242,14 +242,14 @@ public class WorkspaceWindow : SubWindowBase
 				new UIContextMenuWindow.Menu("Insert Instruction", "Enter", ins),
 				new UIContextMenuWindow.Menu("Edit Block", "Enter", edit),
 				new UIContextMenuWindow.Menu("Enable/Disable", "Ctrl+E", source.ToggleEnable),
-				new UIContextMenuWindow.Menu("Select All", "Ctrl+A", ((UIItemsRootBase)source).PickAll),
+				new UIContextMenuWindow.Menu("Select All", "Ctrl+A", source.PickAll),
 			};
 		}
 		else
 		{
 			menu = new UIContextMenuWindow.Menu[]
 			{
-				new UIContextMenuWindow.Menu("Select All", " ", ((UIItemsRootBase)source).PickAll),
+				new UIContextMenuWindow.Menu("Select All", " ", source.PickAll),
 				new UIContextMenuWindow.Menu("Copy", " ", source.OnCopy),
 				new UIContextMenuWindow.Menu("Cut", " ", source.OnCut),
 				new UIContextMenuWindow.Menu("Paste", " ", paste)
@@ -869,11 +869,9 @@ public class WorkspaceWindow : SubWindowBase
 
 	private Vector3 _GetPoint(Transform t)
 	{
-		Vector3 point = PlatformPluginsManager.IsComputer ?
+		return PlatformPluginsManager.IsComputer ?
 			new Vector3(t.localScale.x*0.5f,-t.localScale.y*0.5f,t.localScale.z) :
 				new Vector3(-60f - t.localScale.x*0.5f,t.localScale.y*0.5f,t.localScale.z);
-		
-		return point;
 	}
 
 	/// <summary> 외부 데이터 파일로 재설정 </summary>
@@ -1099,8 +1097,7 @@ public class WorkspaceWindow : SubWindowBase
 		// 입력값 적용처리
 		Action ok = () =>
 		{
-			string t = textEdit.textInput.text;
-			element.paramList[0] = string.Format("{0}:{1}", type, t);
+			element.paramList[0] = string.Format("{0}:{1}", type, textEdit.textInput.text);
 			
 			source.PartialRedrawUI(false, new List<int>{element.realLineNumber-1});
 			source.PushUndoBuffer();
@@ -1644,8 +1641,7 @@ public class WorkspaceWindow : SubWindowBase
 	
 	public static Element GetLineData(int lineIndex)
 	{
-		Element element = TSKCommon.srcList[lineIndex];
-		return element;
+		return TSKCommon.srcList[lineIndex];
 	}
 
 	// 현재 포커스된 블록에 대한 편집처리

@@ -59,7 +59,7 @@ public class DownloadTests
 	{
 		private readonly string[] _ports;
 
-		public OwnPorts(params string[] ports) : base(SingletonBase<PlatformPluginsManager>.Instance)
+		public OwnPorts(params string[] ports) : base(PlatformPluginsManager.Instance)
 		{
 			_ports = ports;
 		}
