@@ -34,11 +34,11 @@ public class ExampleLanguagePack
 				string subDir = exampleTypeDirs[j];
 				bool findFile = false;
 				ExampleProductLevel level = new ExampleProductLevel(System.IO.Path.GetFileName(subDir));
-				var dirs = Resources.LoadAll(resourceDir + "/" + level.levelName, typeof(TextAsset));
-				Debug.Log(subDir +"  =>  " + dirs.Length);
-				for (int k = 0, kcnt = dirs.Length; k < kcnt; k++)
+				var assets = Resources.LoadAll(resourceDir + "/" + level.levelName, typeof(TextAsset));
+				Debug.Log(subDir +"  =>  " + assets.Length);
+				for (int k = 0, kcnt = assets.Length; k < kcnt; k++)
 				{
-					ExampleSourceAsset item = new ExampleSourceAsset(dirs[k] as TextAsset);
+					ExampleSourceAsset item = new ExampleSourceAsset(assets[k] as TextAsset);
 					level.examples.Add(item);
 					findFile = true;
 					find = true;

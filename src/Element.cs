@@ -101,18 +101,18 @@ public class Element
 	
 	public override bool Equals(object obj)
 	{
-		Element _elem = obj as Element;
-		if (_elem == null)
+		Element other = obj as Element;
+		if (other == null)
 			return false;
-        if (command == _elem.command
-            && Level == _elem.Level
-            && realLineNumber == _elem.realLineNumber
-            && lineState == _elem.lineState
-            && paramList.Count == _elem.paramList.Count)
+        if (command == other.command
+            && Level == other.Level
+            && realLineNumber == other.realLineNumber
+            && lineState == other.lineState
+            && paramList.Count == other.paramList.Count)
         {
             for (int i = 0; i < paramList.Count; i++)
 			{
-				if (paramList[i] != _elem.paramList[i])
+				if (paramList[i] != other.paramList[i])
 				{
 					return false;
 				}

@@ -33,11 +33,11 @@ public class ErrorOutLineWindow : ResultWindow
     {
         if (!resultList.IsPicked) return;
 
-        var url = resultList.PickedLast.GetData<int>(0) - 1;
+        var lineIndex = resultList.PickedLast.GetData<int>(0) - 1;
 
-        if (url > -1)
+        if (lineIndex > -1)
         {
-            TaskEditor.Source.Pick(url, SelectedState.Selected1, false);
+            TaskEditor.Source.Pick(lineIndex, SelectedState.Selected1, false);
             TaskEditor.Source.AutoScroll();
         }
     }
@@ -73,15 +73,15 @@ public class ErrorOutLineWindow : ResultWindow
 
         TSKCompiler.compile();
 
-        var hwMaps = HwProperty.GetTaskLimit();
+        var taskLimit = HwProperty.GetTaskLimit();
 
-        var maxVariableSize	= int.Parse(hwMaps.max_num_of_var);
+        var maxVariableSize	= int.Parse(taskLimit.max_num_of_var);
         var variableSize	= TSKCompiler.variableSize;
 
-        var maxCallbackSize	= int.Parse(hwMaps.max_callback_size);
+        var maxCallbackSize	= int.Parse(taskLimit.max_callback_size);
         var callbackSize	= TSKCompiler.callbackSize < 0 ? 0 : TSKCompiler.callbackSize;
 
-        var maxProgramSize	= int.Parse(hwMaps.max_task_size) - callbackSize;
+        var maxProgramSize	= int.Parse(taskLimit.max_task_size) - callbackSize;
         var programSize		= TSKCompiler.binList.Count;
 
         _UpdateVariableResult(maxVariableSize, variableSize);

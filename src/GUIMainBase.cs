@@ -431,10 +431,10 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
 
         Localization.Instance.onChangeLanguage = lang =>
         {
-            foreach (string local in Localization.Instance.data)
+            foreach (string text in Localization.Instance.data)
             {
                 for (int i = 0; i < uiFonts.Length; i++)
-                    uiFonts[i].Request(local);
+                    uiFonts[i].Request(text);
             }
         };
 
@@ -773,7 +773,7 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
         StartCoroutine(_CheckAndAsyncAction(okAction, cancelAction));
     }
 
-    IEnumerator _CheckAndAsyncAction(System.Action asyncAction, System.Action asyncAction2)
+    IEnumerator _CheckAndAsyncAction(System.Action okAction, System.Action cancelAction)
     {
         while (_doStartAsyncMethod == false && _doCancelAsyncMethod == false && _doFailAsyncMethod == false)
         {
@@ -783,13 +783,13 @@ public abstract class GUIMainBase : SingletonBase<GUIMainBase>
         if (_doStartAsyncMethod == true)
         {
             _doStartAsyncMethod = false;
-            if (asyncAction != null) asyncAction();
+            if (okAction != null) okAction();
         }
         
         if (_doCancelAsyncMethod == true)
         {
             _doCancelAsyncMethod = false;
-            if (asyncAction2 != null) asyncAction2();
+            if (cancelAction != null) cancelAction();
         }
             
         if (_doFailAsyncMethod == true)

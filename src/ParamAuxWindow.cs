@@ -60,20 +60,20 @@ public class ParamAuxWindow : ParamAddressItemWindowBase {
         itemList.Clear();
         int itemListCount = 0;
         
-        List<HwMap.ControlItem> itemIdxList;
+        List<HwMap.ControlItem> ctItemList;
         if( _auxPortItems.ContainsKey(_portIndex) ) {
-            itemIdxList = _auxPortItems[_portIndex];
+            ctItemList = _auxPortItems[_portIndex];
         } else {
             if( _auxPortItems.Keys.Count > 0  ) {
                 List<List<HwMap.ControlItem>> values = new List<List<HwMap.ControlItem>>(_auxPortItems.Values);
-                itemIdxList = values[0];
+                ctItemList = values[0];
             } else {
-                itemIdxList = new List<HwMap.ControlItem>();
+                ctItemList = new List<HwMap.ControlItem>();
             }
         }
         
-        for( int i = 0; i < itemIdxList.Count; ++i ) {
-            HwMap.ControlItem ctItem = itemIdxList[i];
+        for( int i = 0; i < ctItemList.Count; ++i ) {
+            HwMap.ControlItem ctItem = ctItemList[i];
             
             DataListItem item = new DataListItem((int)ListItem.MaxNum);
             item.attributes[(int)ListItem.Icon] = ctItem.icon;
@@ -129,12 +129,12 @@ public class ParamAuxWindow : ParamAddressItemWindowBase {
     }
     
     List<HwMap.ControlItem> FindAuxPortItems(HwMap.AuxPort auxPort) {
-        string[]aitems = Tool.SplitComma(auxPort.items);
+        string[]auxKeys = Tool.SplitComma(auxPort.items);
         List<HwMap.ControlItem> result = new List<HwMap.ControlItem>();
         
         HwMap.SubGroup subgroup = HwProperty.FindSubGroup(currentSubCategory);
         foreach(HwMap.Item item in subgroup.items.Values) {
-            if( Array.IndexOf(aitems, item.auxKey) < 0 ) {
+            if( Array.IndexOf(auxKeys, item.auxKey) < 0 ) {
                 continue;
             }
             

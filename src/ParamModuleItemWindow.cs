@@ -76,9 +76,9 @@ public class ParamModuleItemWindow : ParamAddressItemWindowBase {
         if( currentCategory == "smart" || currentCategory == "player" ) {
             idPopupList.selection = smartIdStr;
         } else {
-            decimal num = Param1Number;
-            string numString = num == 254 ? UIString.BroadCastIDStr : num.ToString();
-            idPopupList.selection = idPopupList.items.Contains(numString) ? numString : (1).ToString();
+            decimal id = Param1Number;
+            string idString = id == 254 ? UIString.BroadCastIDStr : id.ToString();
+            idPopupList.selection = idPopupList.items.Contains(idString) ? idString : (1).ToString();
         }
         
         if( Param2IsNotNumber ) {

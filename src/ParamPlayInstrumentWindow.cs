@@ -78,26 +78,26 @@ public class ParamPlayInstrumentWindow : ParamWindowBase
 
         if (UInt32.TryParse(str, out parsedParam))
         {
-            int tempInst = (int)((parsedParam & 0x00FF0000) >> 16) - 1;
-            if (tempInst < 0 || tempInst >= instrumentList.items.Count)
+            int index = (int)((parsedParam & 0x00FF0000) >> 16) - 1;
+            if (index < 0 || index >= instrumentList.items.Count)
             {
-                tempInst = 0;
+                index = 0;
             }
-            instrumentList.selection = instrumentList.items[(int)tempInst];
+            instrumentList.selection = instrumentList.items[index];
 
-            tempInst = (int)((parsedParam & 0x0000FF00) >> 8) - 1;
-            if (tempInst < 0 || tempInst >= octaveList.items.Count)
+            index = (int)((parsedParam & 0x0000FF00) >> 8) - 1;
+            if (index < 0 || index >= octaveList.items.Count)
             {
-                tempInst = 2;
+                index = 2;
             }
-            octaveList.selection = octaveList.items[(int)tempInst];
+            octaveList.selection = octaveList.items[index];
 
-            tempInst = (int)(parsedParam & 0x000000FF) - 1;
-            if (tempInst < 0 || tempInst >= scaleList.items.Count)
+            index = (int)(parsedParam & 0x000000FF) - 1;
+            if (index < 0 || index >= scaleList.items.Count)
             {
-                tempInst = 0;
+                index = 0;
             }
-            scaleList.selection = scaleList.items[(int)tempInst];
+            scaleList.selection = scaleList.items[index];
         }
         else
         {

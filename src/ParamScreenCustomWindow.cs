@@ -24,10 +24,10 @@ public class ParamScreenCustomWindow : ParamWindowBase {
         sizePopupList.OnRegisterEvent();
         colorPopupList.OnRegisterEvent();
         
-        positionPopupList.onSelectionChange += _SelectProcess0;
-        itemPopupList.onSelectionChange += _SelectProcess1;
-        sizePopupList.onSelectionChange += _SelectProcess2;
-        colorPopupList.onSelectionChange += _SelectProcess3;
+        positionPopupList.onSelectionChange += _SetPositionInputText;
+        itemPopupList.onSelectionChange += _SetItemInputText;
+        sizePopupList.onSelectionChange += _SetSizeInputText;
+        colorPopupList.onSelectionChange += _SetColorInputText;
         
         inputPosition.onSubmit += _UpdatePreviewLabel;
         inputItem.onSubmit += _UpdatePreviewLabel;
@@ -135,31 +135,31 @@ public class ParamScreenCustomWindow : ParamWindowBase {
     }
     
     protected override void DefaultParamUi() {
-        _SelectProcess0(string.Empty);
-        _SelectProcess1(string.Empty);
-        _SelectProcess2(string.Empty);
-        _SelectProcess3(string.Empty);
+        _SetPositionInputText(string.Empty);
+        _SetItemInputText(string.Empty);
+        _SetSizeInputText(string.Empty);
+        _SetColorInputText(string.Empty);
     }
     
-    void _SelectProcess0(string text) {
+    void _SetPositionInputText(string text) {
         inputPosition.text = text;
         inputPosition.defaultText = text;
         _UpdatePreviewLabel(text);
     }
     
-    void _SelectProcess1(string text) {
+    void _SetItemInputText(string text) {
         inputItem.text = text;
         inputItem.defaultText = text;
         _UpdatePreviewLabel(text);
     }
     
-    void _SelectProcess2(string text) {
+    void _SetSizeInputText(string text) {
         inputSize.text = text;
         inputSize.defaultText = text;
         _UpdatePreviewLabel(text);
     }
     
-    void _SelectProcess3(string text) {
+    void _SetColorInputText(string text) {
         inputColor.text = text;
         inputColor.defaultText = text;
         _UpdatePreviewLabel(text);

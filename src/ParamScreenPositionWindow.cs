@@ -251,9 +251,9 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
         }
         else if (input.Length > 0)
         {
-            long position, item, size, color; string posErrMsg, itemErrMsg, sizeErrMsg, colorErrMsg;
+            long position, item, size, color; string positionText, itemText, sizeText, colorText;
 
-            if (UIString.TryParseParam(input, 0, out position, out posErrMsg)) { _SelectPosition((int)position); }
+            if (UIString.TryParseParam(input, 0, out position, out positionText)) { _SelectPosition((int)position); }
 
             else { _SelectPosition(0); }
 
@@ -262,7 +262,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
                 return;
             }
 
-            if (UIString.TryParseParam(input, 1, out item, out itemErrMsg)) { _SelectItem((int)item); }
+            if (UIString.TryParseParam(input, 1, out item, out itemText)) { _SelectItem((int)item); }
 
             else { _SelectItem(0); }
 
@@ -271,7 +271,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
                 return;
             }
 
-            if (UIString.TryParseParam(input, 2, out size, out sizeErrMsg)) { _SelectSize((int)size); }
+            if (UIString.TryParseParam(input, 2, out size, out sizeText)) { _SelectSize((int)size); }
 
             else { _SelectSize(0); }
 
@@ -280,7 +280,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
                 return;
             }
 
-            if (UIString.TryParseParam(input, 3, out color, out colorErrMsg)) { _SelectColor((int)color); }
+            if (UIString.TryParseParam(input, 3, out color, out colorText)) { _SelectColor((int)color); }
 
             else { _SelectColor(0); }
         }

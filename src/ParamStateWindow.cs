@@ -146,7 +146,7 @@ public class ParamStateWindow : ParamWindowBase
             return;
         }
 
-        var num = Param1Number;
+        var itemIndex = Param1Number;
         switch (ParamWindowBase.currentCategory)
         {
             case "bool_num":
@@ -187,19 +187,19 @@ public class ParamStateWindow : ParamWindowBase
             case "soundlib_num":
                 break;
             case "lincol_num":
-                num -= 2;
+                itemIndex -= 2;
                 break;
             case "detcol_num":
-                if (num > 0) num -= 1;
+                if (itemIndex > 0) itemIndex -= 1;
                 break;
             case "channel_num":
-                if (num == 255) num = 9;
+                if (itemIndex == 255) itemIndex = 9;
                 break;
             default:
                 throw new NotImplementedException();
         }
 
-        _SetParamUi(num);
+        _SetParamUi(itemIndex);
     }
 
     protected void _SetParamUi(decimal value)

@@ -53,9 +53,9 @@ public class ParamXPositionWindow : ParamConstantWindowBase
         
         slider.onValueChange += (value) =>
         {
-            float min = value * (float)inputDecimal.Length;
-            min += (float)inputDecimal.Min;
-            _SetParamUi(Mathf.RoundToInt(min));
+            float position = value * (float)inputDecimal.Length;
+            position += (float)inputDecimal.Min;
+            _SetParamUi(Mathf.RoundToInt(position));
         };
         minButton.onClick = () =>
         {
@@ -86,8 +86,8 @@ public class ParamXPositionWindow : ParamConstantWindowBase
     {
         base.InitUi();
         Vector2 virtualSize = ScreenResolution.VirtualScreenSize;
-        int centerToEdge = TaskObjectBase.FloatToInt(virtualSize.x);
-        inputDecimal.SetMinMax(-centerToEdge / 2, centerToEdge / 2);
+        int screenWidth = TaskObjectBase.FloatToInt(virtualSize.x);
+        inputDecimal.SetMinMax(-screenWidth / 2, screenWidth / 2);
         inputDecimal.SetSubOption(1f, "F0");
     }
 

@@ -53,9 +53,9 @@ public class ParamYPositionWindow : ParamConstantWindowBase
         
         slider.onValueChange += (value) =>
         {
-            float min = value * (float)inputDecimal.Length;
-            min += (float)inputDecimal.Min;
-            _SetParamUi(Mathf.RoundToInt(min));
+            float position = value * (float)inputDecimal.Length;
+            position += (float)inputDecimal.Min;
+            _SetParamUi(Mathf.RoundToInt(position));
         };
         minButton.onClick = () =>
         {
@@ -86,8 +86,8 @@ public class ParamYPositionWindow : ParamConstantWindowBase
     {
         base.InitUi();
         Vector2 virtualSize = ScreenResolution.VirtualScreenSize;
-        int centerToEdge = TaskObjectBase.FloatToInt(virtualSize.y);
-        inputDecimal.SetMinMax(-centerToEdge / 2, centerToEdge / 2);
+        int screenHeight = TaskObjectBase.FloatToInt(virtualSize.y);
+        inputDecimal.SetMinMax(-screenHeight / 2, screenHeight / 2);
         inputDecimal.SetSubOption(1f, "F0");
     }
 

@@ -85,12 +85,12 @@ public class PortListWindow : SubWindowBase
             string info = findedDeviceInfo.SplitNewline()[1];
             if (PlatformPluginsManager.Instance.recentAddress == info)
             {
-                int colCount = portList.ItemCount;
-                for (int i = 0; i < colCount; i++)
+                int rowCount = portList.ItemCount;
+                for (int i = 0; i < rowCount; i++)
                 {
                     UIItemBase item = portList.items[i];
-                    string temp = item.GetData<string>(1).SplitNewline()[1];
-                    if (info == temp)
+                    string port = item.GetData<string>(1).SplitNewline()[1];
+                    if (info == port)
                     {
                         portList.Pick(item, SelectedState.Selected1);
                         portList.AutoScroll();
@@ -166,7 +166,7 @@ public class PortListWindow : SubWindowBase
         if (PlatformPluginsManager.IsMobile)
         {
             string originalPortInfo = port;
-            string info2 = Localization.Instance.Get("Device");
+            string deviceText = Localization.Instance.Get("Device");
             string[] originalInfo = originalPortInfo.Split(new char[] { '-', '.', ':' });
             if (originalInfo.Length >= 6)
             {
@@ -189,13 +189,13 @@ public class PortListWindow : SubWindowBase
                                                                     originalInfo[0], originalInfo[1], originalInfo[2],
                                                                     originalInfo[3], originalInfo[4], originalInfo[5]);
 
-                info2 = string.Format("{0}\n{1}{2}{3} - {4}{5}{6}", kind,
+                deviceText = string.Format("{0}\n{1}{2}{3} - {4}{5}{6}", kind,
                                                                     originalInfo[0], originalInfo[1], originalInfo[2],
                                                                     originalInfo[3], originalInfo[4], originalInfo[5]);
             }
 
             remoconWindow.portListButton.label.text = port;
-            remoconWindow.portListButton2.label.text = info2;
+            remoconWindow.portListButton2.label.text = deviceText;
 
             downloadWindow.portListButton.label.text = port;
             communicationWindow.portListButton.label.text = port;
@@ -275,21 +275,21 @@ public class PortListWindow : SubWindowBase
         Debug.LogWarning("ReloadPortList : " + recentDevicePortRowIndex);
         if (recentDevicePortRowIndex > -1 && recentDevicePortRowIndex != 0)
         {
-            string[] columns1 = portList.GetColumns<string>(0);
-            string[] columns2 = portList.GetColumns<string>(1);
-            int colCount = 0;
+            string[] stateColumn = portList.GetColumns<string>(0);
+            string[] portColumn = portList.GetColumns<string>(1);
+            int rowIndex = 0;
 
             portList.Clear();
 
             DataListItem item = new DataListItem(2);
             item.attributes[0] = _GetPortStateString(PortInfo.PortType.Recently_Device);
-            item.attributes[1] = columns2[recentDevicePortRowIndex];
+            item.attributes[1] = portColumn[recentDevicePortRowIndex];
             
             portList.AddItem();
-            portList.Bind(colCount, item);
-            colCount++;
+            portList.Bind(rowIndex, item);
+            rowIndex++;
 
-            for (int i = 0, max = columns1.Length; i < max; i++)
+            for (int i = 0, max = stateColumn.Length; i < max; i++)
             {
                 if (i == recentDevicePortRowIndex)
                 {
@@ -298,16 +298,16 @@ public class PortListWindow : SubWindowBase
 
                 if (i == 0)
                 {
-                    columns1[i] = _GetPortStateString(columns2[i].Contains("BT-410") ?
+                    stateColumn[i] = _GetPortStateString(portColumn[i].Contains("BT-410") ?
                         PortInfo.PortType.BT_410 : PortInfo.PortType.Searched_Bluetooth);
                 }
                 
                 item = new DataListItem(2);
-                item.attributes[0] = columns1[i];
-                item.attributes[1] = columns2[i];
+                item.attributes[0] = stateColumn[i];
+                item.attributes[1] = portColumn[i];
                 portList.AddItem();
-                portList.Bind(colCount, item);
-                colCount++;
+                portList.Bind(rowIndex, item);
+                rowIndex++;
             }
             portList.UpdateItems(0, UIItemsRootControl.AutoFocus.None);
             if (portList.ItemCount > 0)
@@ -359,10 +359,10 @@ public class PortListWindow : SubWindowBase
 
         portList.UpdateItems(0, UIItemsRootControl.AutoFocus.None);
         
-        UIItemBase item1 = _FindRecentPortItem();
-        if (item1 != null)
+        UIItemBase recentItem = _FindRecentPortItem();
+        if (recentItem != null)
         {
-            portList.Pick(item1, SelectedState.Selected1, true);
+            portList.Pick(recentItem, SelectedState.Selected1, true);
             portList.AutoScroll();
         }
         else if (portList.ItemCount > 0)
@@ -389,8 +389,8 @@ public class PortListWindow : SubWindowBase
     {
         UIItemBase selectedItem = null;
 
-        int colCount = portList.ItemCount;
-        for (int i = 0; i < colCount; i++)
+        int rowCount = portList.ItemCount;
+        for (int i = 0; i < rowCount; i++)
         {
             UIItemBase item = portList.items[i];
             string port = item.GetData<string>(1).SplitNewline()[1];

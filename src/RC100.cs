@@ -34,7 +34,7 @@ public static class RC100
     #endregion
     #region Define Field
     private static int                  keyValue;
-    private static int                  _prevKeyValue2;
+    private static int                  _lastSentKeyValue;
     private static int                  directionKey;
     private static int                  numberKey;
     public static System.Action<string> onUpdateState;
@@ -119,9 +119,9 @@ public static class RC100
         if (PlatformPluginsManager.bluetooth.IsOpen() == false)
             return false;
 
-        if (keyValue > 0 || (_prevKeyValue2 != 0 && keyValue == 0))
+        if (keyValue > 0 || (_lastSentKeyValue != 0 && keyValue == 0))
         {
-            _prevKeyValue2 = keyValue;
+            _lastSentKeyValue = keyValue;
             BluetoothBase.MakeRC100Packet(keyValue);
             if (PlatformPluginsManager.bluetooth.WriteSafe(BluetoothBase.rc100Packet, BluetoothBase.rc100Packet.Length, false) == false)
             {

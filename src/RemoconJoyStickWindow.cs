@@ -27,10 +27,10 @@ public class RemoconJoyStickWindow : RemoconSubWindow
 		// 껍데기에 마우스를 클릭하고 있는 순간 손잡이의 위치를 클릭한 지점으로 이동시키축 하고 스틱을 움직일 수 있도록 하는 작업
 		joystickButton.onPressDown += () =>
 		{
-			Vector2 deviceSize = RPlus.Helper.ConvertScreenPosition(joystickButton.CachedTransform.position);
+			Vector2 stickScreenPosition = RPlus.Helper.ConvertScreenPosition(joystickButton.CachedTransform.position);
 
 			_startTouchPosition = UICamera.lastTouchPosition; // in screen
-			_stickStartPosition = _stickOrigin + (Vector3)(_startTouchPosition - deviceSize) / ScreenResolution.HeightScale; // in standard screen
+			_stickStartPosition = _stickOrigin + (Vector3)(_startTouchPosition - stickScreenPosition) / ScreenResolution.HeightScale; // in standard screen
 			joystickButton.CachedTransform.localPosition = _ProcessJoystick(_stickStartPosition);
 		};
 

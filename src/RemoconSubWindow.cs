@@ -3,8 +3,8 @@ using System.Collections;
 
 public abstract class RemoconSubWindow : SubWindowBase
 {
-    private const string color1 = "main03";
-    private const string color2 = "main01";
+    private const string autoPressOnColor = "main03";
+    private const string autoPressOffColor = "main01";
 
     public RemoconGroupWindow groupWindow;
 
@@ -32,7 +32,7 @@ public abstract class RemoconSubWindow : SubWindowBase
             {
                 if (_number5AutoPress)
                 {
-                    toggle5Color.SetColorKey(color1);
+                    toggle5Color.SetColorKey(autoPressOnColor);
                     if (number5Button.CachedGameObject.activeSelf &&
                         number5Button.CachedGameObject.activeInHierarchy)
                     {
@@ -43,7 +43,7 @@ public abstract class RemoconSubWindow : SubWindowBase
                 }
                 else
                 {
-                    toggle5Color.SetColorKey(color2);
+                    toggle5Color.SetColorKey(autoPressOffColor);
                     if (number5Button.CachedGameObject.activeSelf &&
                         number5Button.CachedGameObject.activeInHierarchy)
                     {
@@ -65,7 +65,7 @@ public abstract class RemoconSubWindow : SubWindowBase
             {
                 if (_number6AutoPress)
                 {
-                    toggle6Color.SetColorKey(color1);
+                    toggle6Color.SetColorKey(autoPressOnColor);
                     if (number6Button.CachedGameObject.activeSelf &&
                         number6Button.CachedGameObject.activeInHierarchy)
                     {
@@ -76,7 +76,7 @@ public abstract class RemoconSubWindow : SubWindowBase
                 }
                 else
                 {
-                    toggle6Color.SetColorKey(color2);
+                    toggle6Color.SetColorKey(autoPressOffColor);
                     if (number6Button.CachedGameObject.activeSelf &&
                         number6Button.CachedGameObject.activeInHierarchy)
                     {

@@ -16,8 +16,8 @@ public class ResultElement
         if (string.IsNullOrEmpty(inputText))
             return;
 
-        var splited = TSKCommon.srcList[lineIndex].paramList[paramIndex];
-        var parsedList = splited.Split(':');
+        var param = TSKCommon.srcList[lineIndex].paramList[paramIndex];
+        var parsedList = param.Split(':');
 
         parsedList[tokenIndex] = parsedList[tokenIndex].Replace(oldText, inputText);
 

@@ -102,8 +102,8 @@ public class ResultWindow : SubWindowBase
 		}
 		else
 		{
-			var url = this.resultList.PickedLast.ItemIndex - 1;
-			this.resultList.Pick(url < 0 ? url + this.resultList.ItemCount : url, SelectedState.Selected1);
+			var index = this.resultList.PickedLast.ItemIndex - 1;
+			this.resultList.Pick(index < 0 ? index + this.resultList.ItemCount : index, SelectedState.Selected1);
 		}
 		this.resultList.AutoScroll();
 	}
@@ -116,8 +116,8 @@ public class ResultWindow : SubWindowBase
 		}
 		else
 		{
-			var url = this.resultList.PickedLast.ItemIndex + 1;
-			this.resultList.Pick(url >= this.resultList.ItemCount ? url - this.resultList.ItemCount : url, SelectedState.Selected1);
+			var index = this.resultList.PickedLast.ItemIndex + 1;
+			this.resultList.Pick(index >= this.resultList.ItemCount ? index - this.resultList.ItemCount : index, SelectedState.Selected1);
 		}
 		this.resultList.AutoScroll();
 	}
@@ -126,12 +126,12 @@ public class ResultWindow : SubWindowBase
     {
         if (!resultList.IsPicked) return;
 
-        var url = this.resultList.PickedLast.GetData<int>(0) - 1;
+        var lineIndex = this.resultList.PickedLast.GetData<int>(0) - 1;
 
-        if (url > -1)
+        if (lineIndex > -1)
         {
             var paramIndex = this.resultList.PickedLast.GetData<ResultElement>(2).paramIndex;
-            var target = GUIMain.programWindow.workspaceWindow.FindTaskElement(url, paramIndex);
+            var target = GUIMain.programWindow.workspaceWindow.FindTaskElement(lineIndex, paramIndex);
             UITaskSource.MoveFocus(target, false);
             TaskEditor.Source.AutoScroll();
         }

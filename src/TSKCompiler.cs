@@ -537,7 +537,7 @@ public class TSKCompiler{
 	}
 	
 	private static void makeBinary(){
-		Hashtable labelTable = new Hashtable();
+		Hashtable labelAddresses = new Hashtable();
 		List<string> deviceList = new List<string>();
 		string[] strarr = null;
 		binList.Clear();
@@ -546,7 +546,7 @@ public class TSKCompiler{
 		for(int i=0;i<asmList.Count;i++){
 			strarr = asmList[i].Split(' ');
 			if(strarr[0] == "label"){
-				labelTable.Add(strarr[1],System.Convert.ToString(binaryCount));
+				labelAddresses.Add(strarr[1],System.Convert.ToString(binaryCount));
 			}
 			else{
 				for(int j=0;j<strarr.Length;j++){
@@ -700,7 +700,7 @@ public class TSKCompiler{
 						binList.Add(0x04);
 					}
 					try{
-						addr = int.Parse((string)labelTable[strarr[++j]]);
+						addr = int.Parse((string)labelAddresses[strarr[++j]]);
 					}catch(System.Exception){
 						addError(0 , ErrorMessage.Err_unknown);
 						addr = 0;
@@ -715,7 +715,7 @@ public class TSKCompiler{
 						binList.Add(0x04);
 					}
 					try{
-						addr = int.Parse((string)labelTable[strarr[++j]]);
+						addr = int.Parse((string)labelAddresses[strarr[++j]]);
 					}catch(System.Exception){
 						addError(0 , ErrorMessage.Err_unknown);
 						addr = 0;
@@ -1281,14 +1281,14 @@ public class TSKCompiler{
 				else if(topelement.command == TSKCommand.COMMAND.IF
 				     || topelement.command == TSKCommand.COMMAND.ELSEIF
 				     || topelement.command == TSKCommand.COMMAND.ELSE){
-					TreeNode ee = node.getParent();
-					while(ee.hasNext()){
-						try{ee = ee.getNext();}catch(Exception){}
-						topelement = ee.getElement();
+					TreeNode next = node.getParent();
+					while(next.hasNext()){
+						try{next = next.getNext();}catch(Exception){}
+						topelement = next.getElement();
 						if(topelement.command != TSKCommand.COMMAND.ELSEIF
 						&& topelement.command != TSKCommand.COMMAND.ELSE){break;}
 					}
-					asmList.Add("jump " + ee.getElement().realLineNumber + "end_block");
+					asmList.Add("jump " + next.getElement().realLineNumber + "end_block");
 				}
 			}
 			

@@ -552,10 +552,10 @@ public class TaskEditor : GUIMainBase
 
 	private IEnumerator _MakeImageToPrint(List<Texture2D> printImages)
 	{
-		int curPage = 0;
+		int startIndex = 0;
 		while (true)
 		{
-			curPage = printTargetWindow.LoadTaskSourceImage(curPage);
+			startIndex = printTargetWindow.LoadTaskSourceImage(startIndex);
 
 			yield return new WaitForEndOfFrame();
 
@@ -577,7 +577,7 @@ public class TaskEditor : GUIMainBase
 
 			printImages.Add(screenShot);
 
-			if (curPage == -1)
+			if (startIndex == -1)
 			{
 				break;
 			}

@@ -203,7 +203,7 @@ public abstract class UIControlBase : CachedComponentBase
     {
         DontOverlapStack<UIControlBase> stack = ItemsRootFocuser.keyFocused;
 
-        bool isNotFound = false;
+        bool found = false;
 
         if (next != null)
         {
@@ -212,7 +212,7 @@ public abstract class UIControlBase : CachedComponentBase
                 stack.MoveLast(stack.Current);
 
                 stack.Current = next;
-                isNotFound = true;
+                found = true;
             }
             else
             {
@@ -223,14 +223,14 @@ public abstract class UIControlBase : CachedComponentBase
                     if (currentControl.IsOpened && currentControl.IsEnabled)
                     {
                         stack.Current = currentControl;
-                        isNotFound = true;
+                        found = true;
                         break;
                     }
                 }
             }
         }
 
-        if (isNotFound == false)
+        if (found == false)
         {
             // DimWindow에 대한 처리
             stack.Next();
@@ -250,7 +250,7 @@ public abstract class UIControlBase : CachedComponentBase
                         if (win.IsOpened && win.IsEnabled)
                         {
                             stack.Current = win;
-                            isNotFound = true;
+                            found = true;
                             break;
                         }
                         win = win.next;
@@ -263,14 +263,14 @@ public abstract class UIControlBase : CachedComponentBase
                         if (windows[i].prev != null && !windows.Contains(windows[i].prev))
                         {
                             stack.Current = windows[i];
-                            isNotFound = true;
+                            found = true;
                             break;
                         }
                     }
                 }
             }
 
-            if (isNotFound == false)
+            if (found == false)
             {
                 stack.Current = this;
                 Debug.LogWarning("Not FIND");
@@ -291,7 +291,7 @@ public abstract class UIControlBase : CachedComponentBase
     {
         DontOverlapStack<UIControlBase> stack = ItemsRootFocuser.keyFocused;
 
-        bool isNotFound = false;
+        bool found = false;
 
         if (prev != null)
         {
@@ -300,7 +300,7 @@ public abstract class UIControlBase : CachedComponentBase
                 stack.MoveFirst(stack.Current);
 
                 stack.Current = prev;
-                isNotFound = true;
+                found = true;
             }
             else
             {
@@ -311,14 +311,14 @@ public abstract class UIControlBase : CachedComponentBase
                     if (currentControl.IsOpened && currentControl.IsEnabled)
                     {
                         stack.Current = currentControl;
-                        isNotFound = true;
+                        found = true;
                         break;
                     }
                 }
             }
         }
 
-        if (isNotFound == false)
+        if (found == false)
         {
             // DimWindow에 대한 처리
             stack.Prev();
@@ -339,7 +339,7 @@ public abstract class UIControlBase : CachedComponentBase
                         if (win.IsOpened && win.IsEnabled)
                         {
                             stack.Current = win;
-                            isNotFound = true;
+                            found = true;
                             break;
                         }
                         win = win.prev;
@@ -352,14 +352,14 @@ public abstract class UIControlBase : CachedComponentBase
                         if (windows[i].next != null && !windows.Contains(windows[i].next))
                         {
                             stack.Current = windows[i];
-                            isNotFound = true;
+                            found = true;
                             break;
                         }
                     }
                 }
             }
 
-            if (isNotFound == false)
+            if (found == false)
             {
                 stack.Current = this;
                 Debug.LogWarning("Not FIND");

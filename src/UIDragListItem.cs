@@ -118,18 +118,18 @@ public class UIDragListItem : UIListItem3
     {
         if (_backgroundObject == null) return false;
 
-        var pos1 = _backgroundObject.transform.position;
-        var scale1 = _backgroundObject.transform.lossyScale;
+        var areaPosition = _backgroundObject.transform.position;
+        var areaScale = _backgroundObject.transform.lossyScale;
 
-        float f = 0;
+        float distance = 0;
 
-        f = Mathf.Abs(pos1.x - _mousePosition.x);
-        if (f > scale1.x * 0.5f)
+        distance = Mathf.Abs(areaPosition.x - _mousePosition.x);
+        if (distance > areaScale.x * 0.5f)
         {
             return false;
         }
-        f = Mathf.Abs(pos1.y - _mousePosition.y);
-        if (f > scale1.y * 0.5f)
+        distance = Mathf.Abs(areaPosition.y - _mousePosition.y);
+        if (distance > areaScale.y * 0.5f)
         {
             return false;
         }

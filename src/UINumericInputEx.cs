@@ -291,32 +291,32 @@ public class UINumericInputEx : UIInput
             return;
 
         string labelText;
-        double outputText;
+        double outputValue;
 
         if (subMultiplyFactor == 1f)
         {
-            outputText = (double)inputValue;
+            outputValue = (double)inputValue;
         }
         else
         {
-            outputText = (double)inputValue * subMultiplyFactor;
+            outputValue = (double)inputValue * subMultiplyFactor;
         }
 
         switch (subLabelFormat)
         {
             case NumericUiType.Time:
-                var secondFactor = (long)outputText;
-                long minute = Mathf.FloorToInt(secondFactor / 60f);
-                long second = secondFactor % 60;
+                var totalSeconds = (long)outputValue;
+                long minute = Mathf.FloorToInt(totalSeconds / 60f);
+                long second = totalSeconds % 60;
                 labelText = string.Format("{0:00}:{1:00}", minute, second);
                 break;
 
             case NumericUiType.Degree:
-                labelText = outputText.ToString("0.00 d");
+                labelText = outputValue.ToString("0.00 d");
                 break;
 
             case NumericUiType.Hex:
-                labelText = ((long)outputText).ToString("X8");
+                labelText = ((long)outputValue).ToString("X8");
                 labelText = labelText.Insert(8, " ");
                 labelText = labelText.Insert(6, " ");
                 labelText = labelText.Insert(4, " ");
@@ -324,7 +324,7 @@ public class UINumericInputEx : UIInput
                 break;
 
             case NumericUiType.Percent:
-                labelText = ((outputText / 1023.0) * 100.0).ToString("f2");
+                labelText = ((outputValue / 1023.0) * 100.0).ToString("f2");
                 break;
 
             case NumericUiType.Nothing:
@@ -333,9 +333,9 @@ public class UINumericInputEx : UIInput
 
             case NumericUiType.Decimal:
             default:
-                if (outputText > subMax)
-                    outputText = subMax;
-                labelText = outputText.ToString(subFormat);
+                if (outputValue > subMax)
+                    outputValue = subMax;
+                labelText = outputValue.ToString(subFormat);
                 break;
         }
 

@@ -84,34 +84,34 @@ public class UIPreview : CachedComponentBase
 		if (background == null)
 			return;
 
-		Transform N = this.background.CachedTransform;
-		Transform nl = this.text.CachedTransform;
+		Transform backgroundTransform = this.background.CachedTransform;
+		Transform textTransform = this.text.CachedTransform;
 
-		nl.localPosition = _labelPosition;
-		Vector3 N2 = nl.localPosition;
-		Vector3 localScale = nl.localScale;
+		textTransform.localPosition = _labelPosition;
+		Vector3 textPosition = textTransform.localPosition;
+		Vector3 localScale = textTransform.localScale;
 
 		mSize = this.text.relativeSize;
 		mSize.x *= localScale.x;
 		mSize.y *= localScale.y;
-		mSize.x += this.background.border.x + this.background.border.z + (N2.x - this.background.border.x) * 2f + this.backgroundOffset.x;
-		mSize.y += this.background.border.y + this.background.border.w + (-N2.y - this.background.border.y) * 2f + this.backgroundOffset.y;
+		mSize.x += this.background.border.x + this.background.border.z + (textPosition.x - this.background.border.x) * 2f + this.backgroundOffset.x;
+		mSize.y += this.background.border.y + this.background.border.w + (-textPosition.y - this.background.border.y) * 2f + this.backgroundOffset.y;
 		mSize.z = 1f;
-		N.localScale = mSize;
+		backgroundTransform.localScale = mSize;
 
-		var p1 = text.pivot.ToString();
-		int i = 0;
-		if (p1.Contains("Left"))
+		var pivot = text.pivot.ToString();
+		int side = 0;
+		if (pivot.Contains("Left"))
 		{
-			i = -1;
+			side = -1;
 		}
-		else if (p1.Contains("Right"))
+		else if (pivot.Contains("Right"))
 		{
-			i = 1;
+			side = 1;
 		}
 
-		nl.localPosition = _labelPosition + new Vector3(i * (mSize.x * 0.5f - this.background.border.x), 0, 0);
-		icon.CachedTransform.localPosition = new Vector3(i * ((mSize.x) * 0.5f - this.background.border.x), mSize.y * 0.5f - background.border.y + icon.CachedTransform.localScale.y * 0.5f, -2f);
+		textTransform.localPosition = _labelPosition + new Vector3(side * (mSize.x * 0.5f - this.background.border.x), 0, 0);
+		icon.CachedTransform.localPosition = new Vector3(side * ((mSize.x) * 0.5f - this.background.border.x), mSize.y * 0.5f - background.border.y + icon.CachedTransform.localScale.y * 0.5f, -2f);
 	}
 
 	void _SetAlpha(float val)

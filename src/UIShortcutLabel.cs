@@ -22,20 +22,20 @@ public class UIShortcutLabel : MonoBehaviour
 
     public static void SetActive(bool active)
     {
-        List<UIShortcutLabel> xs = Helper.FindObjectsInScene<UIShortcutLabel>();
+        List<UIShortcutLabel> labels = Helper.FindObjectsInScene<UIShortcutLabel>();
 
         if (active)
         {
-            for (int i = 0, size = xs.Count; i < size; ++i)
+            for (int i = 0, size = labels.Count; i < size; ++i)
             {
-                xs[i].CachedLabel.CachedTransform.localScale = xs[i]._cachedSize;
+                labels[i].CachedLabel.CachedTransform.localScale = labels[i]._cachedSize;
             }
         }
         else
         {
-            for (int i = 0, size = xs.Count; i < size; ++i)
+            for (int i = 0, size = labels.Count; i < size; ++i)
             {
-                xs[i].CachedLabel.CachedTransform.localScale = 
+                labels[i].CachedLabel.CachedTransform.localScale = 
                     UIControlBase.hideSizeVector;
             }
         }

@@ -1856,10 +1856,10 @@ public class UITaskSource : UIList3
 
         copiedText.AppendFormat("{0}\n", copiedFormat);
 
-        List<int> temp = SortedPickedIndexes;
-        for (int i = 0; i < temp.Count; ++i)
+        List<int> sortedPickedIndexes = SortedPickedIndexes;
+        for (int i = 0; i < sortedPickedIndexes.Count; ++i)
         {
-			Element element = TSKCommon.srcList[temp[i]];
+			Element element = TSKCommon.srcList[sortedPickedIndexes[i]];
 
 			copiedText.AppendFormat("{0}(@){1}\n", "Line", element.toString());
         }
@@ -1877,7 +1877,7 @@ public class UITaskSource : UIList3
 	{
 		var text = ClipboardHelper.GetContent();
 		var lines = text.Split('\n');
-		var temp = new List<string>();
+		var blockLines = new List<string>();
 		var copiedList = new List<Element>();
 
 		try
@@ -1887,13 +1887,13 @@ public class UITaskSource : UIList3
 				var line = lines[i];
 				if (string.IsNullOrEmpty(line))
 				{
-					if (temp.Count > 0)
+					if (blockLines.Count > 0)
 					{
 						string[] divider = new string[] { "(@)" };
 
-						for(int j = 0; j < temp.Count; ++j)
+						for(int j = 0; j < blockLines.Count; ++j)
 						{
-							string[] content_split = temp[j].Split(divider, StringSplitOptions.None);
+							string[] content_split = blockLines[j].Split(divider, StringSplitOptions.None);
 							
 							if (content_split[0] == "Line")
 							{
@@ -1911,12 +1911,12 @@ public class UITaskSource : UIList3
                             }
 						}
 
-						temp.Clear();
+						blockLines.Clear();
 					}
 				}
 				else
 				{
-					temp.Add(line);
+					blockLines.Add(line);
 				}
 			}
 

@@ -64,16 +64,16 @@ public class UITaskSourceMover : UIControlBase
 		get
 		{
 			float touchedIndex = -(CachedTransform.localPosition.y - HalfUnitHeight) / UnitHeight;
-			int _round_ = Mathf.RoundToInt(touchedIndex);
-			if (_round_ < 0)
+			int position = Mathf.RoundToInt(touchedIndex);
+			if (position < 0)
 			{
-				_round_ = 0;
+				position = 0;
 			}
-			else if (_round_ > Source.ItemCount)
+			else if (position > Source.ItemCount)
 			{
-				_round_ = Source.ItemCount;
+				position = Source.ItemCount;
 			}
-			return _round_;
+			return position;
 		}
 	}
 
@@ -130,13 +130,13 @@ public class UITaskSourceMover : UIControlBase
 					TSKCommon.srcList.Insert(p + n, elements[n]);
 				}
 
-				List<int> arrIndexes = new List<int>();
+				List<int> redrawIndexes = new List<int>();
 				for (int n = p; n < TSKCommon.srcList.Count; n++)
 				{
-					arrIndexes.Add(n);
+					redrawIndexes.Add(n);
 				}
 				
-				Source.PartialRedrawUI(true, arrIndexes);
+				Source.PartialRedrawUI(true, redrawIndexes);
 				Source.PushUndoBuffer();
 				Source.ResetPickedItems();
 				for (int n = 0; n < elements.Count; n++)
@@ -166,13 +166,13 @@ public class UITaskSourceMover : UIControlBase
 					TSKCommon.srcList.Insert(p + n, elements[n]);
 				}
 
-				List<int> arrIndexes = new List<int>();
+				List<int> redrawIndexes = new List<int>();
 				for (int n = pickedIndexes[0]; n < TSKCommon.srcList.Count; n++)
 				{
-					arrIndexes.Add(n);
+					redrawIndexes.Add(n);
 				}
 
-				Source.PartialRedrawUI(true, arrIndexes);
+				Source.PartialRedrawUI(true, redrawIndexes);
 				Source.PushUndoBuffer();
 				Source.ResetPickedItems();
 				for (int n = 0; n < elements.Count; n++)

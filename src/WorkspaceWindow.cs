@@ -1106,8 +1106,8 @@ public class WorkspaceWindow : SubWindowBase
 		textEdit.onOK = ok;
 				
 		// 초기값
-		int paramLength = element.paramList[paramIndex].IndexOf(":")+1;
-		string initVal = element.paramList[paramIndex].Substring(paramLength, element.paramList[0].Length-paramLength);
+		int prefixLength = element.paramList[paramIndex].IndexOf(":")+1;
+		string initVal = element.paramList[paramIndex].Substring(prefixLength, element.paramList[0].Length-prefixLength);
 
 		textEdit.Open();
 		textEdit.SetText(initVal, defaultStr);
