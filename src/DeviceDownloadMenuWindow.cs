@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 //The Download panel: its button checks the task (the error outline compiles it against the controller's limits) and,
-//when it has no error, downloads it to the controller on the selected port (TaskCommanderBase, jobs.md §C).
+//when it has no error, downloads it to the controller on the selected port (TaskCommanderBase).
 public class DeviceDownloadMenuWindow : DeviceMenuWindow
 {
 	public UICommonButton downloadButton;

@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-//The download (J28) and the serial monitor (J29) through the program's scene, with the controller stand-in
+//The download and the serial monitor through the program's scene, with the controller stand-in
 //(stubs/Controller) answering on the master side of a pseudo-terminal whose slave the program opens as its serial port.
 public class DownloadTests
 {
