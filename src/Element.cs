@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-//The basic code element the tact count with. tact can convert this object to tact file and convert tact files to Element objects
+//The basic code element the TSK count with. TSK can convert this object to TSK file and convert TSK files to Element objects
 [Serializable]
 public class Element
 {
