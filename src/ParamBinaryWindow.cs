@@ -108,7 +108,7 @@ public class ParamBinaryWindow : ParamConstantWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = binder.DataString;
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = binder.DataString;
     }
 
     #endregion Base Override Methods

@@ -40,7 +40,7 @@ public abstract class ParamButtonCombineWindowBase : ParamWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = Value.ToString();
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = Value.ToString();
     }
 
     protected override void SetParamUi()

@@ -4,6 +4,6 @@ public abstract class ParamConstantWindowBase : ParamWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = binder.DataString;
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = binder.DataString;
     }
 }

@@ -55,14 +55,14 @@ public class ParamCustomWindow : ParamWindowBase
     {
         if (ParamWindowBase.currentCategory == "cm_custom")
         {
-            DeviceVariableWindow.returnParam[2] = TSK.TYPE.Datatypes[_dataTypeIndex];
-            DeviceVariableWindow.returnParam[3] = addressInput.text;
+            DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = TSK.TYPE.Datatypes[_dataTypeIndex];
+            DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_3] = addressInput.text;
             DeviceVariableWindow.returnParam.RemoveAt(4); //ID 항목 삭제
         }
         else
         {
-            DeviceVariableWindow.returnParam[2] = TSK.TYPE.Datatypes[_dataTypeIndex];
-            DeviceVariableWindow.returnParam[3] = idInput.text;
+            DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = TSK.TYPE.Datatypes[_dataTypeIndex];
+            DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_3] = idInput.text;
             DeviceVariableWindow.returnParam[4] = addressInput.text;
         }
     }

@@ -76,7 +76,7 @@ public class ParamDecimalWindow : ParamConstantWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = binder.DataString;
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = binder.DataString;
     }
 
     #endregion Base Override Methods

@@ -95,7 +95,7 @@ public class ParamLengthWindow : ParamConstantWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = binder.DataString;
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = binder.DataString;
     }
 
     #endregion Base Override Methods

@@ -96,7 +96,7 @@ public class ParamMotorPositionWindow : ParamConstantWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = binder.DataString;
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = binder.DataString;
     }
 
     #endregion Base Override Methods

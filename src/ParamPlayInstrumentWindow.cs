@@ -36,7 +36,7 @@ public class ParamPlayInstrumentWindow : ParamWindowBase
         param += (UInt32)(instrumentList.items.IndexOf(instrumentList.selection) + 1 << 16);
         param += (UInt32)(octaveList.items.IndexOf(octaveList.selection) + 1 << 8);
         param += (UInt32)(scaleList.items.IndexOf(scaleList.selection) + 1);
-        DeviceVariableWindow.returnParam[2] = param.ToString();
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = param.ToString();
     }
 
     protected override void InitUi()

@@ -139,7 +139,7 @@ public class ParamScreenPositionWindow : ParamConstantWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = binder.DataString;
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = binder.DataString;
     }
 
     protected override void InitUi()

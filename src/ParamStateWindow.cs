@@ -35,7 +35,7 @@ public class ParamStateWindow : ParamWindowBase
 
     public override void UpdateParam()
     {
-        DeviceVariableWindow.returnParam[2] = GetSelectedItemValue().ToString();
+        DeviceVariableWindow.returnParam[(int)DeviceVariableWindow.ParamIndex.param_2] = GetSelectedItemValue().ToString();
     }
 
     protected override void InitUi()
