@@ -126,10 +126,10 @@ public class ErrorOutLineWindow : ResultWindow
     {
         if (GUIMain.programWindow.IsOpened)
         {
-            if (errors.Count > 0 && GUIMain.programWindow.outlineTabGroup.GetCurrentTabIndex() != 4)
+            if (errors.Count > 0 && GUIMain.programWindow.outlineTabGroup.GetCurrentTabIndex() != (int)Index.OutlineTab.Error)
             {
                 _ignoreEvent = true;
-                GUIMain.programWindow.outlineTabGroup.Tab(4);
+                GUIMain.programWindow.outlineTabGroup.Tab((int)Index.OutlineTab.Error);
             }
         }
 

@@ -135,7 +135,7 @@ public class FunctionOutLineWindow : OutLineWindowBase
         base.OnLoadData();
         resultWindow.OnLoadData();
 
-        tabIndex = 2;
+        tabIndex = (int)Index.OutlineTab.Function;
 
         _CheckEnable();
     }

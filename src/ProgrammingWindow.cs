@@ -75,31 +75,31 @@ public class ProgrammingWindow : MainWindowBase
         instructionWindow.onClose            = () =>
         {
             TaskEditor.Source.ChangeViewRange(true);
-            outlineTabGroup.tabList[0].SelectedState = SelectedState.Deselected;
+            outlineTabGroup.tabList[(int)Index.OutlineTab.Instruction].SelectedState = SelectedState.Deselected;
         };
         
         variableWindow.onClose              = () =>
         {
             TaskEditor.Source.ChangeViewRange(true);
-            outlineTabGroup.tabList[1].SelectedState = SelectedState.Deselected;
+            outlineTabGroup.tabList[(int)Index.OutlineTab.Variable].SelectedState = SelectedState.Deselected;
         };
         
         functionWindow.onClose              = () =>
         {
             TaskEditor.Source.ChangeViewRange(true);
-            outlineTabGroup.tabList[2].SelectedState = SelectedState.Deselected;
+            outlineTabGroup.tabList[(int)Index.OutlineTab.Function].SelectedState = SelectedState.Deselected;
         };
         
         searchWindow.onClose                = () =>
         {
             TaskEditor.Source.ChangeViewRange(true);
-            outlineTabGroup.tabList[3].SelectedState = SelectedState.Deselected;
+            outlineTabGroup.tabList[(int)Index.OutlineTab.Search].SelectedState = SelectedState.Deselected;
         };
         
         errorWindow.onClose                 = () =>
         {
             TaskEditor.Source.ChangeViewRange(true);
-            outlineTabGroup.tabList[4].SelectedState = SelectedState.Deselected;
+            outlineTabGroup.tabList[(int)Index.OutlineTab.Error].SelectedState = SelectedState.Deselected;
         };
         
         instructionWindow.onOpen             = () =>
@@ -156,7 +156,7 @@ public class ProgrammingWindow : MainWindowBase
                 
             GUIMain.controllerWindow.Open();
             GUIMain.controllerWindow.onOK = () => {
-                outlineTabGroup.Tab(0);
+                outlineTabGroup.Tab((int)Index.OutlineTab.Instruction);
                 GUIMain.controllerWindow.onOK = null;
             };
             GUIMain.controllerWindow.onCancel = () => {

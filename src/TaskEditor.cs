@@ -187,30 +187,30 @@ public class TaskEditor : GUIMainBase
 
 	public void OnClickHomeTab()
 	{
-		mainTab.Tab(0);
+		mainTab.Tab((int)Index.MainTab.Home);
 	}
 
 	public void OnClickExampleTab()
 	{
-		mainTab.Tab(0);
+		mainTab.Tab((int)Index.MainTab.Home);
 		homeWindow.exampleButton.tabGroup.Tab(homeWindow.exampleButton);
 	}
 	
 	public void OnClickRecentlyTab()
 	{
-		mainTab.Tab(0);
+		mainTab.Tab((int)Index.MainTab.Home);
 		homeWindow.recentlyButton.tabGroup.Tab(homeWindow.recentlyButton);
 	}
 
 	public void OnClickPreferenceTab()
 	{
-		mainTab.Tab(0);
+		mainTab.Tab((int)Index.MainTab.Home);
 		homeWindow.preferencesButton.tabGroup.Tab(homeWindow.preferencesButton);
 	}
 
 	public void OnClickAboutTab()
 	{
-		mainTab.Tab(0);
+		mainTab.Tab((int)Index.MainTab.Home);
 		homeWindow.aboutButton.tabGroup.Tab(homeWindow.aboutButton);
 	}
 
@@ -221,7 +221,7 @@ public class TaskEditor : GUIMainBase
             _InitializeData();
             Source.Clear();
             _UpdateFileName();
-            mainTab.Tab(1);
+            mainTab.Tab((int)Index.MainTab.Programming);
             if (PlatformPluginsManager.IsMobile)
             {
                 topWindow.Close();
@@ -299,7 +299,7 @@ public class TaskEditor : GUIMainBase
 	{
         _InitializeData();
         Source.Clear();
-        mainTab.Tab(0);
+        mainTab.Tab((int)Index.MainTab.Home);
         _UpdateFileName();        
     }
 	
@@ -485,7 +485,7 @@ public class TaskEditor : GUIMainBase
         programWindow.workspaceWindow.LoadTaskSource();
         programWindow.UpdateController();
         monitorWindow.UpdateController();
-        mainTab.Tab(1);
+        mainTab.Tab((int)Index.MainTab.Programming);
     }
 
 	private void _SaveProcess(bool saveAs)

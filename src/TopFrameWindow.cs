@@ -45,7 +45,7 @@ public class TopFrameWindow : MainWindowBase
             if (!PlatformPluginsManager.IsMobile)
                 return;
 
-            if (idx == 1)
+            if (idx == (int)Index.MainTab.Programming)
             {
                 openPanelButton.CachedGameObject.SetActive(true);
 

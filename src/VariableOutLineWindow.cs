@@ -116,7 +116,7 @@ public class VariableOutLineWindow : OutLineWindowBase
     {
         base.OnLoadData();
         resultWindow.OnLoadData();
-        tabIndex = 1;
+        tabIndex = (int)Index.OutlineTab.Variable;
         _CheckEnable();
     }
 

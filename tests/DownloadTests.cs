@@ -154,7 +154,7 @@ public class DownloadTests
 			using (TestScene scene = TestScene.OnTask("download", "2.0", "OpenCM7.0", "o main", "o begin", "o end"))
 			{
 				Assert.Equal(line.Port, PlatformPluginsManager.Selected);
-				scene.editor.mainTab.Tab(2);
+				scene.editor.mainTab.Tab((int)Index.MainTab.Monitor);
 				MonitoringWindow monitor = scene.editor.monitorWindow;
 				DeviceTerminalMenuWindow terminal = monitor.communicationWindow;
 				terminal.monitorButton.SendMessage("OnClick");

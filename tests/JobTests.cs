@@ -20,7 +20,7 @@ public class JobTests
 			ControllerWindow controller = editor.controllerWindow;
 			Assert.True(controller.IsOpened);
 			controller.controllerList.Pick(controller.controllerList.GetColumns<string>((int)Index.Controller.Name).ToList().IndexOf("CM-530"), SelectedState.Selected1);
-			controller.versionTab.Tab(0);
+			controller.versionTab.Tab((int)Index.ControllerVersion.Ver1);
 			controller.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
 			Assert.Equal("CM-530", TSKCommon.Platform);
@@ -105,7 +105,7 @@ public class JobTests
 			TaskEditor.Source.Pick(2, SelectedState.Selected1);
 			editor.programWindow.workspaceWindow.InsertInstructionOnDoubleClick("load");
 			ErrorOutLineWindow check = editor.programWindow.errorWindow;
-			editor.programWindow.outlineTabGroup.Tab(4);
+			editor.programWindow.outlineTabGroup.Tab((int)Index.OutlineTab.Error);
 			scene.Seconds(0.1f);
 			Assert.Equal("Bad!", check.resultTitleLabel.text);
 			Assert.Equal(new[] { 3 }, check.resultList.GetColumns<int>(0));
@@ -132,7 +132,7 @@ public class JobTests
 			"o compute param_dest:var:total param_src:var:total aop:+ param_src:var:count", "o end"))
 		{
 			ProgrammingWindow program = scene.editor.programWindow;
-			program.outlineTabGroup.Tab(1);
+			program.outlineTabGroup.Tab((int)Index.OutlineTab.Variable);
 			VariableOutLineWindow variables = program.variableWindow;
 			Assert.Equal(new[] { "count", "total" }, variables.outlineList.GetColumns<string>(0));
 
@@ -192,7 +192,7 @@ public class JobTests
 		{
 			ProgrammingWindow program = scene.editor.programWindow;
 			TaskEditor.Source.Pick(2, SelectedState.Selected1);
-			program.outlineTabGroup.Tab(2);
+			program.outlineTabGroup.Tab((int)Index.OutlineTab.Function);
 			Assert.Equal(new[] { "blink" }, program.functionWindow.outlineList.GetColumns<string>(0));
 			program.functionWindow.outlineList.Pick(0, SelectedState.Selected1);
 			program.functionWindow.insertButton.SendMessage("OnClick");
@@ -206,7 +206,7 @@ public class JobTests
 			Assert.Equal("o call faddr_dest:flash", TestScene.Source()[2]);
 			Assert.Equal("o function faddr_src:flash", TestScene.Source()[4]);
 
-			program.outlineTabGroup.Tab(3);
+			program.outlineTabGroup.Tab((int)Index.OutlineTab.Search);
 			program.searchWindow.searchInput.text = "flash";
 			program.searchWindow.findButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
