@@ -33,7 +33,7 @@ public class ErrorOutLineWindow : ResultWindow
     {
         if (!resultList.IsPicked) return;
 
-        var lineIndex = resultList.PickedLast.GetData<int>(0) - 1;
+        var lineIndex = resultList.PickedLast.GetData<int>((int)Index.Error.LineNumber) - 1;
 
         if (lineIndex > -1)
         {
@@ -156,15 +156,15 @@ public class ErrorOutLineWindow : ResultWindow
 
             var s = error.Split(c, StringSplitOptions.None);
 
-            var item = new DataListItem(2);
-            item.attributes[0] = int.Parse(s[0]);
-            item.attributes[1] = s[1];
+            var item = new DataListItem((int)Index.Error.Count);
+            item.attributes[(int)Index.Error.LineNumber] = int.Parse(s[0]);
+            item.attributes[(int)Index.Error.Message] = s[1];
 
             resultList.AddItem();
             resultList.Bind(i, item);
         }
 
-        resultList.Sort(SortOrder.AscendingInt, 0);
+        resultList.Sort(SortOrder.AscendingInt, (int)Index.Error.LineNumber);
         resultList.UpdateItems(0, UIItemsRootControl.AutoFocus.PickAndFocused);
         _CheckNavigationButton();
 

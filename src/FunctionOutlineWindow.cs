@@ -48,7 +48,7 @@ public class FunctionOutLineWindow : OutLineWindowBase
         {
             if (!this.outlineList.IsPicked) return;
 
-            var function = this.outlineList.PickedLast.GetData<string>(0);
+            var function = this.outlineList.PickedLast.GetData<string>((int)Index.Function.Name);
             resultWindow.Find(function);
             replaceWindow.onReplaceItem = resultWindow.Replace;
             replaceWindow.Open(function, resultWindow.resultItems);
@@ -60,7 +60,7 @@ public class FunctionOutLineWindow : OutLineWindowBase
             {
                 if (!this.outlineList.IsPicked) return;
 
-                var function = this.outlineList.PickedLast.GetData<string>(0);
+                var function = this.outlineList.PickedLast.GetData<string>((int)Index.Function.Name);
                 GUIMain.programWindow.workspaceWindow.InsertFunctionOnDoubleClick(function);
             };
         }
@@ -71,7 +71,7 @@ public class FunctionOutLineWindow : OutLineWindowBase
 
             this.OpenTutorial(this.outlineList.PickedLast.CachedTransform);
 
-            var function = this.outlineList.PickedLast.GetData<string>(0);
+            var function = this.outlineList.PickedLast.GetData<string>((int)Index.Function.Name);
             resultWindow.Find(function);
         };
 
@@ -79,7 +79,7 @@ public class FunctionOutLineWindow : OutLineWindowBase
         {
             if (!this.outlineList.IsPicked) return;
 
-            var function = item.GetData<string>(0);
+            var function = item.GetData<string>((int)Index.Function.Name);
             GUIMain.programWindow.workspaceWindow.InsertFunctionOnDoubleClick(function);
         };
 
@@ -160,8 +160,8 @@ public class FunctionOutLineWindow : OutLineWindowBase
 
         for (int i = 0; i < functions.Length; i++)
         {
-            var item = new DataListItem(1);
-            item.attributes[0] = functions[i];
+            var item = new DataListItem((int)Index.Function.Count);
+            item.attributes[(int)Index.Function.Name] = functions[i];
 
             outlineList.AddItem();
             outlineList.Bind(i, item);

@@ -80,7 +80,7 @@ public class InstructionOutLineWindow : OutLineWindowBase
             {
                 if (!this.outlineList.IsPicked) return;
 
-                var key = this.outlineList.PickedLast.GetData<string>(1);
+                var key = this.outlineList.PickedLast.GetData<string>((int)Index.Instruction.Command);
                 workSpace.InsertInstructionOnDoubleClick(key);
             };
         }
@@ -98,7 +98,7 @@ public class InstructionOutLineWindow : OutLineWindowBase
             {
                 if (!subInstructionList[ii].IsPicked) return;
 
-                var key = item.GetData<string>(1);
+                var key = item.GetData<string>((int)Index.Instruction.Command);
                 GUIMain.programWindow.workspaceWindow.InsertInstructionOnDoubleClick(key);
             };
         }
@@ -159,9 +159,9 @@ public class InstructionOutLineWindow : OutLineWindowBase
             {
                 var item = o.Items[j];
 
-                DataListItem l_item = new DataListItem(2);
-                l_item.attributes[0] = Localization.Instance.Get(item[1]);
-                l_item.attributes[1] = item[0];
+                DataListItem l_item = new DataListItem((int)Index.Instruction.Count);
+                l_item.attributes[(int)Index.Instruction.Name] = Localization.Instance.Get(item[1]);
+                l_item.attributes[(int)Index.Instruction.Command] = item[0];
 
                 subInstructionList[i].AddItem();
                 subInstructionList[i].Bind(j, l_item);

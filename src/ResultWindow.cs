@@ -65,10 +65,10 @@ public class ResultWindow : SubWindowBase
         this.resultList.Clear();
         for (int i = 0; i < resultItems.Count; i++)
         {
-            var item = new DataListItem(3);
-            item.attributes[0] = resultItems[i].lineIndex + 1;
-            item.attributes[1] = TaskEditor.Source.items[resultItems[i].lineIndex].ToString();
-            item.attributes[2] = resultItems[i];
+            var item = new DataListItem((int)Index.Result.Count);
+            item.attributes[(int)Index.Result.LineNumber] = resultItems[i].lineIndex + 1;
+            item.attributes[(int)Index.Result.Source] = TaskEditor.Source.items[resultItems[i].lineIndex].ToString();
+            item.attributes[(int)Index.Result.ResultElement] = resultItems[i];
             this.resultList.AddItem();
             this.resultList.Bind(i, item);
         }
@@ -126,11 +126,11 @@ public class ResultWindow : SubWindowBase
     {
         if (!resultList.IsPicked) return;
 
-        var lineIndex = this.resultList.PickedLast.GetData<int>(0) - 1;
+        var lineIndex = this.resultList.PickedLast.GetData<int>((int)Index.Result.LineNumber) - 1;
 
         if (lineIndex > -1)
         {
-            var paramIndex = this.resultList.PickedLast.GetData<ResultElement>(2).paramIndex;
+            var paramIndex = this.resultList.PickedLast.GetData<ResultElement>((int)Index.Result.ResultElement).paramIndex;
             var target = GUIMain.programWindow.workspaceWindow.FindTaskElement(lineIndex, paramIndex);
             UITaskSource.MoveFocus(target, false);
             TaskEditor.Source.AutoScroll();

@@ -24,8 +24,8 @@ public class SelectionWindow : Window {
         list.Refresh();
         
         for (int i = 0; i < items.Length; ++i) {
-            DataListItem listItem = new DataListItem(1);
-            listItem.attributes[0] = items[i];
+            DataListItem listItem = new DataListItem((int)Index.Selection.Count);
+            listItem.attributes[(int)Index.Selection.Content] = items[i];
             list.AddItem();
             list.Bind(i, listItem);
         }

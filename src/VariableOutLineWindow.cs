@@ -34,7 +34,7 @@ public class VariableOutLineWindow : OutLineWindowBase
         replaceButton.onClick = () => {
             if (!outlineList.IsPicked)
                 return;
-            string variableName = outlineList.PickedLast.GetData<string>(0);
+            string variableName = outlineList.PickedLast.GetData<string>((int)Index.Variable.Name);
             resultWindow.Find(variableName);
             replaceWindow.onReplaceItem = resultWindow.Replace;
             replaceWindow.Open(variableName, resultWindow.resultItems);
@@ -44,20 +44,20 @@ public class VariableOutLineWindow : OutLineWindowBase
             insertButton.onClick = () => {
                 if (!outlineList.IsPicked)
                     return;
-                string variableName = outlineList.PickedLast.GetData<string>(0);
+                string variableName = outlineList.PickedLast.GetData<string>((int)Index.Variable.Name);
                 workSpace.InsertVariableOnDoubleClick(variableName);
             };
 
         outlineList.onPick += (item) => {
             if (!outlineList.IsPicked) return;
             OpenTutorial(outlineList.PickedLast.CachedTransform);
-            var currentVariableName = outlineList.PickedLast.GetData<string>(0);
+            var currentVariableName = outlineList.PickedLast.GetData<string>((int)Index.Variable.Name);
             resultWindow.Find(currentVariableName);
         };
 
         outlineList.onDoublePick += (item) => {
             if (!outlineList.IsPicked) return;
-            string variableName = item.GetData<string>(0);
+            string variableName = item.GetData<string>((int)Index.Variable.Name);
             workSpace.InsertVariableOnDoubleClick(variableName);
         };
         
@@ -133,8 +133,8 @@ public class VariableOutLineWindow : OutLineWindowBase
         var variableList = TSKCommon.getVarList();
         outlineList.Clear();
         for (int j = 0; j < variableList.Length; j++) {
-            var item = new DataListItem(1);
-            item.attributes[0] = variableList[j];
+            var item = new DataListItem((int)Index.Variable.Count);
+            item.attributes[(int)Index.Variable.Name] = variableList[j];
             outlineList.AddItem();
             outlineList.Bind(j, item);
         }

@@ -360,7 +360,7 @@ public class WorkspaceWindow : SubWindowBase
 	/// <summary> 변수 파라미터를 블록에 끌어다 놓았을때 처리 </summary>
 	public void CloneVariableBlock(UIItemBase item)
 	{
-		string variableName = item.GetData<string>(0);
+		string variableName = item.GetData<string>((int)Index.Variable.Name);
 		
 		// 컨텐츠
 		UITaskElement element = source.CreateOrDequeueTaskElement(
@@ -377,7 +377,7 @@ public class WorkspaceWindow : SubWindowBase
 	/// <summary> 변수 파라미터를 블록에 끌어다 놓았을때 처리 </summary>
 	public void SubstituteVariableOnDrop(UIItemBase item)
 	{
-		string variableName = item.GetData<string>(0);
+		string variableName = item.GetData<string>((int)Index.Variable.Name);
 		
 		GameObject hitColliderGO = UICamera.lastHit.collider.gameObject;
 		
@@ -559,7 +559,7 @@ public class WorkspaceWindow : SubWindowBase
 	/// <summary> 함수 파라미터를 블록에 끌어다 놓았을때 처리 </summary>
 	public void CloneFunctionBlock(UIItemBase item)
 	{
-		string functionName = item.GetData<string>(0);
+		string functionName = item.GetData<string>((int)Index.Function.Name);
 
 		UITaskElement left = source.CreateOrDequeueTaskElement(new TaskElement()
 		{
@@ -589,7 +589,7 @@ public class WorkspaceWindow : SubWindowBase
 	/// <summary> 함수 파라미터를 블록에 놓았을때 발생 </summary>
 	public void InsertFunctionOnDrop(UIItemBase item)
 	{
-		string functionName = item.GetData<string>(0);
+		string functionName = item.GetData<string>((int)Index.Function.Name);
 		
 		GameObject hitColliderGO = UICamera.lastHit.collider.gameObject;
 		
@@ -676,8 +676,8 @@ public class WorkspaceWindow : SubWindowBase
 	public void CloneInstructionBlock(UIItemBase item)
 	{
 		// 명령이 포함되는지 여부 체크
-		string text = item.GetData<string>(0);
-		string command = item.GetData<string>(1);
+		string text = item.GetData<string>((int)Index.Instruction.Name);
+		string command = item.GetData<string>((int)Index.Instruction.Command);
 		
 		UITaskElement firstElement = source.CreateOrDequeueTaskElement(new TaskElement{
 			text = text, textColor = TSK.COLOR.Keyword});
@@ -726,7 +726,7 @@ public class WorkspaceWindow : SubWindowBase
 	/// <summary> 명령 파라미터를 블록에 놓았을때 처리 </summary>
 	public void InsertInstructionOnDrop(UIItemBase item)
 	{
-		string command = item.GetData<string>(1);
+		string command = item.GetData<string>((int)Index.Instruction.Command);
 		
 		GameObject hitColliderGO = UICamera.lastHit.collider.gameObject;
 		
@@ -1143,7 +1143,7 @@ public class WorkspaceWindow : SubWindowBase
 		// 입력값 적용처리
 		Action onOK = () =>
 		{
-			string s = selection.list.PickedLast.GetData<string>(0);
+			string s = selection.list.PickedLast.GetData<string>((int)Index.Selection.Content);
 			TSKCommand.COMMAND targetCommand = TSKCommand.getCommandByUiText(s);
 			if (element.command != targetCommand)
 			{
@@ -1240,7 +1240,7 @@ public class WorkspaceWindow : SubWindowBase
 		// 입력값 적용처리
 		Action onOK = () =>
 		{
-			string s = selection.list.PickedLast.GetData<string>(0);
+			string s = selection.list.PickedLast.GetData<string>((int)Index.Selection.Content);
 			element.paramList[paramIndex] = string.Format("{0}:{1}", token[0], s);
 			
 			if (token[0] == "rop")
@@ -1316,7 +1316,7 @@ public class WorkspaceWindow : SubWindowBase
 		// 입력값 적용처리
 		Action onOK = () =>
 		{
-			string s = selection.list.PickedLast.GetData<string>(0);
+			string s = selection.list.PickedLast.GetData<string>((int)Index.Selection.Content);
 			element.paramList[paramIndex] = string.Format("{0}:{1}", token[0], s);
 			source.PartialRedrawUI(false, new List<int>{element.realLineNumber-1});
 			source.PushUndoBuffer();
@@ -1383,7 +1383,7 @@ public class WorkspaceWindow : SubWindowBase
 		selection.list.onPick = (item) =>
 		{
 			if (!selection.list.IsPicked) return;
-			string s = item.GetData<string>(0);
+			string s = item.GetData<string>((int)Index.Selection.Content);
 			selection.SetText(s, false);
 		};
 		

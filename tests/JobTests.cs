@@ -108,7 +108,7 @@ public class JobTests
 			editor.programWindow.outlineTabGroup.Tab((int)Index.OutlineTab.Error);
 			scene.Seconds(0.1f);
 			Assert.Equal("Bad!", check.resultTitleLabel.text);
-			Assert.Equal(new[] { 3 }, check.resultList.GetColumns<int>(0));
+			Assert.Equal(new[] { 3 }, check.resultList.GetColumns<int>((int)Index.Error.LineNumber));
 			Assert.True(check.IsOpened);
 
 			TSKCommon.srcList[2] = new Element("o load param_dest:var:a param_src:dec_num:1");
@@ -134,7 +134,7 @@ public class JobTests
 			ProgrammingWindow program = scene.editor.programWindow;
 			program.outlineTabGroup.Tab((int)Index.OutlineTab.Variable);
 			VariableOutLineWindow variables = program.variableWindow;
-			Assert.Equal(new[] { "count", "total" }, variables.outlineList.GetColumns<string>(0));
+			Assert.Equal(new[] { "count", "total" }, variables.outlineList.GetColumns<string>((int)Index.Variable.Name));
 
 			variables.outlineList.Pick(0, SelectedState.Selected1);
 			variables.replaceButton.SendMessage("OnClick");
@@ -193,7 +193,7 @@ public class JobTests
 			ProgrammingWindow program = scene.editor.programWindow;
 			TaskEditor.Source.Pick(2, SelectedState.Selected1);
 			program.outlineTabGroup.Tab((int)Index.OutlineTab.Function);
-			Assert.Equal(new[] { "blink" }, program.functionWindow.outlineList.GetColumns<string>(0));
+			Assert.Equal(new[] { "blink" }, program.functionWindow.outlineList.GetColumns<string>((int)Index.Function.Name));
 			program.functionWindow.outlineList.Pick(0, SelectedState.Selected1);
 			program.functionWindow.insertButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
@@ -210,7 +210,7 @@ public class JobTests
 			program.searchWindow.searchInput.text = "flash";
 			program.searchWindow.findButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
-			Assert.Equal(new[] { 3, 5 }, program.searchWindow.resultList.GetColumns<int>(0));
+			Assert.Equal(new[] { 3, 5 }, program.searchWindow.resultList.GetColumns<int>((int)Index.Result.LineNumber));
 			Assert.DoesNotContain("Exception", scene.Log);
 		}
 	}
@@ -393,7 +393,7 @@ public class JobTests
 			Focus(2, 0);
 			workspace.EditBlock();
 			Assert.True(workspace.selectionWindow1.IsOpened);
-			workspace.selectionWindow1.list.Pick(workspace.selectionWindow1.list.GetColumns<string>(0).ToList().IndexOf(TSKCommand.getUiText(TSKCommand.COMMAND.WHILE)), SelectedState.Selected1);
+			workspace.selectionWindow1.list.Pick(workspace.selectionWindow1.list.GetColumns<string>((int)Index.Selection.Content).ToList().IndexOf(TSKCommand.getUiText(TSKCommand.COMMAND.WHILE)), SelectedState.Selected1);
 			workspace.selectionWindow1.okButton.SendMessage("OnClick");
 			scene.Seconds(0.1f);
 			Assert.Equal("o while param_src:var:a lop:== param_src:dec_num:1 rop:then", TestScene.Source()[2]);
@@ -402,7 +402,7 @@ public class JobTests
 			{
 				Focus(2, block);
 				workspace.EditBlock();
-				workspace.selectionWindow2.list.Pick(workspace.selectionWindow2.list.GetColumns<string>(0).ToList().IndexOf(word), SelectedState.Selected1);
+				workspace.selectionWindow2.list.Pick(workspace.selectionWindow2.list.GetColumns<string>((int)Index.Selection.Content).ToList().IndexOf(word), SelectedState.Selected1);
 				workspace.selectionWindow2.okButton.SendMessage("OnClick");
 				scene.Seconds(0.1f);
 			};
