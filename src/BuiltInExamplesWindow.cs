@@ -64,10 +64,10 @@ public class BuiltInExamplesWindow : SubWindowBase
 
 		for (int i = 0; i < _tskExamples.categories.Count; i++)
 		{
-			DataListItem data = new DataListItem(3);
-			data.attributes[0] = _tskExamples.categories[i].image;
-			data.attributes[1] = _tskExamples.categories[i].image2;
-			data.attributes[2] = _tskExamples.categories[i].levels;
+			DataListItem data = new DataListItem((int)Index.ExampleCategory.Count);
+			data.attributes[(int)Index.ExampleCategory.ColorImage] = _tskExamples.categories[i].image;
+			data.attributes[(int)Index.ExampleCategory.WhiteImage] = _tskExamples.categories[i].image2;
+			data.attributes[(int)Index.ExampleCategory.Data] = _tskExamples.categories[i].levels;
 
 			exampleCategoryList.AddItem();
 			exampleCategoryList.Bind(i, data);
@@ -91,13 +91,13 @@ public class BuiltInExamplesWindow : SubWindowBase
 		for (int i = 0, iMax = exampleCategoryList.PickedItems.Count; i < iMax; i++)
 		{
 			UIItemBase itembase = exampleCategoryList.PickedItems[i];
-			var levels = itembase.GetData<List<ExampleProductLevel>>(2);
+			var levels = itembase.GetData<List<ExampleProductLevel>>((int)Index.ExampleCategory.Data);
 
 			for (int j = 0; j < levels.Count; j++)
 			{
-				DataListItem data = new DataListItem(2);
-				data.attributes[0] = Localization.Instance.Get(levels[j].levelName);
-				data.attributes[1] = levels[j].examples;
+				DataListItem data = new DataListItem((int)Index.ExampleLevel.Count);
+				data.attributes[(int)Index.ExampleLevel.Name] = Localization.Instance.Get(levels[j].levelName);
+				data.attributes[(int)Index.ExampleLevel.Data] = levels[j].examples;
 
 				exampleLevelList.AddItem();
 				exampleLevelList.Bind(j, data);
@@ -122,11 +122,11 @@ public class BuiltInExamplesWindow : SubWindowBase
 		for (int i = 0, iMax = exampleLevelList.PickedItems.Count; i < iMax; i++)
 		{
 			UIItemBase itembase = exampleLevelList.PickedItems[i];
-			var sourceAssets = itembase.GetData<List<ExampleSourceAsset>>(1);
+			var sourceAssets = itembase.GetData<List<ExampleSourceAsset>>((int)Index.ExampleLevel.Data);
 
 			for (int j = 0; j < sourceAssets.Count; j++)
 			{
-				DataListItem data = new DataListItem(2);
+				DataListItem data = new DataListItem((int)Index.ExampleSource.Count);
 				string[] split = sourceAssets[j].name.Split('_');
 
 				string name;
@@ -152,8 +152,8 @@ public class BuiltInExamplesWindow : SubWindowBase
 					name = sourceAssets[j].name;
 				}
 
-				data.attributes[0] = name;
-				data.attributes[1] = sourceAssets[j].asset;
+				data.attributes[(int)Index.ExampleSource.Name] = name;
+				data.attributes[(int)Index.ExampleSource.Data] = sourceAssets[j].asset;
 
 				UIExampleListItem item = exampleTaskList.AddItem() as UIExampleListItem;
 				exampleTaskList.Bind(j, data);
@@ -192,7 +192,7 @@ public class BuiltInExamplesWindow : SubWindowBase
 
 	private void OpenExample()
 	{
-		TextAsset asset = exampleTaskList.PickedLast.GetData<TextAsset>(1);
+		TextAsset asset = exampleTaskList.PickedLast.GetData<TextAsset>((int)Index.ExampleSource.Data);
 
 		if (OnOpenExample != null) OnOpenExample(asset);
 	}

@@ -92,8 +92,8 @@ public class RecentProjectWindow : SubWindowBase
 		
 		for (int i = 0; i < _recentFiles.Count; i++)
 		{
-			DataListItem data = new DataListItem(1);
-			data.attributes[0] = _recentFiles[i];
+			DataListItem data = new DataListItem((int)Index.RecentlyPath.Count);
+			data.attributes[(int)Index.RecentlyPath.Name] = _recentFiles[i];
 
 			UIExampleListItem item = recentFileList.AddItem() as UIExampleListItem;
 			recentFileList.Bind(i, data);
@@ -140,7 +140,7 @@ public class RecentProjectWindow : SubWindowBase
 		if (!recentFileList.IsPicked)
 			return;
 		
-		string path = recentFileList.PickedLast.GetData<string>(0);
+		string path = recentFileList.PickedLast.GetData<string>((int)Index.RecentlyPath.Name);
         GUIMain.OpenTaskProcess(path);
 	}
 }

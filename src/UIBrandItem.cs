@@ -15,20 +15,20 @@ public class UIBrandItem : UIListItem3
 		base.UpdateShape();
 		if (SelectedState == SelectedState.Selected1)
 		{
-			_attributes[1].CachedTransform.localScale = showSize;
-			_attributes[0].CachedTransform.localScale = hideSizeVector;
+			_attributes[(int)Index.ExampleCategory.WhiteImage].CachedTransform.localScale = showSize;
+			_attributes[(int)Index.ExampleCategory.ColorImage].CachedTransform.localScale = hideSizeVector;
 		}
 		else
 		{
 			if (SelectedState == SelectedState.Selected2)
 			{
-				_attributes[1].CachedTransform.localScale = showSize;
-				_attributes[0].CachedTransform.localScale = hideSizeVector;
+				_attributes[(int)Index.ExampleCategory.WhiteImage].CachedTransform.localScale = showSize;
+				_attributes[(int)Index.ExampleCategory.ColorImage].CachedTransform.localScale = hideSizeVector;
 			}
 			else
 			{
-				_attributes[0].CachedTransform.localScale = showSize;
-				_attributes[1].CachedTransform.localScale = hideSizeVector;
+				_attributes[(int)Index.ExampleCategory.ColorImage].CachedTransform.localScale = showSize;
+				_attributes[(int)Index.ExampleCategory.WhiteImage].CachedTransform.localScale = hideSizeVector;
 			}
 		}
 	}
