@@ -55,10 +55,10 @@ public class UITaskLine : UIListItem3
     {
         base.SetData(data);
 
-        _elements = data.attributes[0] as List<TaskElement>;
+        _elements = data.attributes[(int)Index.SourceContent.Elements] as List<TaskElement>;
 
         if (data.attributes.Count >= 0)
-        { _UpdateUI(0); }
+        { _UpdateUI((int)Index.SourceContent.Elements); }
     }
 
     public override void SetData(int attributeIndex, object attributeData)
@@ -66,9 +66,9 @@ public class UITaskLine : UIListItem3
         itemsRootControl.IsUpdateFrame = true;
 
         _data.attributes[attributeIndex] = attributeData;
-        if(attributeIndex == 0)
+        if(attributeIndex == (int)Index.SourceContent.Elements)
         {
-            _elements = _data.attributes[0] as List<TaskElement>;
+            _elements = _data.attributes[(int)Index.SourceContent.Elements] as List<TaskElement>;
             _updateElementUI = true;
         }
         else
@@ -79,7 +79,7 @@ public class UITaskLine : UIListItem3
 
     protected override void _UpdateUI(int attributeIndex)
     {
-        if (attributeIndex == 0)
+        if (attributeIndex == (int)Index.SourceContent.Elements)
         {
             ClearColumns();
             List<TaskElement> elementList = _data.attributes[attributeIndex] as List<TaskElement>;

@@ -788,7 +788,7 @@ public class UITaskSource : UIList3
 		{
 			for(int i = 0; i < indexList.ItemCount; ++i)
 			{
-				indexList.items[i].SetData(0, i + 1);
+				indexList.items[i].SetData((int)Index.SourceIndex.Number, i + 1);
 			}
 		}
 
@@ -1005,10 +1005,10 @@ public class UITaskSource : UIList3
     public override UIListItem3 InsertEmptyItem(int itemIndex, bool refreshAll = true)
 	{
 		UIItemBase slaveItem = indexList.InsertEmptyItem(itemIndex - 1);
-		slaveItem.SetData(0, itemIndex + 1);
+		slaveItem.SetData((int)Index.SourceIndex.Number, itemIndex + 1);
 
 		UIListItem3 item = base.InsertEmptyItem(itemIndex - 1, refreshAll);
-		item.SetData(0,new List<TaskElement>());
+		item.SetData((int)Index.SourceContent.Elements,new List<TaskElement>());
 		return item;
 	}
 
@@ -1017,13 +1017,13 @@ public class UITaskSource : UIList3
         List<UIListItem3> slaveItems = indexList.InsertEmptyItem(itemIndices);
         for (int i = 0; i < slaveItems.Count; ++i)
         {
-            slaveItems[i].SetData(0, itemIndices[i] + 1);
+            slaveItems[i].SetData((int)Index.SourceIndex.Number, itemIndices[i] + 1);
         }
 
         var items = base.InsertEmptyItem(itemIndices);
         for (int i = 0; i < items.Count; ++i)
         {
-            items[i].SetData(0, new List<TaskElement>());
+            items[i].SetData((int)Index.SourceContent.Elements, new List<TaskElement>());
         }
 
         return items;
@@ -1207,34 +1207,34 @@ public class UITaskSource : UIList3
         if (items.Count <= line)
         {
             indexList.AddItem();
-            DataListItem indexListItem = new DataListItem(1);
-            indexListItem.attributes[0] = line + 1;
+            DataListItem indexListItem = new DataListItem((int)Index.SourceIndex.Count);
+            indexListItem.attributes[(int)Index.SourceIndex.Number] = line + 1;
             indexList.Bind(line, indexListItem);
 
             AddItem();
-            DataListItem item = new DataListItem(1);
-            item.attributes[0] = taskLine;
+            DataListItem item = new DataListItem((int)Index.SourceContent.Count);
+            item.attributes[(int)Index.SourceContent.Elements] = taskLine;
             Bind(line, item);
 
             (items[line] as UITaskLine).RepositeColumns();
         }
         else
         {
-            indexList.items[line].SetData(0, line + 1);
-            items[line].SetData(0, taskLine);
+            indexList.items[line].SetData((int)Index.SourceIndex.Number, line + 1);
+            items[line].SetData((int)Index.SourceContent.Elements, taskLine);
         }
     }
 
     private void _ClearLine(int line)
     {
-        List<TaskElement> taskLine = items.Count > line ? items[line].GetData<List<TaskElement>>(0) : new List<TaskElement>();
+        List<TaskElement> taskLine = items.Count > line ? items[line].GetData<List<TaskElement>>((int)Index.SourceContent.Elements) : new List<TaskElement>();
         taskLine.Clear();
         _SetLineUI(line, taskLine);
     }
 
     private void _AddElementUI(int line, TaskElement elem)
     {
-		List<TaskElement> taskLine = items.Count > line ? items[line].GetData<List<TaskElement>>(0) : new List<TaskElement>();
+		List<TaskElement> taskLine = items.Count > line ? items[line].GetData<List<TaskElement>>((int)Index.SourceContent.Elements) : new List<TaskElement>();
         taskLine.Add(elem);
         _SetLineUI(line, taskLine);
     }
