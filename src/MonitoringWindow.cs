@@ -193,8 +193,8 @@ public class MonitoringWindow : MainWindowBase
     {
         printList.Clear();
         _lineIndex = 0;
-        var data = new DataListItem(1);
-        data.attributes[0]      = string.Empty;
+        var data = new DataListItem((int)Index.MonitorLine.Count);
+        data.attributes[(int)Index.MonitorLine.Content]      = string.Empty;
         printList.AddItem();
         printList.Bind(_lineIndex, data);
         printList.UpdateItems(0, UIItemsRootControl.AutoFocus.None);
@@ -295,18 +295,18 @@ public class MonitoringWindow : MainWindowBase
         
         for (int i = 0; i < inputHeap.Count; ++i)
         {
-            string printText                = (i == 0) ? ((string)targetItem.attributes[0]) + inputHeap[i] : inputHeap[i];
+            string printText                = (i == 0) ? ((string)targetItem.attributes[(int)Index.MonitorLine.Content]) + inputHeap[i] : inputHeap[i];
             var borderSplit                 = _CalculateBorderAndSplitLine(printText);
             
             for (int k = 0; k < borderSplit.Count; ++k)
             {
                 if (!(i == 0 && k == 0 && targetItem != null))
                 {
-                    targetItem                  = new DataListItem(1);
+                    targetItem                  = new DataListItem((int)Index.MonitorLine.Count);
                     _CheckMaxLine();
                 }
                 
-                targetItem.attributes[0]    = borderSplit[k];
+                targetItem.attributes[(int)Index.MonitorLine.Content]    = borderSplit[k];
                 printList.Bind(_lineIndex++, targetItem);
             }
         }

@@ -131,7 +131,7 @@ public class ParamStateWindow : ParamWindowBase
         stateList.Clear();
         for (int i = 0; i < itemCount; i++) {
             DataListItem item = new DataListItem(5);
-            item.attributes[0] = isString ? UIString.List.GetItemUiName(currentCategory, i) : UIString.List.GetStateUiName(currentCategory, i);
+            item.attributes[(int)Index.StateItem.Name] = isString ? UIString.List.GetItemUiName(currentCategory, i) : UIString.List.GetStateUiName(currentCategory, i);
             stateList.AddItem();
             stateList.Bind(i, item);
         }

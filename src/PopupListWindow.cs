@@ -129,8 +129,8 @@ public class PopupListWindow : SubWindowBase
 
         for (int i = 0; i < items.Count; i++)
         {
-            DataListItem data = new DataListItem(1);
-            data.attributes[0] = items[i];
+            DataListItem data = new DataListItem((int)Index.Popup.Count);
+            data.attributes[(int)Index.Popup.Content] = items[i];
 
             popupList.AddItem();
             popupList.Bind(i, data);
@@ -153,7 +153,7 @@ public class PopupListWindow : SubWindowBase
     {
         if (popupList.IsPicked == false) return;
 
-        string newSelection = popupList.PickedLast.GetData<string>(0);
+        string newSelection = popupList.PickedLast.GetData<string>((int)Index.Popup.Content);
         if (selection != newSelection)
         {
             listWindow.Close();

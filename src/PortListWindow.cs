@@ -89,7 +89,7 @@ public class PortListWindow : SubWindowBase
                 for (int i = 0; i < rowCount; i++)
                 {
                     UIItemBase item = portList.items[i];
-                    string port = item.GetData<string>(1).SplitNewline()[1];
+                    string port = item.GetData<string>((int)Index.Port.Name).SplitNewline()[1];
                     if (info == port)
                     {
                         portList.Pick(item, SelectedState.Selected1);
@@ -241,7 +241,7 @@ public class PortListWindow : SubWindowBase
         string[] ports = new string[portList.ItemCount];
         for (int i = 0; i < portList.ItemCount; i++)
         {
-            ports[i] = GetPortName(portList.items[i].GetData<string>(1));
+            ports[i] = GetPortName(portList.items[i].GetData<string>((int)Index.Port.Name));
         }
         return ports;
     }
@@ -255,7 +255,7 @@ public class PortListWindow : SubWindowBase
 
         try
         {
-            return portList.PickedLast.GetData<string>(1);
+            return portList.PickedLast.GetData<string>((int)Index.Port.Name);
         }
         catch (Exception)
         {
@@ -275,15 +275,15 @@ public class PortListWindow : SubWindowBase
         Debug.LogWarning("ReloadPortList : " + recentDevicePortRowIndex);
         if (recentDevicePortRowIndex > -1 && recentDevicePortRowIndex != 0)
         {
-            string[] stateColumn = portList.GetColumns<string>(0);
-            string[] portColumn = portList.GetColumns<string>(1);
+            string[] stateColumn = portList.GetColumns<string>((int)Index.Port.Type);
+            string[] portColumn = portList.GetColumns<string>((int)Index.Port.Name);
             int rowIndex = 0;
 
             portList.Clear();
 
-            DataListItem item = new DataListItem(2);
-            item.attributes[0] = _GetPortStateString(PortInfo.PortType.Recently_Device);
-            item.attributes[1] = portColumn[recentDevicePortRowIndex];
+            DataListItem item = new DataListItem((int)Index.Port.Count);
+            item.attributes[(int)Index.Port.Type] = _GetPortStateString(PortInfo.PortType.Recently_Device);
+            item.attributes[(int)Index.Port.Name] = portColumn[recentDevicePortRowIndex];
             
             portList.AddItem();
             portList.Bind(rowIndex, item);
@@ -302,9 +302,9 @@ public class PortListWindow : SubWindowBase
                         PortInfo.PortType.BT_410 : PortInfo.PortType.Searched_Bluetooth);
                 }
                 
-                item = new DataListItem(2);
-                item.attributes[0] = stateColumn[i];
-                item.attributes[1] = portColumn[i];
+                item = new DataListItem((int)Index.Port.Count);
+                item.attributes[(int)Index.Port.Type] = stateColumn[i];
+                item.attributes[(int)Index.Port.Name] = portColumn[i];
                 portList.AddItem();
                 portList.Bind(rowIndex, item);
                 rowIndex++;
@@ -350,9 +350,9 @@ public class PortListWindow : SubWindowBase
         
         for (int i = 0, max = info.Length; i < max; i++)
         {
-            DataListItem item = new DataListItem(2);
-            item.attributes[0] = _GetPortStateString(info[i].portType);
-            item.attributes[1] = info[i].portName;
+            DataListItem item = new DataListItem((int)Index.Port.Count);
+            item.attributes[(int)Index.Port.Type] = _GetPortStateString(info[i].portType);
+            item.attributes[(int)Index.Port.Name] = info[i].portName;
             portList.AddItem();
             portList.Bind(i, item);
         }
@@ -393,7 +393,7 @@ public class PortListWindow : SubWindowBase
         for (int i = 0; i < rowCount; i++)
         {
             UIItemBase item = portList.items[i];
-            string port = item.GetData<string>(1).SplitNewline()[1];
+            string port = item.GetData<string>((int)Index.Port.Name).SplitNewline()[1];
             if (PlatformPluginsManager.Instance.recentAddress == port)
             {
                 selectedItem = item;
@@ -407,7 +407,7 @@ public class PortListWindow : SubWindowBase
     public bool Exist(string portName)
     {
         string[] data = portName.SplitNewline();
-        string[] columns = portList.GetColumns<string>(1);
+        string[] columns = portList.GetColumns<string>((int)Index.Port.Name);
         for (int i = 0; i < columns.Length; i++)
         {
             if (columns[i].Contains(data[1]))
@@ -420,9 +420,9 @@ public class PortListWindow : SubWindowBase
 
     public void AddPort(PortInfo port)
     {
-        DataListItem item = new DataListItem(2);
-        item.attributes[0] = _GetPortStateString(port.portType);
-        item.attributes[1] = port.portName;
+        DataListItem item = new DataListItem((int)Index.Port.Count);
+        item.attributes[(int)Index.Port.Type] = _GetPortStateString(port.portType);
+        item.attributes[(int)Index.Port.Name] = port.portName;
 
         portList.AddItem();
         portList.Bind(portList.ItemCount - 1, item);

@@ -88,7 +88,7 @@ public class DownloadTests
 		scene.Seconds(0.1f);
 		PortListWindow ports = scene.editor.portWindow;
 		Assert.True(ports.IsOpened);
-		ports.portList.Pick(Array.IndexOf(ports.portList.GetColumns<string>(1), SerialPortConnection.PortListEntry(port)), SelectedState.Selected1);
+		ports.portList.Pick(Array.IndexOf(ports.portList.GetColumns<string>((int)Index.Port.Name), SerialPortConnection.PortListEntry(port)), SelectedState.Selected1);
 		ports.okButton.SendMessage("OnClick");
 		Assert.Equal(port, PlatformPluginsManager.Selected);
 	}
@@ -162,12 +162,12 @@ public class DownloadTests
 				scene.Seconds(0.1f);		//the monitor clears its screen and what came before, once connected
 
 				line.Device.Send("hello robot\r\n");
-				Until(scene, () => monitor.printList.GetColumns<string>(0).Any(text => text.Contains("hello robot")), 5);
+				Until(scene, () => monitor.printList.GetColumns<string>((int)Index.MonitorLine.Content).Any(text => text.Contains("hello robot")), 5);
 				//a word that comes in two reads is shown whole
 				line.Device.Send("wor");
-				Until(scene, () => monitor.printList.GetColumns<string>(0).Any(text => text.StartsWith("wor")), 5);
+				Until(scene, () => monitor.printList.GetColumns<string>((int)Index.MonitorLine.Content).Any(text => text.StartsWith("wor")), 5);
 				line.Device.Send("ld\r\n");
-				Until(scene, () => monitor.printList.GetColumns<string>(0).Any(text => text.StartsWith("world")), 5);
+				Until(scene, () => monitor.printList.GetColumns<string>((int)Index.MonitorLine.Content).Any(text => text.StartsWith("world")), 5);
 
 				monitor.directionUpBtn.SendMessage("OnPress", true);
 				Until(scene, () => line.Log.Contains("RC-100: U"), 5);
