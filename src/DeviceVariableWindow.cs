@@ -61,9 +61,9 @@ public class DeviceVariableWindow : SubWindowBase
 		targetParamIndex = paramIndex;
 		_paramToken = element.paramList[paramIndex].Split(':');
 		string[] referToken = referParamIndex >= 0 && referParamIndex < element.paramList.Count ? element.paramList[referParamIndex].Split(':') : null;
-		ReferParamCategory = referToken != null && referToken.Length > 1 ? referToken[1] : "?";
+		ReferParamCategory = referToken != null && referToken.Length > 1 ? referToken[(int)Index.ParamParse.Category] : "?";
 
-		HwParameterFinder finder = new HwParameterFinder(_paramToken[0], referToken);
+		HwParameterFinder finder = new HwParameterFinder(_paramToken[(int)Index.ParamParse.Type], referToken);
 		_LoadCategoryList(finder);
 		base.Open();
 

@@ -34,7 +34,7 @@ public class HwParameterFinder
 			}
 			if (hasReferParam && group.key.Contains("const"))
 			{
-				string referCategory = HookReferCategory(referParamToken[1]);
+				string referCategory = HookReferCategory(referParamToken[(int)Index.ParamParse.Category]);
 				Debug.Log("referenceCategory : " + referCategory);
 				if (referCategory != "?" && referCategory != "var" && referCategory != "custom" && referCategory != "rcustom" && referCategory != "pcustom" && referCategory != "cm_custom" && !group.key.Contains(referCategory))
 				{
@@ -42,7 +42,7 @@ public class HwParameterFinder
 				}
 				foreach (KeyValuePair<string, HwMap.SubGroup> subGroup in deviceGroup.subGroups)
 				{
-					if (TSKCommon.IsControllerCategory(referParamToken[1]))
+					if (TSKCommon.IsControllerCategory(referParamToken[(int)Index.ParamParse.Category]))
 					{
 						HwMap.ControlItem controlItem = HwProperty.FindCtItem(GetParam(referParamToken));
 						if (controlItem != null && controlItem.constant.Contains(subGroup.Value.key))
@@ -50,7 +50,7 @@ public class HwParameterFinder
 							group.subGroups.Add(subGroup.Value.key, HwProperty.FindSubGroup(subGroup.Value.key));
 						}
 					}
-					else if (TSKCommon.IsModuleCategory(referParamToken[1]))
+					else if (TSKCommon.IsModuleCategory(referParamToken[(int)Index.ParamParse.Category]))
 					{
 						HwMap.ControlItem controlItem = HwProperty.FindCtItem(GetParam(referParamToken));
 						if (controlItem != null && controlItem.constant.Contains(subGroup.Value.key))
@@ -86,8 +86,8 @@ public class HwParameterFinder
 
 	public HwMap.SubGroup GetSubGroup(string[] targetParams, string[] refParams)
 	{
-		string refCategory = refParams != null ? refParams[1] : "?";
-		string targetCategory = targetParams[1];
+		string refCategory = refParams != null ? refParams[(int)Index.ParamParse.Category] : "?";
+		string targetCategory = targetParams[(int)Index.ParamParse.Category];
 		string param = GetParam(targetParams);
 		if (targetCategory == "?" && refCategory != "?")
 		{

@@ -33,16 +33,16 @@ public abstract class ParamWindowBase : Window
     public int parameterCount;
     protected string[] _currentParamToken;
 
-    protected bool CategoryIsNotMatch { get { return _currentParamToken == null || currentCategory != _currentParamToken[1]; } }
-    protected string Param1String { get { return _currentParamToken[2]; } }
+    protected bool CategoryIsNotMatch { get { return _currentParamToken == null || currentCategory != _currentParamToken[(int)Index.ParamParse.Category]; } }
+    protected string Param1String { get { return _currentParamToken[(int)Index.ParamParse.Param1]; } }
     protected decimal Param1Number { get { return decimal.Parse(Param1String); } }
     protected bool Param1IsEmpty { get { return string.IsNullOrEmpty(Param1String); } }
     protected bool Param1IsNotNumber { get { decimal result; return !decimal.TryParse(Param1String, out result); } }
-    protected string Param2String { get { return _currentParamToken[3]; } }
+    protected string Param2String { get { return _currentParamToken[(int)Index.ParamParse.Param2]; } }
     protected decimal Param2Number { get { return decimal.Parse(Param2String); } }
     protected bool Param2IsEmpty { get { return string.IsNullOrEmpty(Param2String); } }
     protected bool Param2IsNotNumber { get { decimal result; return !decimal.TryParse(Param2String, out result); } }
-    protected string Param3String { get { return _currentParamToken[4]; } }
+    protected string Param3String { get { return _currentParamToken[(int)Index.ParamParse.Param3]; } }
     protected bool Param3IsEmpty { get { return string.IsNullOrEmpty(Param3String); } }
 
     protected override sealed void Awake()
