@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-//The jobs of the editor, started where the program starts them
-public class JobTests
+//The editor's workflows, started where the program starts them
+public class WorkflowTests
 {
 	[Fact]
 	public void ANewTaskAsksForItsControllerAndWritesAnInstructionWithAVariable()
