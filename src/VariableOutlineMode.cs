@@ -3,8 +3,8 @@ public static class VariableOutlineMode
 {
 	public enum OutlineTabKey
 	{
-		Instruction = 0,
-		Variable = 1,
-		Function = 2,
+		Instruction = Index.OutlineTab.Instruction,
+		Variable = Index.OutlineTab.Variable,
+		Function = Index.OutlineTab.Function,
 	}
 }
